@@ -1,0 +1,9 @@
+namespace Weltetor.Wildcat.Shared.BackgroundWorkers.HealthChecks;
+
+/// <summary>
+/// Evaluates synchronously and returns the current stall state.
+/// </summary>
+public interface IHangfireStallDetector
+{
+    HangfireStallState Evaluate();
+}

@@ -1,0 +1,11 @@
+using ProtoBuf;
+
+namespace Weltetor.Wildcat.Shared.Communication.Card.V1.Wallets.V0.Commands.CreatePayment.Cancel;
+
+/// <summary>
+/// Carries no fields; receiving it signals completion.
+/// </summary>
+[ProtoContract]
+public class CancelPaymentWalletCommandResponse
+{
+}

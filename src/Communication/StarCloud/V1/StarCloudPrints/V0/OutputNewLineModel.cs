@@ -1,0 +1,13 @@
+using ProtoBuf;
+
+namespace Weltetor.Wildcat.Shared.Communication.StarCloud.V1.StarCloudPrints.V0
+{
+    /// <summary>
+    /// Carries no fields; its subtype tag alone marks a line break.
+    /// </summary>
+    [Serializable]
+    [ProtoContract]
+    public class OutputNewLineModel : OutputBaseModel
+    {
+    }
+}

@@ -1,0 +1,48 @@
+using Weltetor.Wildcat.Shared.Cache.Services.CacheObjects;
+using Weltetor.Wildcat.Shared.Dtos;
+using Newtonsoft.Json;
+
+namespace Weltetor.Wildcat.Shared.Databases.Redis.Models;
+
+public abstract class RedisCollection
+{
+    /// <summary>
+    /// Null becomes an empty string, DateTime uses the round-trip "o" format, and DTOs are written
+    /// as JSON with the shared Redis settings.
+    /// </summary>
+    protected string ToRedisString(object obj)
+    {
+        if (obj == null)
+        {
+            return string.Empty;
+        }
+
+        if (obj is string)
+        {
+            return obj as string ?? string.Empty;
+        }
+
+        if (obj is DateTime)
+        {
+            return ((DateTime)obj).ToString("o");
+        }
+
+        if (obj is IDto)
+        {
+            return JsonConvert.SerializeObject(obj, 
+                RedisJsonSerializerSettings.Newtonsoft);
+        }
+
+        // Only matches when the runtime type's generic definition is IEnumerable<> of a DTO type;
+        // other collections fall through to ToString.
+        if (obj.GetType().GenericTypeArguments.Length > 0 &&
+            obj.GetType().GetGenericTypeDefinition() == typeof(IEnumerable<>) &&
+            obj.GetType().GetGenericArguments()[0].IsAssignableTo(typeof(IDto)))
+        {
+           return JsonConvert.SerializeObject(obj, 
+               RedisJsonSerializerSettings.Newtonsoft);
+        }
+
+        return obj.ToString() ?? string.Empty;
+    }
+}

@@ -1,0 +1,10 @@
+namespace Weltetor.Wildcat.Shared.Enums;
+
+public enum CouponBenefitTypes
+{
+  /// <summary>
+  /// Percentage = 0 is the default.
+  /// </summary>
+  Percentage = 0,
+  Currency = 1
+}

@@ -1,0 +1,11 @@
+namespace Weltetor.Wildcat.Shared.Enums
+{
+    /// <summary>
+    /// Positional values; add new kinds at the end only.
+    /// </summary>
+    public enum ReservationCheckLineKinds
+    {
+        Package,
+        Upsell
+    }
+}

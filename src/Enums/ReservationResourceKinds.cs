@@ -1,0 +1,12 @@
+namespace Weltetor.Wildcat.Shared.Enums
+{
+    /// <summary>
+    /// Positional values; add new kinds at the end only.
+    /// </summary>
+    public enum ReservationResourceKinds
+    {
+        Table,
+        Seat,
+        Lane
+    }
+}

@@ -1,0 +1,6 @@
+namespace Weltetor.Wildcat.Shared;
+
+public interface ISelfReferenceQuery
+{
+    public IQuery Self { get; set; }
+}

@@ -1,0 +1,40 @@
+namespace Weltetor.Wildcat.Shared.Lockmanager.Sdk.Models;
+
+/// <summary>
+/// Shared result fields: a success code, and error details when the call failed.
+/// </summary>
+public class BaseResponse
+{
+    public LockSuccessCode LockSuccessCode { get; set; }
+    public Error Error { get; set; }
+}
+
+public class CheckLockIsTakenResponse : BaseResponse
+{
+    public CheckLockIsTakenResponse()
+    {
+    }
+
+    /// <summary>
+    /// Failure constructor: sets the code and leaves session and error null.
+    /// </summary>
+    public CheckLockIsTakenResponse(LockSuccessCode requestFailure)
+    {
+        LockSuccessCode = requestFailure;
+        Session = null;
+        Error = null;
+    }
+
+    public Session Session { get; set; }
+}
+
+/// <summary>
+/// Error details returned by the service; Code is a Guid.
+/// </summary>
+public class Error
+{
+    public string Type { get; set; }
+    public string Message { get; set; }
+
+    public Guid Code { get; set; }
+}

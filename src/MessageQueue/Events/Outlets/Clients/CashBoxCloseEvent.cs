@@ -1,0 +1,44 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using ProtoBuf;
+
+namespace Weltetor.Wildcat.Shared.MessageQueue.Events.Outlets.Clients
+{
+    /// <summary>
+    /// Event raised when a POS cash box is closed; a local timestamp is always present here, while
+    /// in CashBoxOpenEvent it is optional.
+    /// </summary>
+    [ProtoContract]
+    public class CashBoxCloseEvent : CashBoxStatusEventBase
+    {
+        public CashBoxCloseEvent() { }
+
+        public CashBoxCloseEvent(Guid outletId, Guid posId, string posName, DateTime timeStamp, Guid? userId, DateTime localTimestamp)
+            : base(outletId, posId, posName, timeStamp)
+        {
+            UserId = userId;
+            LocalTimeStamp = localTimestamp;
+        }
+
+        /// <summary>
+        /// Tags 1 and 2 cover only the fields of this class; the base class fields carry no
+        /// ProtoMember tags.
+        /// </summary>
+        [ProtoMember(1)]
+        public Guid? UserId { get; set; }
+        
+        [ProtoMember(2)]
+        public DateTime LocalTimeStamp { get; set; }
+
+        public override Version GetDtoVersion()
+        {
+            return new Version(1, 0);
+        }
+
+        protected override IEnumerable<Version> GetSubVersions()
+        {
+            return Enumerable.Empty<Version>();
+        }
+    }
+}

@@ -1,0 +1,42 @@
+using Weltetor.Wildcat.Shared.MessageQueue.Failboxes;
+using Weltetor.Wildcat.Shared.MessageQueue.Failboxes.BackgroundWorker;
+using Weltetor.Wildcat.Shared.MessageQueue.Services;
+using Autofac;
+
+namespace Weltetor.Wildcat.Shared.MessageQueue.Extensions;
+
+public static class MessageQueueContainerBuilderExtensions
+{
+    /// <summary>
+    /// Registers all needed services for our MessageQueue by providing a specific IMessageQueueTopicsService, IMessageQueueConsumerService and IMessageBox
+    /// </summary>
+    public static ContainerBuilder RegisterMessageQueue<TMessageQueueTopicsService, TMessageQueueConsumerService, TMessageBox>(this ContainerBuilder builder)
+        where TMessageQueueTopicsService : IMessageQueueTopicsService
+        where TMessageQueueConsumerService : IMessageQueueConsumerService
+        where TMessageBox : IMessageBox
+    {
+        // Topics service and factory are shared for the container's lifetime; the consumer, job
+        // service, message box and failbox service get one instance per lifetime scope.
+        builder.RegisterType<TMessageQueueTopicsService>().As<IMessageQueueTopicsService>().SingleInstance();
+        builder.RegisterType<MessageQueueFactory>().As<IMessageQueueFactory>().SingleInstance();
+        builder.RegisterType<TMessageQueueConsumerService>().As<IMessageQueueConsumerService>().InstancePerLifetimeScope();
+        builder.RegisterType<MessageQueueBackgroundJobService>().InstancePerLifetimeScope();
+        builder.RegisterType<TMessageBox>().As<IMessageBox>().InstancePerLifetimeScope();
+        // This overload always wires the background-worker failbox; the database failbox is not
+        // registered here.
+        builder.RegisterType<FailboxBackgroundWorkerService>().As<IFailboxService>().InstancePerLifetimeScope();
+
+        return builder;
+    }
+    
+    /// <summary>
+    /// Registers all needed services for our MessageQueue by providing a specific IMessageQueueTopicsService and IMessageQueueConsumerService
+    /// </summary>
+    public static ContainerBuilder RegisterMessageQueue<TMessageQueueTopicsService, TMessageQueueConsumerService>(this ContainerBuilder builder)
+        where TMessageQueueTopicsService : IMessageQueueTopicsService
+        where TMessageQueueConsumerService : IMessageQueueConsumerService
+    {
+        // Uses the default MessageBox when no message box type is given.
+        return RegisterMessageQueue<TMessageQueueTopicsService, TMessageQueueConsumerService, MessageBox>(builder);
+    }
+}

@@ -1,0 +1,33 @@
+using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.Extensions.Primitives;
+using System.Globalization;
+using System.Threading.Tasks;
+
+namespace Weltetor.Wildcat.Shared.RateLimiting;
+
+public static class RateLimitResponse
+{
+    public static Task WriteAsync(HttpContext context, RateLimitDecision decision, string policyName)
+    {
+        context.Response.StatusCode = StatusCodes.Status429TooManyRequests;
+        // Invariant culture keeps the header a plain integer.
+        context.Response.Headers.RetryAfter = decision.RetryAfterSeconds.ToString(CultureInfo.InvariantCulture);
+
+        var problem = new ProblemDetails
+        {
+            Status = StatusCodes.Status429TooManyRequests,
+            Title = "Rate limit exceeded",
+            Detail = "Retry after the number of seconds in the Retry-After header."
+        };
+        problem.Extensions["code"] = "rate_limit_exceeded";
+        problem.Extensions["policy"] = policyName;
+
+        // The response aborts with the client request.
+        return context.Response.WriteAsJsonAsync(
+            problem,
+            options: null,
+            contentType: "application/problem+json",
+            cancellationToken: context.RequestAborted);
+    }
+}

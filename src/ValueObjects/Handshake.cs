@@ -1,0 +1,9 @@
+namespace Weltetor.Wildcat.Shared.ValueObjects;
+
+public enum Handshake
+{
+    None,
+    XOnXOff,
+    RequestToSend,
+    RequestToSendXOnXOff
+}

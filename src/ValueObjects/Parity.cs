@@ -1,0 +1,10 @@
+namespace Weltetor.Wildcat.Shared.ValueObjects;
+
+public enum Parity
+{
+    None,
+    Odd,
+    Even,
+    Mark,
+    Space
+}

@@ -1,0 +1,8 @@
+namespace Weltetor.Wildcat.Shared.ValueObjects.Printing;
+
+public enum Heights
+{
+    SingleHeight,
+    DoubleHeight,
+    HalfHeight
+}

@@ -1,0 +1,8 @@
+namespace Weltetor.Wildcat.Shared.ValueObjects.Printing;
+
+public enum Styles
+{
+    Normal,
+    Bold,
+    Italic
+}

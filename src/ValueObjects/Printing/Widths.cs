@@ -1,0 +1,7 @@
+namespace Weltetor.Wildcat.Shared.ValueObjects.Printing;
+
+public enum Widths
+{
+    SingleWidth,
+    DoubleWidth
+}
