@@ -1,5 +1,6 @@
 using System.Globalization;
 
+using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.Filters;
 using Microsoft.Extensions.DependencyInjection;
@@ -61,7 +62,7 @@ public class DeprecatedAttribute(string? dateTime = null, string? message = null
             {
                 // Setting Result short-circuits the action. Returning here skips both the Sunset
                 // header and the base call.
-                context.Result = new ObjectResult(new Dto<Error<string>>(new Error<string>("UnsupportedApiVersion"))) { StatusCode = 405 };
+                context.Result = new ObjectResult(new Error<string>("UnsupportedApiVersion")) { StatusCode = 405 };
                 return;
             }
 

@@ -3,6 +3,7 @@ namespace Weltetor.Wildcat.Shared.Extensions;
 using System.Net;
 using System.Threading.RateLimiting;
 using Weltetor.Wildcat.Shared.ConfigurationOptions;
+using Weltetor.Wildcat.Shared.Dtos;
 using Weltetor.Wildcat.Shared.Models.ClientContexts;
 using Weltetor.Wildcat.Shared.Services;
 using Weltetor.Wildcat.Shared.Services.ClientContexts;
@@ -60,7 +61,7 @@ public static class RateLimiterExtensions
             // The body goes out before the log call, so a logging failure cannot suppress the
             // response.
             await context.HttpContext.Response.WriteAsync(
-                JsonConvert.SerializeObject(new u<string>("Rate limit exceeded. Please try again later."), environmentService.DefaultJsonSerializerSettings),
+                JsonConvert.SerializeObject(new Error<string>("Rate limit exceeded. Please try again later."), environmentService.DefaultJsonSerializerSettings),
                 cancellationToken);
 
             logger.Error("Rate limit exceeded for endpoint: {path}", context.HttpContext.Request.Path);

@@ -129,7 +129,7 @@ public class DebugMetricsManager : IMetricsManager
                 return metric as Weltetor.Wildcat.Shared.Metrics.Histograms.IHistogram;
             }
 
-            metric = new DebugHistogram(name, labels: labels);
+            metric = new DebugHistogram(name, null, labels);
             _metrics.TryAdd(name, metric);
         }
 

@@ -43,13 +43,13 @@ public class Address : ValueObject<Address>
     /// </summary>
     public static Address Unknown => new(string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, Location.Unknown);
     public static Address Anonymous => new(string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, Location.Anonymous);
-    [ProtoMember(order: 1)] public string Street { get; private set; }
-    [ProtoMember(order: 2)] public string ZipCode { get; private set; }
-    [ProtoMember(order: 3)] public string City { get; private set; }
-    [ProtoMember(order: 4)] public string State { get; private set; }
-    [ProtoMember(order: 5)] public string Country { get; private set; }
+    [ProtoMember(tag: 1)] public string Street { get; private set; }
+    [ProtoMember(tag: 2)] public string ZipCode { get; private set; }
+    [ProtoMember(tag: 3)] public string City { get; private set; }
+    [ProtoMember(tag: 4)] public string State { get; private set; }
+    [ProtoMember(tag: 5)] public string Country { get; private set; }
 
-    [ProtoMember(order: 6)]
+    [ProtoMember(tag: 6)]
     public Location Location { get; private set; }
 
     /// <summary>

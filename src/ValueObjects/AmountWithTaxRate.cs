@@ -26,9 +26,9 @@ public class AmountWithTaxRate : ValueObject<AmountWithTaxRate>
     private AmountWithTaxRate()
     {
     }
-    [ProtoMember(order: 1)] public decimal Amount { get; set; }
-    [ProtoMember(order: 2)] public decimal TaxRate { get; set; }
-    [ProtoMember(order: 3)] public decimal PriceInclTax { get; set; }
+    [ProtoMember(tag: 1)] public decimal Amount { get; set; }
+    [ProtoMember(tag: 2)] public decimal TaxRate { get; set; }
+    [ProtoMember(tag: 3)] public decimal PriceInclTax { get; set; }
     /// <summary>
     /// Derived and not serialized, for example PriceInclTax 12 with Amount 2 gives 10.
     /// </summary>

@@ -24,11 +24,11 @@ public class AuditLogMetadata : ValueObject<AuditLogMetadata?>
     private AuditLogMetadata()
     {
     }
-    [ProtoMember(order: 1)]
+    [ProtoMember(tag: 1)]
     public Guid? IdentityUserId { get; private set; }
-    [ProtoMember(order: 2)]
+    [ProtoMember(tag: 2)]
     public string? LicenseControlUnitLegalName { get; private set; }
-    [ProtoMember(order: 3)]
+    [ProtoMember(tag: 3)]
     public string? LicenseControlUnitSerial { get; private set; }
 
     public override AuditLogMetadata CopyOf() => new(IdentityUserId, LicenseControlUnitLegalName, LicenseControlUnitSerial);

@@ -29,11 +29,11 @@ public class BadRequestObject : ValueObject<BadRequestObject>
     private BadRequestObject()
     {
     }
-    [ProtoMember(order: 1)]
+    [ProtoMember(tag: 1)]
     public string? Message { get; private set; }
-    [ProtoMember(order: 2)]
+    [ProtoMember(tag: 2)]
     public string? ValidationDetails { get; private set; }
-    [ProtoMember(order: 3)]
+    [ProtoMember(tag: 3)]
     public Guid? ErrorCode { get; private set; }
 
     public override BadRequestObject CopyOf() => new(Message, ValidationDetails, ErrorCode);

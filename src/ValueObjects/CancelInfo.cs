@@ -27,13 +27,13 @@ public class CancelInfo : ValueObject<CancelInfo>
     /// null.
     /// </summary>
     public static CancelInfo None => new(null, null, null, null);
-    [ProtoMember(order: 1)]
+    [ProtoMember(tag: 1)]
     public string Actor { get; private set; }
-    [ProtoMember(order: 2)]
+    [ProtoMember(tag: 2)]
     public string ActorId { get; private set; }
-    [ProtoMember(order: 3)]
+    [ProtoMember(tag: 3)]
     public string Reason { get; private set; }
-    [ProtoMember(order: 4)]
+    [ProtoMember(tag: 4)]
     public string ReasonDesc { get; private set; }
 
     /// <summary>

@@ -20,9 +20,9 @@ public class CollectionTicketInfo : ValueObject<CollectionTicketInfo>
     private CollectionTicketInfo()
     {
     }
-    [ProtoMember(order: 1)]
+    [ProtoMember(tag: 1)]
     public Guid CollectionTicketId { get; private set; }
-    [ProtoMember(order: 2)]
+    [ProtoMember(tag: 2)]
     public long TicketNumber { get; private set; }
     /// <summary>
     /// A plain copy of two value-type fields.

@@ -36,13 +36,13 @@ public class CompanyInfo : ValueObject<CompanyInfo>
     }
     public static CompanyInfo Unknown => new();
 
-    [ProtoMember(order: 1)] public Guid? CompanyId { get; private set; }
-    [ProtoMember(order: 2)] public string? CompanyName { get; private set; }
-    [ProtoMember(order: 3)] public string? CompanyBusinessNumber { get; private set; }
-    [ProtoMember(order: 4)] public GeneralAddress Address { get; private set; }
-    [ProtoMember(order: 5)] public EmailAddress InvoiceEmail { get; private set; }
-    [ProtoMember(order: 6)] public Guid? MemberId { get; private set; }
-    [ProtoMember(order: 7)] public string? MemberName { get; private set; }
+    [ProtoMember(tag: 1)] public Guid? CompanyId { get; private set; }
+    [ProtoMember(tag: 2)] public string? CompanyName { get; private set; }
+    [ProtoMember(tag: 3)] public string? CompanyBusinessNumber { get; private set; }
+    [ProtoMember(tag: 4)] public GeneralAddress Address { get; private set; }
+    [ProtoMember(tag: 5)] public EmailAddress InvoiceEmail { get; private set; }
+    [ProtoMember(tag: 6)] public Guid? MemberId { get; private set; }
+    [ProtoMember(tag: 7)] public string? MemberName { get; private set; }
     /// <summary>
     /// An instance equal to Unknown is copied as a fresh Unknown; any other instance gets deep
     /// copies of its address and email.

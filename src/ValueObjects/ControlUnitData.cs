@@ -35,29 +35,29 @@ public class ControlUnitData : ValueObject<ControlUnitData?>
     private ControlUnitData()
     {
     }
-    [ProtoMember(order: 1)]
+    [ProtoMember(tag: 1)]
     public string? LegalName { get; private set; }
-    [ProtoMember(order: 2)]
+    [ProtoMember(tag: 2)]
     public string? LegalId { get; private set; }
-    [ProtoMember(order: 3)]
+    [ProtoMember(tag: 3)]
     public string? ApiKey { get; private set; }
-    [ProtoMember(order: 4)]
+    [ProtoMember(tag: 4)]
     public string? ProductionNumber { get; private set; }
-    [ProtoMember(order: 5)]
+    [ProtoMember(tag: 5)]
     public string? ControlUnitSerial { get; private set; }
-    [ProtoMember(order: 6)]
+    [ProtoMember(tag: 6)]
     public string? ActivationId { get; private set; }
-    [ProtoMember(order: 7)]
+    [ProtoMember(tag: 7)]
     public string? Address { get; private set; }
-    [ProtoMember(order: 8)]
+    [ProtoMember(tag: 8)]
     public string? Zip { get; private set; }
-    [ProtoMember(order: 9)]
+    [ProtoMember(tag: 9)]
     public string? City { get; private set; }
-    [ProtoMember(order: 10)]
+    [ProtoMember(tag: 10)]
     public string? Phone { get; private set; }
-    [ProtoMember(order: 11)]
+    [ProtoMember(tag: 11)]
     public string? RegisteredBusinessNumber { get; private set; }
-    [ProtoMember(order: 12)]
+    [ProtoMember(tag: 12)]
     public string? RegisteredBusinessName { get; private set; }
 
     /// <summary>

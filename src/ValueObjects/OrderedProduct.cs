@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using Weltetor.Wildcat.Shared.Enums;
 using Weltetor.Wildcat.Shared.Extensions;
-using Weltetor.Wildcat.Shared.Utils.Logging;
 using ProtoBuf;
 
 namespace Weltetor.Wildcat.Shared.ValueObjects

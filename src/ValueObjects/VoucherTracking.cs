@@ -2,7 +2,6 @@ using ProtoBuf;
 using System.Collections.Generic;
 using Weltetor.Wildcat.Shared.Exceptions;
 using Weltetor.Wildcat.Shared.Extensions;
-using Weltetor.Wildcat.Shared.Interfaces.Domain;
 using System.Text.Json.Serialization;
 
 namespace Weltetor.Wildcat.Shared.ValueObjects

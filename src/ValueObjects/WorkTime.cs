@@ -1,4 +1,3 @@
-using Weltetor.Wildcat.Shared.Interfaces;
 using System;
 using System.Collections.Generic;
 using System.Text.Json.Serialization;

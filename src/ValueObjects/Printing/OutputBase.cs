@@ -1,5 +1,4 @@
 using System.Text.Json.Serialization;
-using Weltetor.Wildcat.Shared.Interfaces.Domain;
 using ProtoBuf;
 
 namespace Weltetor.Wildcat.Shared.ValueObjects.Printing

@@ -1,7 +1,6 @@
 using ProtoBuf;
 using System.Collections.Generic;
 using System.Text.Json.Serialization;
-using Weltetor.Wildcat.Shared.Interfaces.Domain;
 
 namespace Weltetor.Wildcat.Shared.ValueObjects.Sales
 {

@@ -1,5 +1,4 @@
 using Weltetor.Wildcat.Shared.Exceptions;
-using Weltetor.Wildcat.Shared.Interfaces.Domain;
 using System;
 using System.Collections.Generic;
 using System.Text.Json.Serialization;

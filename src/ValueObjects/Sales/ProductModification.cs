@@ -1,6 +1,4 @@
 using Weltetor.Wildcat.Shared.Extensions;
-using Weltetor.Wildcat.Shared.Interfaces.Domain;
-using Weltetor.Wildcat.Shared.Interfaces.Sales;
 using System;
 using System.Collections.Generic;
 using Weltetor.Wildcat.Shared.Exceptions;

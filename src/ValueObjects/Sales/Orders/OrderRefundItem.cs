@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Text.Json.Serialization;
 using Weltetor.Wildcat.Shared.Enums;
-using Weltetor.Wildcat.Shared.Interfaces.Domain;
 using ProtoBuf;
 
 namespace Weltetor.Wildcat.Shared.ValueObjects.Sales.Orders

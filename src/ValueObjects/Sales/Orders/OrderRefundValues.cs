@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Serialization;
 using Weltetor.Wildcat.Shared.Enums;
-using Weltetor.Wildcat.Shared.Interfaces.Domain;
 using ProtoBuf;
 
 namespace Weltetor.Wildcat.Shared.ValueObjects.Sales.Orders

@@ -1,0 +1,10 @@
+using MediatR;
+
+namespace Weltetor.Wildcat.Shared.Events.IntegrationEvents;
+
+/// <summary>
+/// Marks a integration event.
+/// </summary>
+public interface IIntegrationEvent : INotification
+{
+}
