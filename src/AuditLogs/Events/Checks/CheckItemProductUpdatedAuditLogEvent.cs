@@ -1,3 +1,6 @@
+using ProtoBuf;
+using Newtonsoft.Json;
+using Weltetor.Wildcat.Shared.ValueObjects;
 using Weltetor.Wildcat.Shared.AuditLogs.Models.Checks;
 
 namespace Weltetor.Wildcat.Shared.AuditLogs.Events.Checks;

@@ -2,7 +2,7 @@ using Weltetor.Wildcat.Shared.AuditLogs.Models.Checks;
 using Weltetor.Wildcat.Shared.Dtos;
 using Weltetor.Wildcat.Shared.Enums;
 using Weltetor.Wildcat.Shared.ValueObjects;
-using MediatR;
+using Unit = Weltetor.Wildcat.Shared.ValueObjects.Unit;
 using Newtonsoft.Json;
 using ProtoBuf;
 

@@ -1,7 +1,6 @@
 using ProtoBuf;
 using Weltetor.Wildcat.Shared.Enums;
 using Weltetor.Wildcat.Shared.AuditLogs.Models.Checks;
-using Weltetor.Wildcat.Shared.ProtoBuf.ExternalSerializer.Surrogates;
 using Weltetor.Wildcat.Shared.ValueObjects;
 using Newtonsoft.Json;
 
