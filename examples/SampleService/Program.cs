@@ -1,5 +1,6 @@
 using Autofac;
 using Autofac.Extensions.DependencyInjection;
+using SampleService;
 using Serilog;
 using Weltetor.Wildcat.Shared.Extensions;
 using Weltetor.Wildcat.Shared.Extensions.Deprecation;
@@ -19,10 +20,12 @@ builder.Host.ConfigureContainer<ContainerBuilder>(container =>
 
 builder.Services.AddControllers();
 builder.Services.AddTrustedForwardedHeaders(builder.Configuration);
+builder.AddSampleAuthentication();
 
 var app = builder.Build();
 
 app.UseTrustedForwardedHeaders();
+app.UseSampleAuthentication();
 app.MapControllers();
 app.MapDeprecatedEndpointsPage();
 // Shows the client address and scheme as the forwarded-headers middleware left them.

@@ -69,7 +69,7 @@ public class ApiTokenAuthenticationHandler : AuthenticationHandler<Authenticatio
                 return AuthenticateResult.NoResult();
             }
 
-            var model = await _apiTokenArchiveRepository.GetByAccessTokenAsync(accessToken);
+            var model = await _apiTokenArchiveRepository.GetByAccessTokenAsync(accessToken, Context.RequestAborted);
 
             if (model == null)
             {

@@ -69,7 +69,7 @@ public class BasicAuthenticationHandler : AuthenticationHandler<AuthenticationSc
                 return AuthenticateResult.Fail("Invalid Basic authentication header");
             }
 
-            var basicAuthUser = await _authenticationService.GetUserAsync(userAndPass.Value.Key, userAndPass.Value.Value);
+            var basicAuthUser = await _authenticationService.GetUserAsync(userAndPass.Value.Key, userAndPass.Value.Value, Context.RequestAborted);
 
             if (!BasicAuthUser.IsValidUser(basicAuthUser))
             {

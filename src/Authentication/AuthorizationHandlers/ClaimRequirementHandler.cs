@@ -38,7 +38,7 @@ public class ClaimRequirementHandler : IAuthorizationHandler
             return;
         }
 
-        var httpContext = await _httpContextService.GetHttpContextAsync();
+        var httpContext = await _httpContextService.GetHttpContextAsync(CancellationToken.None);
 
         if (httpContext == null)
         {

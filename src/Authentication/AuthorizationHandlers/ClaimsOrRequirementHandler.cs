@@ -60,7 +60,7 @@ public class ClaimsOrRequirementHandler : IAuthorizationHandler
             return;
         }
 
-        var httpContext = await _httpContextService.GetHttpContextAsync();
+        var httpContext = await _httpContextService.GetHttpContextAsync(CancellationToken.None);
 
         if (httpContext is null)
         {

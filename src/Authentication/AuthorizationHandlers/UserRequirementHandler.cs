@@ -36,7 +36,7 @@ public class UserRequirementHandler : IAuthorizationHandler
             return;
         }
 
-        var httpContext = await _httpContextService.GetHttpContextAsync();
+        var httpContext = await _httpContextService.GetHttpContextAsync(CancellationToken.None);
 
         if (httpContext == null)
         {

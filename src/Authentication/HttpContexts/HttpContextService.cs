@@ -263,7 +263,17 @@ public class HttpContextService : IHttpContextService, IUserIdProvider
             return null;
         }
 
-        var usernameAndPassword = BasicAuthUser.GetUsernameAndPassword(authenticationHeaderValue.Parameter);
+        KeyValuePair<string, string>? usernameAndPassword;
+
+        // Guarded as in BasicAuthenticationHandler: a parameter that is not Base64 is no user.
+        try
+        {
+            usernameAndPassword = BasicAuthUser.GetUsernameAndPassword(authenticationHeaderValue.Parameter);
+        }
+        catch (FormatException)
+        {
+            return null;
+        }
 
         if (usernameAndPassword is null)
         {

@@ -1,4 +1,3 @@
-using Weltetor.Wildcat.Shared.MongoDb.Services.Permissions;
 using Weltetor.Wildcat.Shared.Services.Permissions.Dtos;
 using System.Collections.Generic;
 using System.Threading;
@@ -22,7 +21,7 @@ public interface IPermissionUserProvider
         Guid tenantId,
         CancellationToken cancellationToken);
 
-    public Task<MongoDbPermissionApiToken?> GetPermissionApiTokenByAccessTokenAsync(
+    public Task<PermissionApiToken?> GetPermissionApiTokenByAccessTokenAsync(
         Guid accessToken,
         CancellationToken cancellationToken);
 }

@@ -1,6 +1,5 @@
 using Weltetor.Wildcat.Shared.Exceptions;
 using Weltetor.Wildcat.Shared.Models.HttpContexts;
-using Weltetor.Wildcat.Shared.MongoDb.Services.Permissions;
 using Weltetor.Wildcat.Shared.Services.Permissions.Dtos;
 
 namespace Weltetor.Wildcat.Shared.Services.Permissions

@@ -8,7 +8,7 @@ namespace Weltetor.Wildcat.Shared.Authentication.Services.Defaults;
 
 public class DefaultAuthenticationProviderService : IAuthenticationProviderService
 {
-    public AuthenticationProviders Provider => AuthenticationProviders.None;
+    public Enums.AuthenticationProviders Provider => Enums.AuthenticationProviders.None;
     public Task<string> CreateCustomTokenAsync(string uuid)
     {
         throw new NotImplementedException();

@@ -27,10 +27,10 @@ public class MongoDbPermissionUserProvider : IPermissionUserProvider
         _pinUserDbView = pinUserDbView;
     }
 
-    public virtual Task<MongoDbPermissionApiToken> GetPermissionApiTokenByAccessTokenAsync(System.Guid accessToken, CancellationToken cancellationToken)
+    public virtual async Task<PermissionApiToken> GetPermissionApiTokenByAccessTokenAsync(System.Guid accessToken, CancellationToken cancellationToken)
     {
         // Disabled tokens are treated as not found, returning null.
-        return _apiTokenDbView.FirstOrDefaultAsync(i => i.AccessToken == accessToken && !i.IsDisabled, cancellationToken);
+        return await _apiTokenDbView.FirstOrDefaultAsync(i => i.AccessToken == accessToken && !i.IsDisabled, cancellationToken);
     }
 
     /// <summary>
