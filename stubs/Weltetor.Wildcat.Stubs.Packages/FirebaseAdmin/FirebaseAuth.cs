@@ -264,7 +264,7 @@ public sealed class FirebaseAuth
             payload["exp"] = now + 3600;
             payload["email"] = user.Email;
             payload["email_verified"] = user.EmailVerified;
-            payload["firebase"] = new JObject { ["identities"] = new JObject { ["email"] = new JArray(user.Email) }, ["sign_in_provider"] = "password" };
+            payload["firebase"] = new JObject { ["identities"] = new JObject { ["email"] = new JArray(user.Email!) }, ["sign_in_provider"] = "password" };
 
             return Task.FromResult(Sign(payload));
         }
