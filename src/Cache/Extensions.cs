@@ -1,6 +1,5 @@
 using System.Reflection;
 using System.Text.RegularExpressions;
-using Weltetor.Wildcat.Shared.AspNetCore.Middlewares;
 using Weltetor.Wildcat.Shared.Cache.Attributes;
 using Weltetor.Wildcat.Shared.Cache.ConfigurationOptions;
 using Weltetor.Wildcat.Shared.Cache.Handlers.BehaviorHandlers.RequestCache;
@@ -22,6 +21,7 @@ using Autofac;
 using Castle.DynamicProxy;
 using MediatR;
 using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.Options;
 using Prometheus;
 using Serilog;
 using Module = Autofac.Module;
@@ -71,6 +71,8 @@ public static class Extensions
         // The options are read once at build time and captured by the circuit breaker factory; a
         // missing section yields null and fails on first resolve of the circuit breaker.
         var cacheOptions = configuration.GetSection(CacheRedisConnectionOptions.SectionName).Get<CacheRedisConnectionOptions>();
+        // The same options are handed to the cache database and the interceptors.
+        builder.RegisterInstance(Options.Create(cacheOptions!)).As<IOptions<CacheRedisConnectionOptions>>();
 
         // The build callback resolves the circuit breaker right after the container is built, so
         // it is created eagerly when metrics are available.
@@ -95,7 +97,9 @@ public static class Extensions
         // caching is turned on.
         builder.RegisterAssemblyTypes(typeof(AfterSaveMasterCacheEventHandler).GetTypeInfo().Assembly)
             .AssignableTo<IAfterSaveChangesEvent>()
-            .Where(type => type != typeof(AttachedEntityRequestCacheInvalidateEventHandler));
+            .Where(type => type != typeof(AttachedEntityRequestCacheInvalidateEventHandler))
+            .As<IAfterSaveChangesEvent>()
+            .AsSelf();
 
         builder.RegisterAssemblyTypes(typeof(ArchiveCacheDomainEventHandler).GetTypeInfo().Assembly)
             .AsClosedTypesOf(typeof(INotificationHandler<>))

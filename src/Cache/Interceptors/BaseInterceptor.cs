@@ -8,7 +8,6 @@ using Weltetor.Wildcat.Shared.Databases.Redis;
 using Weltetor.Wildcat.Shared.Dtos;
 using Weltetor.Wildcat.Shared.Exceptions;
 using Weltetor.Wildcat.Shared.Extensions;
-using Weltetor.Wildcat.Shared.Repositories;
 using Castle.DynamicProxy;
 using RedisExtensions = Weltetor.Wildcat.Shared.Databases.Redis.RedisExtensions;
 

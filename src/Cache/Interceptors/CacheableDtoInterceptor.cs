@@ -4,7 +4,6 @@ using System.Runtime.CompilerServices;
 using System.Text.Json;
 using Weltetor.Wildcat.Shared.Cache.Attributes;
 using Weltetor.Wildcat.Shared.Cache.ConfigurationOptions;
-using Weltetor.Wildcat.Shared.Cache.Extensions;
 using Weltetor.Wildcat.Shared.Cache.Services;
 using Weltetor.Wildcat.Shared.Cache.Services.CacheDatabase;
 using Weltetor.Wildcat.Shared.Exceptions;
@@ -109,12 +108,12 @@ public class CacheableDtoInterceptor : BaseInterceptor, IInterceptor
         // Use circuit breaker + hedged read pattern for cache reads with database fallback
         return await ExecuteWithCircuitBreakerAndHedgedReadAsync<TOutput>(
             cacheOperation: ct => CheckCache<TOutput, TCached>(context, ct),
-            databaseFallback: ct => FetchFromDatabaseAndCache<TOutput, TCached>(context, ct),
+            fallbackOperation: ct => FetchFromDatabaseAndCache<TOutput, TCached>(context, ct),
             invocation: invocation,
             hedgeDelayMilliseconds: _options.CircuitBreaker.HedgeDelayMilliseconds,
-            cacheTimeoutMilliseconds: _options.CircuitBreaker.CacheOperationTimeoutMilliseconds,
+            maxCacheMilliseconds: _options.CircuitBreaker.CacheOperationTimeoutMilliseconds,
             cancellationToken: cancellationToken,
-            sourceType: null
+            onCacheHit: null
         );
     }
 

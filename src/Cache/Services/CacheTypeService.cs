@@ -19,7 +19,7 @@ public class CacheTypeService : ICacheTypeService
         _typeService = typeService;
     }
 
-    public (Type Attribute, Type RequestType)[] GetAttachedEntityTypes()
+    public (Type EntityType, Type RequestType)[] GetAttachedEntityTypes()
     {
         if (_attributedTypes.TryGetValue(typeof(AttachedCacheEntityAttribute).GUID,
                 out (Type Attribute, Type RequestType)[]? attributedTypesTuple))
@@ -46,7 +46,7 @@ public class CacheTypeService : ICacheTypeService
         return attributedTypesTuple;
     }
 
-    public (Type Attribute, Type RequestType)[] GetCacheKeyAttachedEntityTypes()
+    public (Type EntityType, Type RequestType)[] GetCacheKeyAttachedEntityTypes()
     {
         if (_attributedTypes.TryGetValue(typeof(AttachedCacheKeyEntityAttribute).GUID,
                 out (Type Attribute, Type RequestType)[]? attributedTypesTuple))

@@ -7,7 +7,7 @@ namespace Weltetor.Wildcat.Shared.Cache.Services;
 /// </summary>
 public interface ICacheTypeService
 {
-    (Type EntityType, Type AttachedEntityType)[] GetAttachedEntityTypes();
+    (Type EntityType, Type RequestType)[] GetAttachedEntityTypes();
 
-    (Type EntityType, Type PrimitiveType)[] GetCacheKeyAttachedEntityTypes();
+    (Type EntityType, Type RequestType)[] GetCacheKeyAttachedEntityTypes();
 }

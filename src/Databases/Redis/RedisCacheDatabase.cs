@@ -7,7 +7,7 @@ using Autofac.Features.AttributeFilters;
 using Microsoft.Extensions.Options;
 using Serilog;
 using StackExchange.Redis;
-using ConfigurationOptions = Weltetor.Wildcat.Shared.Cache.ConfigurationOptions.CacheRedisConnectionOptions;
+using CacheRedisConnectionOptions = Weltetor.Wildcat.Shared.Cache.ConfigurationOptions.CacheRedisConnectionOptions;
 
 namespace Weltetor.Wildcat.Shared.Databases.Redis;
 
@@ -17,7 +17,7 @@ public class RedisCacheDatabase : RedisControlEntity, ICacheDatabase
     private readonly IDatabase _redisDatabase;
     private readonly ILogger _logger;
     private readonly RedisConnection _redisConnection;
-    public RedisCacheDatabase([KeyFilter(RedisConnectionType.Cache)] IRedisConnectionFactory redisConnectionFactory, IOptions<ConfigurationOptions> options, ITypeService typeService, ILogger logger)
+    public RedisCacheDatabase([KeyFilter(RedisConnectionType.Cache)] IRedisConnectionFactory redisConnectionFactory, IOptions<CacheRedisConnectionOptions> options, ITypeService typeService, ILogger logger)
     {
         // Only a RedisConnection exposes the RootKey and database used here, so any other
         // IRedisConnection from the factory fails construction rather than later calls.

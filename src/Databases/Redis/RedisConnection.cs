@@ -6,12 +6,12 @@ namespace Weltetor.Wildcat.Shared.Databases.Redis;
 public sealed class RedisConnection : RedisControlEntity, IRedisConnection
 {
     private readonly Serilog.ILogger _logger;
-    private readonly ConfigurationOptions _configurationOptions;
+    private readonly StackExchange.Redis.ConfigurationOptions _configurationOptions;
     private readonly ConnectionMultiplexer _connectionMultiplexer;
     private bool _disposedValue;
 
     public RedisConnection(
-        ConfigurationOptions configurationOptions,
+        StackExchange.Redis.ConfigurationOptions configurationOptions,
         string rootKey,
         Serilog.ILogger logger)
     {

@@ -30,7 +30,7 @@ public sealed class RedisConnectionFactory : IRedisConnectionFactory
             return _redisConnection;
         }
 
-        var serviceOptions = new ConfigurationOptions
+        var serviceOptions = new StackExchange.Redis.ConfigurationOptions
         {
             EndPoints = { redisConnectionOptions.Address },
             Password = redisConnectionOptions.Password,

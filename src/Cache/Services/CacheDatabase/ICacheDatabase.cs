@@ -16,7 +16,7 @@ public interface ICacheDatabase
     ICacheList GetListGlobal(string key, TimeSpan? timeToLive);
     ICacheList GetList(string key, TimeSpan? timeToLive);
 
-    ICacheHashSet GetHashSet(string key, TimeSpan? timeToLive);
+    ICacheHashSet GetHashSet(string key, TimeSpan? timeToLive = null);
     ICacheHashSet GetHashSetGlobal(string key, TimeSpan? timeToLive);
 
     ICacheSet GetSet(string key, TimeSpan? timeToLive);
@@ -41,8 +41,8 @@ public interface ICacheDatabase
     Task<bool> DeleteByKey(string key, bool isGlobalKey, bool fireAndForget = true);
     Task<long> DeleteByKeys(string[] keys, bool isGlobalKey, bool fireAndForget, CancellationToken cancellationToken);
 
-    ICacheString GetString(string key, TimeSpan? timeToLive);
-    ICacheString GetGlobalString(string key, TimeSpan? timeToLive);
+    ICacheString GetString(string key, TimeSpan? timeToLive = null);
+    ICacheString GetGlobalString(string key, TimeSpan? timeToLive = null);
 
     Task<bool> IsExistAsync(string key, bool isGlobalKey);
 

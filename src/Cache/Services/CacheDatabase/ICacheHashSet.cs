@@ -14,7 +14,7 @@ public interface ICacheHashSet : IAsyncEnumerable<KeyValuePair<string, string>>,
     /// <summary>
     /// Whether an existing field is overwritten depends on replaceIfExists.
     /// </summary>
-    Task SetValueAsync(string key, string data, bool replaceIfExists);
+    Task SetValueAsync(string key, string data, bool replaceIfExists = true);
     Task RemoveAsync(string key);
     /// <summary>
     /// Returns an int count, unlike the long from GetLengthAsync.

@@ -1,4 +1,3 @@
-using Weltetor.Wildcat.Shared.Cache.Services.CacheObjects;
 using Weltetor.Wildcat.Shared.Dtos;
 using Newtonsoft.Json;
 

@@ -1,8 +1,6 @@
 using System.Runtime.CompilerServices;
 using Weltetor.Wildcat.Shared.Cache.Services.CacheDatabase;
-using Weltetor.Wildcat.Shared.Cache.Services.Exceptions;
 using Weltetor.Wildcat.Shared.Dtos;
-using Weltetor.Wildcat.Shared.ExceptionExpansions;
 using Newtonsoft.Json;
 using StackExchange.Redis;
 
@@ -66,7 +64,7 @@ public class RedisDtoList<T> : RedisCollection, ICacheList<T>, IAsyncEnumerable<
     /// <inheritdoc />
     public async Task<T> DeleteAsync(int index, CancellationToken cancellationToken = default)
     {
-        var value = await _database.ListDeleteByIndexAsync(_key, index).ConfigureAwait(false);
+        var value = await new RedisList(_database, _key, null).DeleteAsync(index).ConfigureAwait(false);
 
         // A missing index or an absent key yields default(T) rather than an exception.
         return !string.IsNullOrEmpty(value) ? JsonConvert.DeserializeObject<T>(value) : default;

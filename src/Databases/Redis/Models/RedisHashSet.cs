@@ -1,5 +1,6 @@
 using System.Runtime.CompilerServices;
 using Weltetor.Wildcat.Shared.Cache.Services;
+using CacheDatabase = Weltetor.Wildcat.Shared.Cache.Services.CacheDatabase;
 using StackExchange.Redis;
 
 namespace Weltetor.Wildcat.Shared.Databases.Redis.Models;

@@ -226,7 +226,7 @@ public class RedisString : ICacheString
             _key!,
             value,
             _ttl,
-            replaceIfExists ? When.Always : When.NotExists
+            when: replaceIfExists ? When.Always : When.NotExists
         ).ConfigureAwait(false);
         // A null result also occurs when the key was new, so expiry is not refreshed on that path.
         // The TTL passed to the SET call already covers a new key.

@@ -115,7 +115,7 @@ public class RedisCacheKeyService : ICacheKeyService
         {
             if (!_masterKeyGuidTaskCache.TryGetValue(masterKey, out masterKeyPrefixTask!))
             {
-                masterKeyPrefixTask = masterCache.GetString(masterKey).GenerateGuidAsync(forceNew: false);
+                masterKeyPrefixTask = masterCache.GetString(masterKey).GenerateGuidAsync(replaceIfExists: false);
                 _masterKeyGuidTaskCache[masterKey] = masterKeyPrefixTask;
             }
         }

@@ -48,8 +48,9 @@ public class AttachedEntityRequestCacheInvalidateEventHandler : BaseCacheInvalid
                 await Task.WhenAll(attachedEntityTypes.Select(async item =>
                 {
                     // The trailing colon limits the pattern to this request type's entries, so a
-                    // type whose full name merely starts with this one is not cleared.
-                    var pattern = $"RequestCache:Request:{item.FullName}:";
+                    // type whose full name merely starts with this one is not cleared; the star
+                    // matches every request of that type.
+                    var pattern = $"RequestCache:Request:{item.FullName}:*";
                     var deleted = await _cacheDatabase.DeleteByPattern(pattern, true, cancellationToken);
                     // The deleted count is narrowed to int before being added to the shared total.
                     Interlocked.Add(ref deletedCount, (int)deleted);
