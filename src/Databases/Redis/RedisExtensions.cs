@@ -267,10 +267,10 @@ public static class RedisExtensions
         
         var container = new RedisDtoContainer<T>(dto);
         var result = await cacheDatabase.GetGlobalString(key, timeToLive)
-            .SetGetValueAsync(JsonConvert.SerializeObject(container, _jsonSerializerSettings), replaceIfExists)
+            .SetValueAsync(JsonConvert.SerializeObject(container, _jsonSerializerSettings), replaceIfExists, false)
             .ConfigureAwait(false);
         
-        return !string.IsNullOrEmpty(result);
+        return result;
     }
 
     public static async Task<T?> GetDtoAsync<T>(this ICacheDatabase cacheDatabase, string key, Version validateVersion) where T : ICacheableDto
