@@ -21,6 +21,7 @@ builder.Host.ConfigureContainer<ContainerBuilder>(container =>
 builder.Services.AddControllers();
 builder.Services.AddTrustedForwardedHeaders(builder.Configuration);
 builder.AddSampleAuthentication();
+builder.AddSampleCache();
 
 var app = builder.Build();
 
@@ -28,6 +29,7 @@ app.UseTrustedForwardedHeaders();
 app.UseSampleAuthentication();
 app.MapControllers();
 app.MapDeprecatedEndpointsPage();
+app.UseSampleCache();
 // Shows the client address and scheme as the forwarded-headers middleware left them.
 app.MapGet("/whoami", (HttpContext context) => new { remoteIp = context.Connection.RemoteIpAddress?.ToString(), scheme = context.Request.Scheme });
 
