@@ -3,12 +3,13 @@ using Autofac.Extensions.DependencyInjection;
 using Serilog;
 using Weltetor.Wildcat.Shared.Extensions;
 using Weltetor.Wildcat.Shared.Extensions.Deprecation;
+using SampleService;
 using Weltetor.Wildcat.Shared.Services;
 
 // A host service's part: it registers the library's parts through the library's own entry points and runs.
 var builder = WebApplication.CreateBuilder(args);
 
-Log.Logger = new LoggerConfiguration().WriteTo.Console().CreateLogger();
+Log.Logger = new LoggerConfiguration().Enrich.FromLogContext().WriteTo.Console().CreateLogger();
 builder.Host.UseServiceProviderFactory(new AutofacServiceProviderFactory());
 builder.Host.ConfigureContainer<ContainerBuilder>(container =>
 {
@@ -19,10 +20,12 @@ builder.Host.ConfigureContainer<ContainerBuilder>(container =>
 
 builder.Services.AddControllers();
 builder.Services.AddTrustedForwardedHeaders(builder.Configuration);
+builder.AddSampleObservability();
 
 var app = builder.Build();
 
 app.UseTrustedForwardedHeaders();
+app.UseSampleObservability();
 app.MapControllers();
 app.MapDeprecatedEndpointsPage();
 // Shows the client address and scheme as the forwarded-headers middleware left them.

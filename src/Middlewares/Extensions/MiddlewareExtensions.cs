@@ -35,7 +35,7 @@ public static class MiddlewareExtensions
 
     public static IApplicationBuilder UseAddHeadersMiddleware(this IApplicationBuilder builder)
     {
-        return builder.UseMiddleware<AddHeadersMiddleware>();
+        return builder.UseMiddleware<ExposeHeadersMiddleware>();
     }
 
     /// <summary>
