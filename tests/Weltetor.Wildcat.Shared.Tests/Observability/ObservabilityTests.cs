@@ -1,0 +1,255 @@
+using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.Net;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.AspNetCore.Mvc.Testing;
+using Microsoft.AspNetCore.TestHost;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Hosting;
+using Weltetor.Wildcat.Shared.Cache.Services.ContextCache;
+using Weltetor.Wildcat.Shared.Enums;
+using Weltetor.Wildcat.Shared.Exceptions;
+using Weltetor.Wildcat.Shared.Metrics;
+using Weltetor.Wildcat.Shared.Warmup;
+using Weltetor.Wildcat.Shared.Warmup.Extensions;
+using Xunit;
+
+namespace Weltetor.Wildcat.Shared.Tests.Observability;
+
+/// <summary>
+/// The observability jobs through the sample service's pipeline. One class, so the tests that read
+/// process-wide state (the Prometheus registry, activity listeners) run one after another.
+/// </summary>
+public class ObservabilityTests
+{
+    [Fact]
+    public async Task Metrics_endpoint_shows_a_counter_the_test_increased_and_skips_warmup_requests()
+    {
+        await using var factory = new SampleServiceFactory();
+        var client = factory.CreateClient();
+        var metrics = factory.Services.GetRequiredService<IMetricsManager>();
+        metrics.InitializeCounter("issue5_test_orders_total", "Orders counted by the metrics test", "outlet");
+        metrics.Increase("issue5_test_orders_total", 3, "north");
+
+        var lookup = $"/lookup/{Guid.NewGuid()}";
+        var warmup = new HttpRequestMessage(HttpMethod.Get, lookup);
+        WarmupRequestMarker.Mark(warmup);
+        (await client.SendAsync(warmup)).EnsureSuccessStatusCode();
+        var before = LookupCount(await client.GetStringAsync("/metrics"));
+        (await client.GetAsync(lookup)).EnsureSuccessStatusCode();
+        (await client.SendAsync(Marked(lookup))).EnsureSuccessStatusCode();
+        var text = await client.GetStringAsync("/metrics");
+
+        Assert.Contains("issue5_test_orders_total{outlet=\"north\"} 3", text);
+        Assert.Equal(before + 1, LookupCount(text));
+
+        static HttpRequestMessage Marked(string path)
+        {
+            var request = new HttpRequestMessage(HttpMethod.Get, path);
+            WarmupRequestMarker.Mark(request);
+            return request;
+        }
+
+        static int LookupCount(string text) => text.Split('\n')
+            .Where(l => l.StartsWith("http_request_duration_seconds_count{") && l.Contains("endpoint=\"/lookup/{id:guid}\""))
+            .Sum(l => int.Parse(l[(l.LastIndexOf(' ') + 1)..]));
+    }
+
+    [Fact]
+    public async Task Spans_of_a_request_and_its_mediator_call_reach_an_in_process_listener()
+    {
+        var path = $"/lookup/{Guid.NewGuid()}";
+        var spans = new ConcurrentQueue<Activity>();
+        // The server span stops after the client already has the response.
+        var serverStopped = new TaskCompletionSource<Activity>(TaskCreationOptions.RunContinuationsAsynchronously);
+        using var listener = new ActivityListener
+        {
+            ShouldListenTo = source => source.Name is "Wildcat.sample-service" or "Microsoft.AspNetCore",
+            Sample = (ref ActivityCreationOptions<ActivityContext> _) => ActivitySamplingResult.AllDataAndRecorded,
+            ActivityStopped = span =>
+            {
+                spans.Enqueue(span);
+                if (span.Kind == ActivityKind.Server && span.GetTagItem("url.path") as string == path)
+                    serverStopped.TrySetResult(span);
+            }
+        };
+        ActivitySource.AddActivityListener(listener);
+        await using var factory = new SampleServiceFactory(b => b.UseSetting("Telemetry:Enabled", "true"));
+        var client = factory.CreateClient();
+
+        (await client.GetAsync(path)).EnsureSuccessStatusCode();
+
+        var server = await serverStopped.Task.WaitAsync(TimeSpan.FromSeconds(10));
+        var mediator = spans.Single(s => s.OperationName == "SampleLookupRequest" && s.TraceId == server.TraceId);
+        Assert.Equal(server.SpanId, mediator.ParentSpanId);
+        Assert.Equal("request", server.GetTagItem("weltetor.workload"));
+        // Set by the request monitoring, read by the span enricher.
+        Assert.Equal(true, server.GetTagItem("weltetor.logged"));
+    }
+
+    [Fact]
+    public async Task Readiness_is_503_until_warmup_finishes_then_200()
+    {
+        var gate = new WarmupGate();
+        await using var factory = new SampleServiceFactory(b => b.ConfigureTestServices(s =>
+        {
+            s.AddSingleton(gate);
+            s.AddWarmupStep<GatedWarmupStep>();
+        }));
+        var client = factory.CreateClient();
+
+        Assert.Equal(HttpStatusCode.ServiceUnavailable, (await client.GetAsync("/hc/ready")).StatusCode);
+        Assert.Equal(HttpStatusCode.OK, (await client.GetAsync("/hc/live")).StatusCode);
+        gate.Open.SetResult();
+        var status = await factory.Services.GetRequiredService<WarmupState>().Completion.WaitAsync(TimeSpan.FromSeconds(20));
+
+        Assert.Equal(WarmupStatus.Completed, status);
+        Assert.Equal(HttpStatusCode.OK, (await client.GetAsync("/hc/ready")).StatusCode);
+    }
+
+    [Fact]
+    public async Task Exception_middleware_maps_each_exception_class_to_its_status_and_body()
+    {
+        var code = Guid.Parse("11111111-2222-3333-4444-555555555555");
+        var id = Guid.Parse("66666666-7777-8888-9999-000000000000");
+        var generic = "{\"Message\":\"An unexpected error occurred.\"}";
+        var cases = new (Exception Exception, int Status, string Body)[]
+        {
+            // Bad requests, also through subtypes and the older ValidationException.
+            (new BadRequestException(code, "Bad input", new { Field = "name" }), 400, $"{{\"Message\":\"Bad input\",\"ErrorCode\":\"{code}\",\"AdditionalData\":{{\"Field\":\"name\"}}}}"),
+            (new ExternalAuthorizationException(code, "Denied outside"), 400, $"{{\"Message\":\"Denied outside\",\"ErrorCode\":\"{code}\",\"AdditionalData\":null}}"),
+            (new ValidationException(code, "Invalid"), 400, "{\"Message\":\"Invalid\"}"),
+            // Status taken from the failed outbound request.
+            (new RequestException(HttpStatusCode.Conflict, "Conflict upstream", new { Id = 7 }), 409, "{\"Message\":\"Conflict upstream\",\"ResponseObject\":{\"Id\":7}}"),
+            (new LockedException(id, "Order", TimeSpan.FromSeconds(5)), 423, $"{{\"ObjectId\":\"{id}\",\"ObjectType\":\"Order\",\"Timeout\":\"00:00:05\"}}"),
+            (new UnauthorizedException("Who are you"), 401, "{\"Message\":\"Who are you\"}"),
+            (new ForbiddenException("Not yours"), 403, "{\"Message\":\"Not yours\"}"),
+            (new NotFoundException(code, "Missing"), 404, $"{{\"Message\":\"Missing\",\"ErrorCode\":\"{code}\"}}"),
+            (new NotFoundException<WarmupGate>(), 404, "{\"Message\":\"WarmupGate not found\"}"),
+            (new OperationCanceledException("Gone"), 499, "{\"Message\":\"Gone\"}"),
+            // Everything else is an unexpected error with a generic body.
+            (new CustomException("Internal detail"), 500, generic),
+            (new CacheException("Cache detail"), 500, generic),
+            (new IntegrationRetryException(), 500, generic),
+            (new PrintException("Paper jam", code), 500, generic),
+            (new VersionException(new Version(2, 0), new Version(1, 0), "Old"), 500, generic),
+        };
+        await using var factory = new SampleServiceFactory(b => b.ConfigureTestServices(s =>
+            s.AddControllers().AddApplicationPart(typeof(ObservabilityTestController).Assembly)));
+        var client = factory.CreateClient();
+
+        foreach (var (exception, status, body) in cases)
+        {
+            ObservabilityTestController.Next = exception;
+            var response = await client.GetAsync("/issue5/throw");
+
+            Assert.Equal((exception.GetType().Name, status, body), (exception.GetType().Name, (int)response.StatusCode, await response.Content.ReadAsStringAsync()));
+            Assert.Equal("application/json", response.Content.Headers.ContentType?.MediaType);
+        }
+    }
+
+    [Fact]
+    public async Task Exclude_logging_answers_403_on_a_wrong_key_and_passes_the_right_one()
+    {
+        await using var factory = new SampleServiceFactory();
+        var client = factory.CreateClient();
+
+        var wrong = await client.SendAsync(WithKey("not-the-key"));
+        var right = await client.SendAsync(WithKey("sample-exclude-logs-key"));
+
+        Assert.Equal(HttpStatusCode.Forbidden, wrong.StatusCode);
+        Assert.Equal("Exclude logging key validation failed.", await wrong.Content.ReadAsStringAsync());
+        Assert.Equal(HttpStatusCode.OK, right.StatusCode);
+        Assert.Contains("X-Correlation-Id", right.Headers.GetValues("Access-Control-Expose-Headers").Single());
+
+        static HttpRequestMessage WithKey(string key)
+        {
+            var request = new HttpRequestMessage(HttpMethod.Get, "/orders/v2");
+            request.Headers.Add("excludelogs", key);
+            return request;
+        }
+    }
+
+    [Fact]
+    public void Exclude_logging_without_a_configured_key_fails_at_startup()
+    {
+        using var factory = new WebApplicationFactory<Program>().WithWebHostBuilder(b => b.UseSetting("LoggingOptions:ExcludeLogsKey", ""));
+
+        var error = Assert.Throws<InvalidOperationException>(() => factory.CreateClient());
+        Assert.Contains("LoggingOptions", error.Message);
+    }
+
+    [Fact]
+    public async Task Handled_exception_becomes_an_unsuccessful_response_and_the_context_cache_is_disposed_after_the_request()
+    {
+        await using var factory = new SampleServiceFactory(b => b.ConfigureTestServices(s =>
+            s.AddControllers().AddApplicationPart(typeof(ObservabilityTestController).Assembly)));
+        var client = factory.CreateClient();
+
+        var notFound = await client.GetAsync($"/lookup/{Guid.Empty}");
+        var cached = await client.GetAsync("/issue5/cache");
+
+        Assert.Equal(HttpStatusCode.OK, notFound.StatusCode);
+        Assert.Equal("{\"success\":false,\"message\":\"Order not found\"}", await notFound.Content.ReadAsStringAsync());
+        Assert.Equal(HttpStatusCode.OK, cached.StatusCode);
+        Assert.True(ObservabilityTestController.LastCached!.Disposed);
+    }
+}
+
+/// <summary>
+/// Stops the sample service through its lifetime, so only the program's own Run stops and disposes
+/// the host: disposing a WebApplicationFactory of a minimal-hosting program stops the host twice at
+/// once (dotnet/aspnetcore#40271), and the second stop reaches hosted services already disposed.
+/// </summary>
+public sealed class SampleServiceFactory(Action<IWebHostBuilder>? configure = null) : WebApplicationFactory<Program>
+{
+    protected override void ConfigureWebHost(IWebHostBuilder builder) => configure?.Invoke(builder);
+
+    public override async ValueTask DisposeAsync()
+    {
+        var lifetime = Services.GetRequiredService<IHostApplicationLifetime>();
+        var stopped = new TaskCompletionSource();
+        lifetime.ApplicationStopped.Register(() => stopped.TrySetResult());
+        lifetime.StopApplication();
+        await stopped.Task.WaitAsync(TimeSpan.FromSeconds(20));
+    }
+}
+
+public class WarmupGate
+{
+    public TaskCompletionSource Open { get; } = new(TaskCreationOptions.RunContinuationsAsynchronously);
+}
+
+public class GatedWarmupStep(WarmupGate gate) : IWarmupStep
+{
+    public string Name => "Gate";
+
+    public Task RunAsync(IServiceProvider services, CancellationToken cancellationToken) => gate.Open.Task.WaitAsync(cancellationToken);
+}
+
+[ApiController]
+[Route("issue5")]
+public class ObservabilityTestController : ControllerBase
+{
+    public static Exception? Next;
+    public static TrackedDisposable? LastCached;
+
+    [HttpGet("throw")]
+    public IActionResult Throw() => throw Next!;
+
+    [HttpGet("cache")]
+    public IActionResult Cache([FromServices] IContextCache cache)
+    {
+        LastCached = new TrackedDisposable();
+        cache.AddCachedObject(Guid.NewGuid(), "tracked", new CacheObject<TrackedDisposable>(LastCached));
+        return Ok(LastCached.Disposed);
+    }
+}
+
+public class TrackedDisposable : IDisposable
+{
+    public bool Disposed { get; private set; }
+
+    public void Dispose() => Disposed = true;
+}
