@@ -5,11 +5,12 @@ using Weltetor.Wildcat.Shared.Extensions;
 using Weltetor.Wildcat.Shared.Extensions.Deprecation;
 using SampleService;
 using Weltetor.Wildcat.Shared.Services;
+using Weltetor.Wildcat.Shared.Telemetry.Logging;
 
 // A host service's part: it registers the library's parts through the library's own entry points and runs.
 var builder = WebApplication.CreateBuilder(args);
 
-Log.Logger = new LoggerConfiguration().Enrich.FromLogContext().WriteTo.Console().CreateLogger();
+Log.Logger = new LoggerConfiguration().Enrich.FromLogContext().Enrich.With(new TraceContextEnricher()).WriteTo.Console(outputTemplate: "[{Timestamp:HH:mm:ss} {Level:u3}] {Message:lj} {Properties}{NewLine}{Exception}").CreateLogger();
 builder.Host.UseServiceProviderFactory(new AutofacServiceProviderFactory());
 builder.Host.ConfigureContainer<ContainerBuilder>(container =>
 {

@@ -59,33 +59,37 @@ public class ObservabilityTests
     [Fact]
     public async Task Spans_of_a_request_and_its_mediator_call_reach_an_in_process_listener()
     {
-        var path = $"/lookup/{Guid.NewGuid()}";
-        var spans = new ConcurrentQueue<Activity>();
-        // The server span stops after the client already has the response.
-        var serverStopped = new TaskCompletionSource<Activity>(TaskCreationOptions.RunContinuationsAsynchronously);
-        using var listener = new ActivityListener
-        {
-            ShouldListenTo = source => source.Name is "Wildcat.sample-service" or "Microsoft.AspNetCore",
-            Sample = (ref ActivityCreationOptions<ActivityContext> _) => ActivitySamplingResult.AllDataAndRecorded,
-            ActivityStopped = span =>
-            {
-                spans.Enqueue(span);
-                if (span.Kind == ActivityKind.Server && span.GetTagItem("url.path") as string == path)
-                    serverStopped.TrySetResult(span);
-            }
-        };
-        ActivitySource.AddActivityListener(listener);
+        using var spans = new SpanListener();
         await using var factory = new SampleServiceFactory(b => b.UseSetting("Telemetry:Enabled", "true"));
         var client = factory.CreateClient();
+        var path = $"/lookup/{Guid.NewGuid()}";
 
         (await client.GetAsync(path)).EnsureSuccessStatusCode();
 
-        var server = await serverStopped.Task.WaitAsync(TimeSpan.FromSeconds(10));
-        var mediator = spans.Single(s => s.OperationName == "SampleLookupRequest" && s.TraceId == server.TraceId);
+        var server = await spans.Server(path);
+        var mediator = spans.All.Single(s => s.OperationName == "SampleLookupRequest" && s.TraceId == server.TraceId);
         Assert.Equal(server.SpanId, mediator.ParentSpanId);
         Assert.Equal("request", server.GetTagItem("weltetor.workload"));
         // Set by the request monitoring, read by the span enricher.
         Assert.Equal(true, server.GetTagItem("weltetor.logged"));
+    }
+
+    [Fact]
+    public async Task Request_monitoring_logs_every_failure_and_samples_successes()
+    {
+        using var spans = new SpanListener();
+        await using var factory = new SampleServiceFactory(b => b
+            .UseSetting("Telemetry:Enabled", "true")
+            .UseSetting("Telemetry:Sampling:Request:SuccessSampleRate", "0"));
+        var client = factory.CreateClient();
+        var success = $"/lookup/{Guid.NewGuid()}";
+        var failure = $"/lookup/not-a-guid-{Guid.NewGuid()}";
+
+        await client.GetAsync(success);
+        await client.GetAsync(failure);
+
+        Assert.Null((await spans.Server(success)).GetTagItem("weltetor.logged"));
+        Assert.Equal(true, (await spans.Server(failure)).GetTagItem("weltetor.logged"));
     }
 
     [Fact]
@@ -195,6 +199,40 @@ public class ObservabilityTests
         Assert.Equal(HttpStatusCode.OK, cached.StatusCode);
         Assert.True(ObservabilityTestController.LastCached!.Disposed);
     }
+}
+
+/// <summary>
+/// Collects the spans of the sample service; a server span stops after the client has the response.
+/// </summary>
+public sealed class SpanListener : IDisposable
+{
+    private readonly ConcurrentDictionary<string, TaskCompletionSource<Activity>> _servers = new();
+    private readonly ActivityListener _listener;
+
+    public SpanListener()
+    {
+        _listener = new ActivityListener
+        {
+            ShouldListenTo = source => source.Name is "Wildcat.sample-service" or "Microsoft.AspNetCore",
+            Sample = (ref ActivityCreationOptions<ActivityContext> _) => ActivitySamplingResult.AllDataAndRecorded,
+            ActivityStopped = span =>
+            {
+                All.Enqueue(span);
+                if (span.Kind == ActivityKind.Server && span.GetTagItem("url.path") is string path)
+                    Completion(path).TrySetResult(span);
+            }
+        };
+        ActivitySource.AddActivityListener(_listener);
+    }
+
+    public ConcurrentQueue<Activity> All { get; } = new();
+
+    public Task<Activity> Server(string path) => Completion(path).Task.WaitAsync(TimeSpan.FromSeconds(10));
+
+    public void Dispose() => _listener.Dispose();
+
+    private TaskCompletionSource<Activity> Completion(string path) =>
+        _servers.GetOrAdd(path, _ => new TaskCompletionSource<Activity>(TaskCreationOptions.RunContinuationsAsynchronously));
 }
 
 /// <summary>
