@@ -7,6 +7,7 @@ using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.AspNetCore.TestHost;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
+using Microsoft.Extensions.Logging;
 using Weltetor.Wildcat.Shared.Cache.Services.ContextCache;
 using Weltetor.Wildcat.Shared.Enums;
 using Weltetor.Wildcat.Shared.Exceptions;
@@ -96,11 +97,10 @@ public class ObservabilityTests
     public async Task Readiness_is_503_until_warmup_finishes_then_200()
     {
         var gate = new WarmupGate();
-        await using var factory = new SampleServiceFactory(b => b.ConfigureTestServices(s =>
-        {
-            s.AddSingleton(gate);
-            s.AddWarmupStep<GatedWarmupStep>();
-        }));
+        var logs = new LogCollector();
+        await using var factory = new SampleServiceFactory(b => b
+            .ConfigureLogging(l => l.AddProvider(logs))
+            .ConfigureTestServices(s => s.AddSingleton(gate).AddWarmupStep<GatedWarmupStep>()));
         var client = factory.CreateClient();
 
         Assert.Equal(HttpStatusCode.ServiceUnavailable, (await client.GetAsync("/hc/ready")).StatusCode);
@@ -110,6 +110,27 @@ public class ObservabilityTests
 
         Assert.Equal(WarmupStatus.Completed, status);
         Assert.Equal(HttpStatusCode.OK, (await client.GetAsync("/hc/ready")).StatusCode);
+        // The failed readiness check was logged, demoted from Error to Warning.
+        var checkLogs = logs.Entries.Where(e => e.Category.StartsWith("Microsoft.Extensions.Diagnostics.HealthChecks")).ToList();
+        Assert.Contains(checkLogs, e => e.Level == LogLevel.Warning);
+        Assert.DoesNotContain(checkLogs, e => e.Level >= LogLevel.Error);
+    }
+
+    [Theory]
+    [InlineData(true, HttpStatusCode.OK)]
+    [InlineData(false, HttpStatusCode.ServiceUnavailable)]
+    public async Task Warmup_that_times_out_is_ready_only_when_failing_open(bool failOpen, HttpStatusCode expected)
+    {
+        await using var factory = new SampleServiceFactory(b => b
+            .UseSetting("Warmup:Timeout", "00:00:00.2")
+            .UseSetting("Warmup:FailOpen", failOpen.ToString())
+            .ConfigureTestServices(s => s.AddSingleton(new WarmupGate()).AddWarmupStep<GatedWarmupStep>()));
+        var client = factory.CreateClient();
+
+        var status = await factory.Services.GetRequiredService<WarmupState>().Completion.WaitAsync(TimeSpan.FromSeconds(20));
+
+        Assert.Equal(WarmupStatus.TimedOut, status);
+        Assert.Equal(expected, (await client.GetAsync("/hc/ready")).StatusCode);
     }
 
     [Fact]
@@ -251,6 +272,27 @@ public sealed class SampleServiceFactory(Action<IWebHostBuilder>? configure = nu
         lifetime.ApplicationStopped.Register(() => stopped.TrySetResult());
         lifetime.StopApplication();
         await stopped.Task.WaitAsync(TimeSpan.FromSeconds(20));
+    }
+}
+
+public sealed class LogCollector : ILoggerProvider
+{
+    public ConcurrentQueue<(string Category, LogLevel Level)> Entries { get; } = new();
+
+    public ILogger CreateLogger(string categoryName) => new Collector(this, categoryName);
+
+    public void Dispose()
+    {
+    }
+
+    private sealed class Collector(LogCollector owner, string category) : ILogger
+    {
+        public IDisposable? BeginScope<TState>(TState state) where TState : notnull => null;
+
+        public bool IsEnabled(LogLevel logLevel) => true;
+
+        public void Log<TState>(LogLevel logLevel, EventId eventId, TState state, Exception? exception, Func<TState, Exception?, string> formatter) =>
+            owner.Entries.Enqueue((category, logLevel));
     }
 }
 
