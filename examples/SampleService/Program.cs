@@ -4,12 +4,14 @@ using SampleService;
 using Serilog;
 using Weltetor.Wildcat.Shared.Extensions;
 using Weltetor.Wildcat.Shared.Extensions.Deprecation;
+using SampleService;
 using Weltetor.Wildcat.Shared.Services;
+using Weltetor.Wildcat.Shared.Telemetry.Logging;
 
 // A host service's part: it registers the library's parts through the library's own entry points and runs.
 var builder = WebApplication.CreateBuilder(args);
 
-Log.Logger = new LoggerConfiguration().WriteTo.Console().CreateLogger();
+Log.Logger = new LoggerConfiguration().Enrich.FromLogContext().Enrich.With(new TraceContextEnricher()).WriteTo.Console(outputTemplate: "[{Timestamp:HH:mm:ss} {Level:u3}] {Message:lj} {Properties}{NewLine}{Exception}").CreateLogger();
 builder.Host.UseServiceProviderFactory(new AutofacServiceProviderFactory());
 builder.Host.ConfigureContainer<ContainerBuilder>(container =>
 {
@@ -22,10 +24,12 @@ builder.Services.AddControllers();
 builder.Services.AddTrustedForwardedHeaders(builder.Configuration);
 builder.AddSampleAuthentication();
 builder.AddSampleCache();
+builder.AddSampleObservability();
 
 var app = builder.Build();
 
 app.UseTrustedForwardedHeaders();
+app.UseSampleObservability();
 app.UseSampleAuthentication();
 app.MapControllers();
 app.MapDeprecatedEndpointsPage();
