@@ -34,6 +34,7 @@ public static class SampleObservability
         services.AddWildcatTelemetry(configuration, configuration["ServiceName"] ?? "sample-service");
         services.AddWildcatWarmup(configuration);
         services.AddWarmupStep<MediatorPipelineWarmupStep>();
+        services.AddWarmupStep<RedisCacheWarmupStep>();
         services.AddHealthChecks().AddWarmupGate();
         services.AddHealthCheckErrorLogDemotion();
 
