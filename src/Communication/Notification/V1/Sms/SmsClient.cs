@@ -1,3 +1,6 @@
+using Microsoft.Extensions.Options;
+using Serilog;
+using ProtoBuf.Grpc.Client;
 using Weltetor.Wildcat.Shared.Communication.Notification.V1.Sms.V0.Commands.Send;
 using Weltetor.Wildcat.Shared.Enums;
 using Weltetor.Wildcat.Shared.Services;

@@ -1,3 +1,6 @@
+using Microsoft.Extensions.Options;
+using Serilog;
+using ProtoBuf.Grpc.Client;
 using Weltetor.Wildcat.Shared.Communication.StarCloud.V1.StarCloudPrints.V0;
 using Weltetor.Wildcat.Shared.Communication.StarCloud.V1.StarCloudPrints.V0.Commands.Create;
 using Weltetor.Wildcat.Shared.Services;

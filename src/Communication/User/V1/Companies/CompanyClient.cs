@@ -1,3 +1,6 @@
+using Microsoft.Extensions.Options;
+using Serilog;
+using ProtoBuf.Grpc.Client;
 using Weltetor.Wildcat.Shared.Communication.User.V1.Companies.V0.Commands.AddOrUpdateIntegration;
 using Weltetor.Wildcat.Shared.Communication.User.V1.Companies.V0.Commands.Create;
 using Weltetor.Wildcat.Shared.Enums;

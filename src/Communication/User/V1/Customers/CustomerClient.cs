@@ -56,7 +56,7 @@ public class CustomerClient : BaseClient, ICustomerClient
             async () =>
             {
                 return await customerService.CreateCustomerAsync(
-                    request: command,
+                    command: command,
                     context: GetCallContext(
                         correlationIdProvider: correlationIdProvider,
                         timeout: _timeout,
@@ -84,7 +84,7 @@ public class CustomerClient : BaseClient, ICustomerClient
             async () =>
             {
                 return await customerService.AssignCustomerGuestGroupAsync(
-                    request: command,
+                    command: command,
                     context: GetCallContext(
                         correlationIdProvider: correlationIdProvider,
                         timeout: _timeout,
@@ -113,7 +113,7 @@ public class CustomerClient : BaseClient, ICustomerClient
             async () =>
             {
                 return await customerService.DetailListCustomersByTenantIdAsync(
-                    request: query,
+                    query: query,
                     context: GetCallContext(
                         correlationIdProvider: correlationIdProvider,
                         timeout: _timeout,

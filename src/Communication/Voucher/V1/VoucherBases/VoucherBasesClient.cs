@@ -2,7 +2,6 @@ using Weltetor.Wildcat.Shared.Communication.Voucher.V1.VoucherBases.V0;
 using Weltetor.Wildcat.Shared.Communication.Voucher.V1.VoucherBases.V0.Queries.DraftVoucherSales;
 using Weltetor.Wildcat.Shared.Communication.Voucher.V1.VoucherBases.V0.Queries.Summation.PaymentMethod;
 using Weltetor.Wildcat.Shared.Enums;
-using Weltetor.Wildcat.Shared.Settings;
 using Weltetor.Wildcat.Shared.Services;
 using Grpc.Core;
 using Microsoft.Extensions.Options;

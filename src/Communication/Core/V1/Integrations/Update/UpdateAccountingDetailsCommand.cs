@@ -2,7 +2,6 @@ using Weltetor.Wildcat.Shared.Enums;
 using CorrelationId;
 using System;
 using System.Collections.Generic;
-using Weltetor.Wildcat.Shared.Converters;
 using ProtoBuf;
 namespace Weltetor.Wildcat.Shared.Communication.Core.V1.Integrations.Update
 {

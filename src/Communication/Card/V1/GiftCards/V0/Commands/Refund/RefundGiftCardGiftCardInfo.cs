@@ -1,7 +1,6 @@
 using ProtoBuf;
 using Weltetor.Wildcat.Shared.ValueObjects;
 using Weltetor.Wildcat.Shared.Enums;
-using Weltetor.Wildcat.Shared.Payment;
 
 namespace Weltetor.Wildcat.Shared.Communication.Card.V1.GiftCards.V0.Commands.Refund;
 

@@ -1,5 +1,4 @@
 using ProtoBuf;
-using Weltetor.Wildcat.Shared.Communication.Core.V1.Outlets.V0.Queries.Show;
 using Weltetor.Wildcat.Shared.Communication.Core.V1.Tenants.V0.Queries.Counts;
 using Weltetor.Wildcat.Shared.Enums;
 using Weltetor.Wildcat.Shared.ValueObjects;
