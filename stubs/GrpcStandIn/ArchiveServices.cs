@@ -21,9 +21,9 @@ public class SkatteverketReportService : ISkatteverketReportService
     // One entry per requested type, at the start of the range, for the outlet asked about.
     public ValueTask<AuditLogsQueryResponse> GetAuditLogs(AuditLogsQuery query, CallContext context = default)
     {
-        var entries = query.Types.Take(query.Take).Select(t => new AuditLogEntry(Guid.NewGuid(), t,
+        var entries = (query.Types ?? new()).Take(query.Take).Select(t => new AuditLogEntry(Guid.NewGuid(), t,
             typeof(AuditLogTypes).GetField(t.ToString())!.GetCustomAttribute<GroupType>()!.Group, query.StartTime, query.OutletId,
-            query.OutletId, query.ClientIds.FirstOrDefault(), null, "{}", "", "")).ToList();
+            query.OutletId, query.ClientIds?.FirstOrDefault(), null, "{}", "", "")).ToList();
         return ValueTask.FromResult(new AuditLogsQueryResponse(entries, entries.Count));
     }
 }

@@ -56,7 +56,7 @@ public class AccountService : IAccountService
 {
     // Each account number maps to the id derived from it.
     public ValueTask<ConvertAccountNumbersCommandResponse> ConvertNumbersToIdsAsync(ConvertAccountNumbersCommand command, CallContext context = default)
-        => ValueTask.FromResult(new ConvertAccountNumbersCommandResponse(command.AccountNumbers.Distinct().ToDictionary(n => n, n => $"{command.TenantId}:{n}".ToDeterministicGuid())));
+        => ValueTask.FromResult(new ConvertAccountNumbersCommandResponse((command.AccountNumbers ?? new()).Distinct().ToDictionary(n => n, n => $"{command.TenantId}:{n}".ToDeterministicGuid())));
 }
 
 public class AdyenIntegrationService : IAdyenIntegrationService
@@ -70,7 +70,7 @@ public class CuisineService : ICuisineService
 {
     // Each cuisine id is named by itself.
     public ValueTask<LookupCuisinesQueryResponse> LookupAsync(LookupCuisinesQuery query, CallContext context = default)
-        => ValueTask.FromResult(new LookupCuisinesQueryResponse(query.CuisineIds.Distinct().ToDictionary(id => id, id => $"Cuisine {id}")));
+        => ValueTask.FromResult(new LookupCuisinesQueryResponse((query.CuisineIds ?? []).Distinct().ToDictionary(id => id, id => $"Cuisine {id}")));
 }
 
 public class ImageService : IImageService
@@ -95,7 +95,7 @@ public class OutletService : IOutletService
     // One empty summary per outlet asked about.
     public ValueTask<GetOutletOperationsSummaryQueryResponse> GetOutletOperationsSummaryAsync(GetOutletOperationsSummaryQuery query, CallContext context = default)
         => ValueTask.FromResult(new GetOutletOperationsSummaryQueryResponse(
-            query.OutletIds.Select(id => new OutletOperationsSummaryModel { OutletId = id, PosClients = new List<PosClientStatusModel>() }).ToList(), DateTime.UtcNow));
+            (query.OutletIds ?? new()).Select(id => new OutletOperationsSummaryModel { OutletId = id, PosClients = new List<PosClientStatusModel>() }).ToList(), DateTime.UtcNow));
 }
 
 public class ReservationCheckoutService : IReservationCheckoutService
@@ -115,7 +115,7 @@ public class CheckService : ICheckService
 {
     public ValueTask<CreateReservationCheckCommandResponse> CreateReservationAsync(CreateReservationCheckCommand request, CallContext context = default)
         => ValueTask.FromResult(new CreateReservationCheckCommandResponse(request.IdempotencyKey.ToDeterministicGuid(), 1, CheckTypes.Reservation,
-            request.DepositAmount + request.ReservationFee + request.Lines.Where(l => !l.PayAtArrival).Sum(l => l.Quantity * l.UnitPrice), request.Currency, false));
+            request.DepositAmount + request.ReservationFee + (request.Lines ?? new()).Where(l => !l.PayAtArrival).Sum(l => l.Quantity * l.UnitPrice), request.Currency, false));
 
     public ValueTask<ActivateReservationCheckCommandResponse> ActivateReservationAsync(ActivateReservationCheckCommand request, CallContext context = default)
         => ValueTask.FromResult(new ActivateReservationCheckCommandResponse(request.CheckId, CheckTypes.Reservation, request.CoreTableId, request.GuestCount));
@@ -151,7 +151,7 @@ public class CheckService : ICheckService
 
     // One check per table asked for, numbered in order.
     public ValueTask<OpenReservationTableChecksCommandResponse> OpenReservationTableChecksAsync(OpenReservationTableChecksCommand request, CallContext context = default)
-        => ValueTask.FromResult(new OpenReservationTableChecksCommandResponse(request.Tables.Select((t, i) =>
+        => ValueTask.FromResult(new OpenReservationTableChecksCommandResponse((request.Tables ?? new()).Select((t, i) =>
             new ReservationTableCheckResult($"{request.IdempotencyKey}:{t.CoreTableId}".ToDeterministicGuid(), t.CoreTableId, i + 1, t.GuestCount)).ToList()));
 
     public ValueTask<GetReservationChecksQueryResponse> GetReservationChecksAsync(GetReservationChecksQuery request, CallContext context = default)
@@ -159,7 +159,7 @@ public class CheckService : ICheckService
 
     // Nothing is kept on the checks here, so every check asked about is empty.
     public ValueTask<RemoveEmptyReservationTableChecksCommandResponse> RemoveEmptyReservationTableChecksAsync(RemoveEmptyReservationTableChecksCommand request, CallContext context = default)
-        => ValueTask.FromResult(new RemoveEmptyReservationTableChecksCommandResponse(request.CheckIds, new List<Guid>()));
+        => ValueTask.FromResult(new RemoveEmptyReservationTableChecksCommandResponse(request.CheckIds ?? new(), new List<Guid>()));
 
     public ValueTask<PayReservationGiftCardCommandResponse> PayReservationGiftCardAsync(PayReservationGiftCardCommand request, CallContext context = default)
         => ValueTask.FromResult(new PayReservationGiftCardCommandResponse(request.IdempotencyKey.ToDeterministicGuid(), Guid.NewGuid(), Guid.NewGuid(),
@@ -170,7 +170,7 @@ public class CheckService : ICheckService
 
     public ValueTask<ProtectReservationGiftProductsCommandResponse> ProtectReservationGiftProductsAsync(ProtectReservationGiftProductsCommand request, CallContext context = default)
         => ValueTask.FromResult(new ProtectReservationGiftProductsCommandResponse(request.IdempotencyKey.ToDeterministicGuid(), request.GiftCardId, DateTime.UtcNow.Ticks,
-            request.Products.Select(p => new ReservationProtectedGiftProductLine(Guid.NewGuid(), p.GiftCardProductId, p.Quantity)).ToList()));
+            (request.Products ?? new()).Select(p => new ReservationProtectedGiftProductLine(Guid.NewGuid(), p.GiftCardProductId, p.Quantity)).ToList()));
 }
 
 public class OrderService : IOrderService

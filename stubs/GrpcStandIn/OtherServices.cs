@@ -50,7 +50,7 @@ public class LicenseService : ILicenseService
     // Each tenant asked about, with nothing flagged.
     public ValueTask<ListFlaggedLicensesQueryResponse> ListFlaggedLicensesAsync(ListFlaggedLicensesQuery query, CallContext context = default)
         => ValueTask.FromResult(new ListFlaggedLicensesQueryResponse(
-            query.TenantIds.Select(id => new TenantFlaggedLicensesModel { TenantId = id, Counts = new FlaggedLicenseCountsModel(), Outlets = new List<OutletFlaggedLicensesModel>() }).ToList(),
+            (query.TenantIds ?? new()).Select(id => new TenantFlaggedLicensesModel { TenantId = id, Counts = new FlaggedLicenseCountsModel(), Outlets = new List<OutletFlaggedLicensesModel>() }).ToList(),
             new List<FlaggedLicenseModel>(), DateTime.UtcNow));
 }
 
