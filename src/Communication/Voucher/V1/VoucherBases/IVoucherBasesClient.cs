@@ -57,9 +57,9 @@ public interface IVoucherBasesClient
         , CancellationToken cancellationToken);
 
     /// <summary>
-    /// The name suggests it answers whether any draft voucher sales exist for the outlet.
+    /// Answers whether any draft voucher sales exist for the tenant.
     /// </summary>
-    Task<DraftVoucherSalesQueryResponse> AnyDraftVoucherSales(Guid outletId, IXCorrelationIdProvider correlationIdProvider
+    Task<DraftVoucherSalesQueryResponse> AnyDraftVoucherSales(Guid tenantId, IXCorrelationIdProvider correlationIdProvider
         , CancellationToken cancellationToken);
 
     /// <summary>
