@@ -25,6 +25,7 @@ builder.Services.AddTrustedForwardedHeaders(builder.Configuration);
 builder.AddSampleAuthentication();
 builder.AddSampleCache();
 builder.AddSampleObservability();
+builder.AddSampleCommunication();
 
 var app = builder.Build();
 
@@ -34,6 +35,7 @@ app.UseSampleAuthentication();
 app.MapControllers();
 app.MapDeprecatedEndpointsPage();
 app.UseSampleCache();
+app.UseSampleCommunication();
 // Shows the client address and scheme as the forwarded-headers middleware left them.
 app.MapGet("/whoami", (HttpContext context) => new { remoteIp = context.Connection.RemoteIpAddress?.ToString(), scheme = context.Request.Scheme });
 

@@ -57,15 +57,15 @@ public interface IVoucherBasesClient
         , CancellationToken cancellationToken);
 
     /// <summary>
-    /// The name suggests it answers whether any draft voucher sales exist for the outlet.
+    /// Answers whether any draft voucher sales exist for the tenant.
     /// </summary>
-    Task<DraftVoucherSalesQueryResponse> AnyDraftVoucherSales(Guid outletId, IXCorrelationIdProvider correlationIdProvider
+    Task<DraftVoucherSalesQueryResponse> AnyDraftVoucherSales(Guid tenantId, IXCorrelationIdProvider correlationIdProvider
         , CancellationToken cancellationToken);
 
     /// <summary>
     /// Creates a voucher from the given voucher basis.
     /// </summary>
-    Task<CreateVoucherCommandResponse> CreateVoucher(Guid voucherBasisId, Guid outletId
+    Task<CreateVoucherCommandResponse> CreateVoucher(Guid outletId, Guid voucherBasisId
         , IXCorrelationIdProvider correlationIdProvider, CancellationToken cancellationToken);
 
     /// <summary>
