@@ -113,7 +113,7 @@ public class SpacesClient : IMediaClient, IDisposable
       throw new Exception(string.Format("Failed to delete files from Spaces. Status code: {0}", (object) response.HttpStatusCode));
     }
     // Quiet is false, so the response lists deleted objects and this count reflects them.
-    this._logger.Information("{Count} files deleted successfully from Spaces in {ElapsedMilliseconds} ms.", (object) response.DeletedObjects.Count, (object) sw.ElapsedMilliseconds);
+    this._logger.Information("{Count} files deleted successfully from Spaces in {ElapsedMilliseconds} ms.", (object) (response.DeletedObjects?.Count ?? 0), (object) sw.ElapsedMilliseconds);
   }
 
   /// <summary>

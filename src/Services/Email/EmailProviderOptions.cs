@@ -10,6 +10,8 @@ namespace Weltetor.Wildcat.Shared.Services.Email
         public class SendGridOptions
         {
             public string ApiKey { get; set; }
+
+            public string Host { get; set; } = "https://api.sendgrid.com";
         }
     }
 }

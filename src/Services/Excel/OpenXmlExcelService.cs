@@ -7,19 +7,17 @@ using Weltetor.Wildcat.Shared.Attributes;
 namespace Weltetor.Wildcat.Shared.Services.Excel;
 
 /// <summary>
-/// Builds a single-sheet workbook into one stream the service owns, so the returned stream stays
-/// valid only until this service is disposed.
+/// Builds a single-sheet workbook into a new stream for each call; the caller owns it.
 /// </summary>
 public class OpenXmlExcelService : IExcelService, IDisposable
 {
-    private readonly MemoryStream _stream = new();
-
     public MemoryStream CreateExcelFile<T>(IEnumerable<T> data, string sheetName) where T : ExcelDataBaseModel
     {
-        // Disposing the document flushes the package into _stream, so the position reset below
+        var stream = new MemoryStream();
+        // Disposing the document flushes the package into the stream, so the position reset below
         // must come after this block.
         using (SpreadsheetDocument spreadsheetDocument =
-               SpreadsheetDocument.Create(_stream, SpreadsheetDocumentType.Workbook))
+               SpreadsheetDocument.Create(stream, SpreadsheetDocumentType.Workbook))
         {
             WorkbookPart workbookPart = spreadsheetDocument.AddWorkbookPart();
             workbookPart.Workbook = new Workbook();
@@ -105,21 +103,16 @@ public class OpenXmlExcelService : IExcelService, IDisposable
         }
 
         // Rewinds so the caller can read the file from the start.
-        _stream.Position = 0;
-        return _stream;
+        stream.Position = 0;
+        return stream;
     }
 
     #region IDispoable
     /// <summary>
-    /// Only the stream is owned here; there is no finalizer, so the disposing flag only guards the
-    /// managed release.
+    /// The streams belong to the callers, so the service holds nothing to release.
     /// </summary>
     protected virtual void Dispose(bool disposing)
     {
-        if (disposing)
-        {
-            _stream?.Dispose();
-        }
     }
 
     public void Dispose()

@@ -47,7 +47,7 @@ internal sealed class SkiaSharpPrintImageRenderer : IPrintImageRenderer
 		// The first pass only measures, with a null canvas, so the bitmap can be sized to the
 		// total height; the second pass draws with identical layout.
 		var height = HandleImage(print, width, null, images);
-		var bitmap = new SKBitmap(new SKImageInfo(width, height, SKColorType.Bgra8888, SKAlphaType.Unpremul));
+		var bitmap = new SKBitmap(new SKImageInfo(width, height, SKColorType.Rgba8888, SKAlphaType.Unpremul));
 		try
 		{
 			using (var canvas = new SKCanvas(bitmap))

@@ -14,7 +14,8 @@ namespace Weltetor.Wildcat.Shared.Services.Email.SendGrid
             _log = log;
             _client = new SendGridClient(new SendGridClientOptions()
             {
-                ApiKey = sendGridOptions.Value.SendGrid.ApiKey
+                ApiKey = sendGridOptions.Value.SendGrid.ApiKey,
+                Host = sendGridOptions.Value.SendGrid.Host
             });
         }
         /// <summary>
@@ -60,10 +61,13 @@ namespace Weltetor.Wildcat.Shared.Services.Email.SendGrid
                     }
                 }
 
-                // The provider's status code is returned as is, so a rejected request still
-                // reaches the success log below and is not thrown.
+                // The provider's status code is returned as is; a rejected request is logged, not
+                // thrown.
                 var response = await _client.SendEmailAsync(msg, cancellationToken);
-                _log.Information("Successfully sent email to {To} with templateId: {TemplateId}", to, templateId);
+                if (response.IsSuccessStatusCode)
+                    _log.Information("Successfully sent email to {To} with templateId: {TemplateId}", to, templateId);
+                else
+                    _log.Error("Sending email to {To} with templateId: {TemplateId} was refused with {StatusCode}", to, templateId, response.StatusCode);
                 return new EmailResponse
                 {
                     HttpStatusCode = response.StatusCode

@@ -1,7 +1,6 @@
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.DependencyInjection.Extensions;
-using Weltetor.Wildcat.Shared.Services.Serialization;
 using Newtonsoft.Json;
 using Serilog;
 using System;
