@@ -26,6 +26,7 @@ builder.AddSampleAuthentication();
 builder.AddSampleCache();
 builder.AddSampleObservability();
 builder.AddSampleCommunication();
+builder.AddSamplePrinting();
 
 var app = builder.Build();
 
@@ -36,6 +37,7 @@ app.MapControllers();
 app.MapDeprecatedEndpointsPage();
 app.UseSampleCache();
 app.UseSampleCommunication();
+app.MapSamplePrinting();
 // Shows the client address and scheme as the forwarded-headers middleware left them.
 app.MapGet("/whoami", (HttpContext context) => new { remoteIp = context.Connection.RemoteIpAddress?.ToString(), scheme = context.Request.Scheme });
 

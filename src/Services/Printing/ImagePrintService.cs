@@ -11,7 +11,7 @@ public class ImagePrintService : IImagePrintService
 {
     private readonly Func<IPrintImageRenderer> _createRenderer;
 
-    public ImagePrintService(IResourceService resourceService, Serilog.ILogger logger)
+    public ImagePrintService(IResourceService resourceService, global::Serilog.ILogger logger)
         : this(resourceService, () => new SkiaSharpPrintImageRenderer(resourceService, logger))
     {
     }

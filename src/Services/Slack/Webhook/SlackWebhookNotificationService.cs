@@ -43,12 +43,12 @@ public class SlackWebhookNotificationService : ISlackNotificationService
 
     private readonly IHttpClientFactory _httpClientFactory;
     private readonly IOptionsMonitor<SlackOptions> _options;
-    private readonly Serilog.ILogger _logger;
+    private readonly global::Serilog.ILogger _logger;
 
     public SlackWebhookNotificationService(
         IHttpClientFactory httpClientFactory,
         IOptionsMonitor<SlackOptions> options,
-        Serilog.ILogger logger)
+        global::Serilog.ILogger logger)
     {
         _httpClientFactory = httpClientFactory;
         _options = options;
