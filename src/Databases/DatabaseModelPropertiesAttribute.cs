@@ -23,12 +23,12 @@ public class DatabaseModelPropertiesAttribute : Attribute
     /// <summary>
     ///     Initializes a new instance of the <see cref="DatabaseModelPropertiesAttribute" /> class.
     /// </summary>
-    /// <param name="type">The database type this attribute is valid for.</param>
+    /// <param name="database">The database type this attribute is valid for.</param>
     /// <exception cref="ApplicationException">Thrown if the database type is none or 0.</exception>
-    public DatabaseModelPropertiesAttribute(DatabaseType type)
+    public DatabaseModelPropertiesAttribute(DatabaseType database)
     {
         // DatabaseType.None is rejected, so every attribute is tied to a real database.
-        if (type == DatabaseType.None)
+        if (database == DatabaseType.None)
         {
             throw new ApplicationException("Database type may not be NONE or 0.");
         }
@@ -36,7 +36,7 @@ public class DatabaseModelPropertiesAttribute : Attribute
         _version = new Version(1, 0);
         _ttl = TimeSpan.Zero;
 
-        Type = type;
+        Type = database;
     }
 
     /// <summary>

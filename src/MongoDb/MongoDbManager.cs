@@ -72,10 +72,10 @@ namespace Weltetor.Wildcat.Shared.MongoDb
 
         public async Task<IMongoDbConnection> OpenConnectionAsync(CancellationToken cancellationToken)
         {
-            // Only a NotStarted status triggers the wait; any other status, including one in
+            // Only a Starting status triggers the wait; any other status, including one in
             // progress, lets the session open straight away. The status is static, so it is shared
             // by every manager in the process.
-            if (MongoDbMigrationService.MigraitonStatus == MongoDbMigrationService.MigraitonStatusTypes.NotStarted)
+            if (MongoDbMigrationService.MigraitonStatus == MongoDbMigrationStatus.Starting)
             {
                 _logger.Information("MongoDB waiting for migrations");
                 // Synchronous wait inside an async method; the caller's token is passed so the
@@ -91,7 +91,7 @@ namespace Weltetor.Wildcat.Shared.MongoDb
 
         public IMongoDbConnection OpenConnection()
         {
-            if (MongoDbMigrationService.MigraitonStatus == MongoDbMigrationService.MigraitonStatusTypes.NotStarted)
+            if (MongoDbMigrationService.MigraitonStatus == MongoDbMigrationStatus.Starting)
             {
                 _logger.Information("MongoDB waiting for migrations");
                 _mongoDbMigrationService.WaitForMigrations(CancellationToken.None);

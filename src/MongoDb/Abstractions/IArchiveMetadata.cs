@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Text.Json.Nodes;
 using System.Text.Json.Serialization;
-using Weltetor.Wildcat.Shared.MongoDb.Attributes;
 using Weltetor.Wildcat.Shared.MongoDb.Serializers;
 using MongoDB.Bson.Serialization.Attributes;
 using Newtonsoft.Json.Linq;

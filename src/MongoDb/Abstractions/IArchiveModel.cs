@@ -8,4 +8,11 @@ namespace Weltetor.Wildcat.Shared.MongoDb.Abstractions;
 public interface IArchiveModel : ICacheableDto, IVersionableDto, IMongoDbSyncable
 {
 	IArchiveMetadata ArchiveMetadata { get; set; }
+
+	/// <summary>
+	/// When the syncer last wrote this model, kept in the metadata Data under this name.
+	/// </summary>
+	[System.Text.Json.Serialization.JsonIgnore]
+	[Newtonsoft.Json.JsonIgnore]
+	DateTime? SyncTime => ArchiveMetadata?.Data?[nameof(SyncTime)]?.GetValue<DateTime>();
 }

@@ -1,6 +1,5 @@
 using Weltetor.Wildcat.Shared.Extensions;
 using Weltetor.Wildcat.Shared.MongoDb.Abstractions;
-using Weltetor.Wildcat.Shared.MongoDb.Database;
 using Weltetor.Wildcat.Shared.MongoDb.Migrations;
 using Weltetor.Wildcat.Shared.MongoDb.Services;
 using Weltetor.Wildcat.Shared.Metrics;
@@ -12,7 +11,7 @@ using System.Reflection;
 
 namespace Weltetor.Wildcat.Shared.MongoDb.Autofac;
 
-public class MongoDbModule<T> : Module where T : IMongoDbModels
+public class MongoDbModule<T> : global::Autofac.Module where T : IMongoDbModels
 {
     /// <summary>
     /// Caches the closed generic resolver method per model type so reflection runs once per type;
@@ -23,7 +22,10 @@ public class MongoDbModule<T> : Module where T : IMongoDbModels
     protected override void Load(ContainerBuilder builder)
     {
         builder.RegisterType<T>().As<IMongoDbModels>().SingleInstance();
-        builder.RegisterType<MongoDbManager>().As<IMongoDbManager>().SingleInstance();
+        // The settings ctor is chosen, since IOptions<MongoDbSettings> always resolves in a host too.
+        builder.RegisterType<MongoDbManager>().As<IMongoDbManager>()
+            .UsingConstructor(typeof(IMongoDbSettings), typeof(Weltetor.Wildcat.Shared.Services.IEnvironmentService), typeof(ILogger), typeof(IMongoDbModels), typeof(IServiceProvider), typeof(IMetricsManager))
+            .SingleInstance();
 
         // handle IMongoDBView<>
         builder.Register(c =>

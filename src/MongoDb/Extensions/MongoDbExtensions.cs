@@ -40,6 +40,14 @@ public static class MongoDbExtensions
         return name;
     }
 
+    /// <summary>
+    /// A constructor parameter's JSON name: its System.Text.Json name if set, else its own name.
+    /// </summary>
+    public static string GetJsonPropertyName(this ParameterInfo item)
+    {
+        return item.GetCustomAttribute<JsonPropertyNameAttribute>()?.Name ?? item.Name;
+    }
+
     public static PropertyInfo? GetPropertyByJsonName(this Type t, string propertyName) 
     {
         // Returns the first match, so two properties mapping to the same JSON name resolve to
@@ -56,6 +64,44 @@ public static class MongoDbExtensions
         var jsonIgnoreAttribute = item.GetCustomAttribute<System.Text.Json.Serialization.JsonIgnoreAttribute>();
 
         return newtonSoftJsonIgnoreSerialisationAttribute != null || jsonIgnoreAttribute != null;
+    }
+
+    /// <summary>
+    /// True for types enumerated as key/value pairs (dictionaries).
+    /// </summary>
+    public static bool IsTypeADictionary(this Type type)
+    {
+        return type.GetDictionaryGenericTypes() != null;
+    }
+
+    /// <summary>
+    /// The kind of value a type is stored as, the last part of a schema description: JSON trees,
+    /// dictionaries and other classes as documents, enumerables as arrays, scalars as simple values.
+    /// </summary>
+    public static ValueClassType GetPropertyClassType(this Type type)
+    {
+        type = Nullable.GetUnderlyingType(type) ?? type;
+
+        if (typeof(Newtonsoft.Json.Linq.JToken).IsAssignableFrom(type) || typeof(System.Text.Json.Nodes.JsonNode).IsAssignableFrom(type))
+            return ValueClassType.Json;
+        if (type.IsTypeADictionary())
+            return ValueClassType.Document;
+        if (type.IsEnumerable())
+            return ValueClassType.Array;
+        if (type.IsSimpleType() || type == typeof(Guid) || type == typeof(Version) || type == typeof(byte[]) || type == typeof(DateOnly) || type == typeof(TimeOnly) || type == typeof(MongoDB.Bson.ObjectId))
+            return ValueClassType.Simple;
+        if (type.IsClass || type.IsValueType)
+            return ValueClassType.Document;
+
+        return ValueClassType.Undefined;
+    }
+
+    /// <summary>
+    /// The "properties" document of a $jsonSchema, or null when it has none.
+    /// </summary>
+    public static MongoDB.Bson.BsonDocument? GetPropertiesFromValidationSchema(this MongoDB.Bson.BsonDocument validationSchema)
+    {
+        return validationSchema.TryGetValue("properties", out var properties) && properties.IsBsonDocument ? properties.AsBsonDocument : null;
     }
 
     public static string GetDatabaseName(this IEnvironmentService environmentService, IMongoDbSettings mongoDBSettings)

@@ -4,7 +4,6 @@ using Weltetor.Wildcat.Shared.Metrics.Counters;
 using Weltetor.Wildcat.Shared.Metrics.Gauges;
 using Weltetor.Wildcat.Shared.MongoDb.Abstractions;
 using Weltetor.Wildcat.Shared.MongoDb.Extensions;
-using Weltetor.Wildcat.Shared.MongoDb.Mapping;
 using Microsoft.Extensions.DependencyInjection;
 using System.Diagnostics;
 using System.Linq.Expressions;
@@ -123,6 +122,19 @@ namespace Weltetor.Wildcat.Shared.MongoDb.Migrations
             _runner = null;
         }
 
+        /// <summary>
+        /// Constructs the syncer from the service provider, which it keeps for scoped providers,
+        /// lazy loads and full syncs; the metrics are optional.
+        /// </summary>
+        public MongoDbSyncer(IServiceProvider serviceProvider)
+            : this(serviceProvider.GetRequiredService<IMongoDbManager>(), serviceProvider.GetRequiredService<IMongoDbSettings>(), serviceProvider.GetRequiredService<Serilog.ILogger>())
+        {
+            _serviceProvider = serviceProvider;
+            var metricsManager = serviceProvider.GetService<IMetricsManager>();
+            _queueSize = metricsManager?.GetGauge("mongodb_syncer_queue");
+            _failCount = metricsManager?.GetCounter("mongodb_syncer_failures");
+        }
+
         public long QueueLength => Interlocked.Read(ref _queueLength);
 
         public bool IsIdle => _isIdle;
@@ -229,7 +241,7 @@ namespace Weltetor.Wildcat.Shared.MongoDb.Migrations
             // still queried the provider.
             syncTime = (await provider.GetSyncTimeAsync(cancellationToken)) ?? syncTime;
 
-            var lockManager = serviceScope.ServiceProvider.GetService<Services.Locking.ILockManager>()!;
+            var lockManager = serviceScope.ServiceProvider.GetService<Weltetor.Wildcat.Shared.Services.Locking.ILockManager>()!;
             lockManager.RegisterLockName(provider.LockId, provider.GetType().Name, "Mongo Db Sync");
             using (var @lock = await lockManager.TryLockAsync(provider.LockId, cancellationToken))
             {

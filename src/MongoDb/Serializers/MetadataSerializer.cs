@@ -32,7 +32,7 @@ public class MetadataSerializer : SerializerBase<IArchiveMetadata>, IMongoDbType
             return null!;
 
         // Fields absent from the stored document keep these defaults, so the result can carry null
-        // version, names, data or tags and null timestamps.
+        // version, names, data or tags and default (MinValue) timestamps.
         var version = default(Version)!;
         var serviceName = default(string)!;
         var typeName = default(string)!;
@@ -99,7 +99,7 @@ public class MetadataSerializer : SerializerBase<IArchiveMetadata>, IMongoDbType
         // Must follow the loop; the reader is on EndOfDocument only after every element has been
         // consumed or skipped.
         context.Reader.ReadEndDocument();
-        return new MongoDbArchiveMetadata(version, serviceName, typeName, data, tags, created, modified);
+        return new MongoDbArchiveMetadata(version, serviceName, typeName, data, tags, created ?? default, modified ?? default);
     }
 
     // Retrieves the validation schema for the given property type. The method builds and caches the validation schema for MongoDbMetadata using JSON Schema syntax.

@@ -260,7 +260,7 @@ namespace Weltetor.Wildcat.Shared.MongoDb.Serializers
                 {
                     if(!_propertyMap.ContainsKey(entry.Key))
                     {
-                        archiveMetadata.UnaccountedForProperties.Add(entry.Key, entry.Value);
+                        archiveMetadata.UnaccountedForProperties.Add(entry.Key, entry.Value as System.Text.Json.Nodes.JsonNode ?? System.Text.Json.Nodes.JsonValue.Create(entry.Value));
                     }
                 }
             }

@@ -38,6 +38,8 @@ internal class NewtonsoftSerializer<T> : SerializerBase<T>, IMongoDbTypeMap, IBs
         WriteJToken(context, jToken);
     }
 
+    public override T Deserialize(BsonDeserializationContext context, BsonDeserializationArgs args) => (T)ReadJToken(context.Reader);
+
     /// <summary>
     /// No member has a fixed serializer, so lookups by member name always fail.
     /// </summary>

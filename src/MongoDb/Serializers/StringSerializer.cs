@@ -82,7 +82,7 @@ internal class StringSerializer<T> : SerializerBase<T>, IMongoDbTypeMap
                 // "Nullable<Int32>|String|Simple".
                 bsonTypes.Add(new BsonString("null"));
 
-                name = "Nullable<" + t.GenericTypeArguments[0].Name + ">";
+                name = t.IsGenericType ? "Nullable<" + t.GenericTypeArguments[0].Name + ">" : t.Name;
             }
             
             _validationSchema[type].Add("bsonType",  bsonTypes);

@@ -77,7 +77,7 @@ public class SystemTextArchiveMetadataConverter : JsonConverter<IArchiveMetadata
             }
         }
         
-        return new MongoDbArchiveMetadata(version, serviceName, typeName, data, tags, created, modified!);
+        return new MongoDbArchiveMetadata(version, serviceName, typeName, data, tags, created ?? default, modified ?? default);
     }
 
     public override void Write(Utf8JsonWriter writer, IArchiveMetadata value, JsonSerializerOptions options)

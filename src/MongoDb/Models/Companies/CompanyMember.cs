@@ -1,7 +1,6 @@
 using System.Text.Json.Serialization;
 
 using Weltetor.Wildcat.Shared.Dtos;
-using Weltetor.Wildcat.Shared.Identity;
 using Weltetor.Wildcat.Shared.ValueObjects;
 
 namespace Weltetor.Wildcat.Shared.MongoDb.Models.Companies;

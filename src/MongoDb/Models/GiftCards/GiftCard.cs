@@ -6,7 +6,7 @@ using Dtos;
 using System.Text.Json.Serialization;
 using Weltetor.Wildcat.Card.Domain.Models.GiftCards;
 using Enums;
-using Extensions;
+using Weltetor.Wildcat.Shared.Extensions;
 using ValueObjects;
 
 /// <summary>
