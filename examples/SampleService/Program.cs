@@ -1,5 +1,6 @@
 using Autofac;
 using Autofac.Extensions.DependencyInjection;
+using SampleService;
 using Serilog;
 using Weltetor.Wildcat.Shared.Extensions;
 using Weltetor.Wildcat.Shared.Extensions.Deprecation;
@@ -15,6 +16,7 @@ builder.Host.ConfigureContainer<ContainerBuilder>(container =>
     container.RegisterInstance(Log.Logger).As<Serilog.ILogger>();
     container.RegisterType<EnvironmentService>().As<IEnvironmentService>().SingleInstance();
     container.RegisterType<XCorrelationIdProvider>().As<IXCorrelationIdProvider>().InstancePerLifetimeScope();
+    container.AddSampleMongoDb(builder.Configuration);
 });
 
 builder.Services.AddControllers();
@@ -25,6 +27,7 @@ var app = builder.Build();
 app.UseTrustedForwardedHeaders();
 app.MapControllers();
 app.MapDeprecatedEndpointsPage();
+app.UseSampleMongoDb();
 // Shows the client address and scheme as the forwarded-headers middleware left them.
 app.MapGet("/whoami", (HttpContext context) => new { remoteIp = context.Connection.RemoteIpAddress?.ToString(), scheme = context.Request.Scheme });
 

@@ -192,7 +192,7 @@ namespace Weltetor.Wildcat.Shared.MongoDb.Serializers
 
                 // A null value may not have been consumed by the serializer; reading it here keeps
                 // the reader positioned at the next element.
-                if (reader.State == BsonReaderState.Type && bsonType == BsonType.Null)
+                if (reader.State == BsonReaderState.Value && bsonType == BsonType.Null)
                 {
                     reader.ReadNull();
                 }
