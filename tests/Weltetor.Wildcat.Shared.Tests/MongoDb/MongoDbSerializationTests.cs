@@ -9,6 +9,7 @@ using SampleService;
 using Weltetor.Wildcat.Shared.Databases;
 using Weltetor.Wildcat.Shared.MongoDb;
 using Weltetor.Wildcat.Shared.MongoDb.Abstractions;
+using Weltetor.Wildcat.Shared.MongoDb.Migrations;
 using Xunit;
 
 namespace Weltetor.Wildcat.Shared.Tests.MongoDb;
@@ -26,7 +27,10 @@ public class MongoDbSerializationTests(WebApplicationFactory<Program> factory) :
     public void SampleWiringResolvesManagerAndSyncer()
     {
         Assert.NotNull(factory.Services.GetRequiredService<IMongoDbManager>().GetModelRegister());
-        Assert.Equal(0, factory.Services.GetRequiredService<IMongoDbSyncer>().QueueLength);
+        // Built through the constructor the module registers; not disposed, since disposing waits
+        // for the queue through a connection, which needs a server.
+        Assert.True(factory.Services.GetRequiredService<IServiceProviderIsService>().IsService(typeof(IMongoDbSyncer)));
+        Assert.Equal(0, new MongoDbSyncer(factory.Services).QueueLength);
     }
 
     [Fact]
@@ -58,6 +62,26 @@ public class MongoDbSerializationTests(WebApplicationFactory<Program> factory) :
         var filter = Builders<SampleNote>.Filter.Where(n => n.Id == note.Id && n.ArchiveMetadata.Modified < created);
         var rendered = filter.Render(new RenderArgs<SampleNote>(serializer, BsonSerializer.SerializerRegistry));
         Assert.Equal(new BsonDocument { { "Id", note.Id.ToString() }, { "_metadata.Modified", new BsonDocument("$lt", created) } }, rendered);
+
+        var update = Builders<SampleNote>.Update.Set("_metadata.Data.k", (JsonNode)new JsonObject { ["a"] = 1 });
+        Assert.Equal(new BsonDocument("$set", new BsonDocument("_metadata.Data.k", new BsonDocument("a", 1))),
+            update.Render(new RenderArgs<SampleNote>(serializer, BsonSerializer.SerializerRegistry)));
+    }
+
+    [Fact]
+    public void MetadataRoundTripsThroughBothJsonLibraries()
+    {
+        var created = new DateTime(2026, 1, 2, 3, 4, 5, DateTimeKind.Utc);
+        IArchiveMetadata metadata = new MongoDbArchiveMetadata(new Version(1, 2), "svc", "Note", new JsonObject { ["a"] = new JsonArray(1, 2) },
+            new Dictionary<string, string> { ["k"] = "v" }, created, created.AddDays(1));
+
+        var viaSystemText = System.Text.Json.JsonSerializer.Deserialize<IArchiveMetadata>(System.Text.Json.JsonSerializer.Serialize(metadata))!;
+        var viaNewtonsoft = Newtonsoft.Json.JsonConvert.DeserializeObject<IArchiveMetadata>(Newtonsoft.Json.JsonConvert.SerializeObject(metadata))!;
+        foreach (var read in new[] { viaSystemText, viaNewtonsoft })
+        {
+            Assert.Equal((metadata.Version, "svc", "Note", "v", created.AddDays(1)), (read.Version, read.ServiceName, read.TypeName, read.Tags["k"], read.Modified.ToUniversalTime()));
+            Assert.Equal("{\"a\":[1,2]}", read.Data.ToJsonString());
+        }
     }
 
     [Fact]
