@@ -1,4 +1,6 @@
+using System.Collections;
 using System.Collections.Concurrent;
+using System.Reflection;
 using System.Text.Json.Nodes;
 using MongoDB.Bson;
 using MongoDB.Bson.Serialization;
@@ -27,6 +29,8 @@ public class MongoDbModelRegister : IMongoDbModelRegister
 {
     private static readonly ConcurrentDictionary<Type, IMongoDbTypeMap> TypeMaps = new();
     private static readonly object SerializerLock = new();
+    private static readonly HashSet<Type> Building = new();
+    private static readonly MethodInfo GetTypeMapMethod = typeof(MongoDbModelRegister).GetMethod(nameof(GetTypeMap), BindingFlags.NonPublic | BindingFlags.Static)!;
     private static bool _serializersRegistered;
 
     private readonly Func<IMongoClient> _mongoClient;
@@ -140,7 +144,8 @@ public class MongoDbModelRegister : IMongoDbModelRegister
 
     /// <summary>
     /// The reflection serializer of T, built, given its schema and registered with the driver on
-    /// first use.
+    /// first use; the classes T nests are given theirs first, so nested documents are written under
+    /// the same JSON names the schema names.
     /// </summary>
     private static MongoDbTypeMap<T> GetTypeMap<T>()
     {
@@ -151,12 +156,60 @@ public class MongoDbModelRegister : IMongoDbModelRegister
                 return (MongoDbTypeMap<T>)existing;
             }
 
-            var typeMap = new MongoDbTypeMap<T>(ResolveAbstraction, ResolveTypeMap);
-            typeMap.GetValidationSchema(typeof(T));
-            TypeMaps.TryAdd(typeof(T), typeMap);
-            BsonSerializer.TryRegisterSerializer(typeof(T), typeMap);
+            Building.Add(typeof(T));
+            try
+            {
+                foreach (var nestedType in GetNestedClassTypes(typeof(T)).Where(i => !TypeMaps.ContainsKey(i) && !Building.Contains(i)))
+                {
+                    try
+                    {
+                        GetTypeMapMethod.MakeGenericMethod(nestedType).Invoke(null, null);
+                    }
+                    catch (TargetInvocationException)
+                    {
+                        // No usable constructor: the driver's own class map serializes it.
+                    }
+                }
 
-            return typeMap;
+                var typeMap = new MongoDbTypeMap<T>(ResolveAbstraction, ResolveTypeMap);
+                typeMap.GetValidationSchema(typeof(T));
+                TypeMaps.TryAdd(typeof(T), typeMap);
+                BsonSerializer.TryRegisterSerializer(typeof(T), typeMap);
+
+                return typeMap;
+            }
+            finally
+            {
+                Building.Remove(typeof(T));
+            }
+        }
+    }
+
+    /// <summary>
+    /// The classes a type's properties hold, directly or as the items of a collection, that the
+    /// schema builder describes as documents.
+    /// </summary>
+    private static IEnumerable<Type> GetNestedClassTypes(Type type)
+    {
+        foreach (var property in type.GetPublicNonStaticProperties().Where(i => !i.GetIsJsonIgnored()))
+        {
+            var propertyType = property.PropertyType;
+
+            if (propertyType.IsArray)
+            {
+                propertyType = propertyType.GetElementType()!;
+            }
+            else if (propertyType.IsGenericType && typeof(IEnumerable).IsAssignableFrom(propertyType) && !propertyType.IsTypeADictionary())
+            {
+                propertyType = propertyType.GenericTypeArguments[0];
+            }
+
+            if (propertyType.IsClass && !propertyType.IsAbstract && !propertyType.IsGenericTypeDefinition && propertyType != typeof(string) && propertyType != typeof(object) &&
+                propertyType != typeof(Version) && propertyType != typeof(byte[]) && propertyType != typeof(System.Text.RegularExpressions.Regex) &&
+                !typeof(BsonValue).IsAssignableFrom(propertyType) && !typeof(IEnumerable).IsAssignableFrom(propertyType))
+            {
+                yield return propertyType;
+            }
         }
     }
 

@@ -98,6 +98,18 @@ public class MongoDbSerializationTests(WebApplicationFactory<Program> factory) :
     }
 
     [Fact]
+    public async Task NestedClassesAreWrittenUnderTheNamesTheSchemaGives()
+    {
+        var serializer = await RegisterAsync<RuleModel>();
+        var model = new RuleModel(Guid.NewGuid(), "a") { Children = [new RuleChild(Guid.NewGuid())], ArchiveMetadata = new MongoDbArchiveMetadata(new Version(1, 0), "s", "t", null, null, default, default) };
+
+        var child = model.ToBsonDocument(serializer)["Children"][0].AsBsonDocument;
+        Assert.Equal(new BsonDocument("Id", model.Children[0].Id.ToString()), child);
+        Assert.Contains("Id", ((IMongoDbTypeMap)serializer).GetValidationSchema(typeof(RuleModel))["properties"]["Children"]["items"]["required"].AsBsonArray);
+        Assert.Equal(model.Children[0].Id, BsonSerializer.Deserialize<RuleModel>(model.ToBsonDocument(serializer)).Children[0].Id);
+    }
+
+    [Fact]
     public async Task UnknownFieldsAreKeptOnTheMetadataOnly()
     {
         await RegisterAsync<RuleModel>();
@@ -135,5 +147,12 @@ public class RuleModel : IArchiveModel
     public int Count { get; }
     public DateTime? Seen { get; }
     public string? Note { get; set; }
+    public IReadOnlyList<RuleChild>? Children { get; set; }
     public IArchiveMetadata ArchiveMetadata { get; set; }
+}
+
+[method: JsonConstructor]
+public class RuleChild(Guid id)
+{
+    public Guid Id { get; } = id;
 }
