@@ -18,6 +18,7 @@ builder.Host.ConfigureContainer<ContainerBuilder>(container =>
     container.RegisterInstance(Log.Logger).As<Serilog.ILogger>();
     container.RegisterType<EnvironmentService>().As<IEnvironmentService>().SingleInstance();
     container.RegisterType<XCorrelationIdProvider>().As<IXCorrelationIdProvider>().InstancePerLifetimeScope();
+    container.AddSampleMongoDb(builder.Configuration);
 });
 
 builder.Services.AddControllers();
@@ -38,6 +39,7 @@ app.MapDeprecatedEndpointsPage();
 app.UseSampleCache();
 app.UseSampleCommunication();
 app.MapSamplePrinting();
+app.UseSampleMongoDb();
 // Shows the client address and scheme as the forwarded-headers middleware left them.
 app.MapGet("/whoami", (HttpContext context) => new { remoteIp = context.Connection.RemoteIpAddress?.ToString(), scheme = context.Request.Scheme });
 

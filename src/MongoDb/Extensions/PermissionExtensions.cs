@@ -1,5 +1,4 @@
 using Weltetor.Wildcat.Shared.MongoDb.Abstractions;
-using Weltetor.Wildcat.Shared.MongoDb.Database;
 using Weltetor.Wildcat.Shared.MongoDb.Services.Permissions;
 using Weltetor.Wildcat.Shared.Services.Permissions;
 using Autofac;

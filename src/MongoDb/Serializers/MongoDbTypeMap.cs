@@ -192,7 +192,7 @@ namespace Weltetor.Wildcat.Shared.MongoDb.Serializers
 
                 // A null value may not have been consumed by the serializer; reading it here keeps
                 // the reader positioned at the next element.
-                if (reader.State == BsonReaderState.Type && bsonType == BsonType.Null)
+                if (reader.State == BsonReaderState.Value && bsonType == BsonType.Null)
                 {
                     reader.ReadNull();
                 }
@@ -260,7 +260,7 @@ namespace Weltetor.Wildcat.Shared.MongoDb.Serializers
                 {
                     if(!_propertyMap.ContainsKey(entry.Key))
                     {
-                        archiveMetadata.UnaccountedForProperties.Add(entry.Key, entry.Value);
+                        archiveMetadata.UnaccountedForProperties.Add(entry.Key, entry.Value as System.Text.Json.Nodes.JsonNode ?? System.Text.Json.Nodes.JsonValue.Create(entry.Value));
                     }
                 }
             }

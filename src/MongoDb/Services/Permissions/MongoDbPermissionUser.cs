@@ -2,7 +2,6 @@ using Weltetor.Wildcat.Shared.Databases;
 using Weltetor.Wildcat.Shared.Extensions;
 using Weltetor.Wildcat.Shared.MongoDb.Migrations;
 using Weltetor.Wildcat.Shared.MongoDb.Models.IdentityUsers;
-using Weltetor.Wildcat.Shared.MongoDb.Models.OutletPermissionGroups;
 using Weltetor.Wildcat.Shared.Services.Permissions.Dtos;
 using Weltetor.Wildcat.Shared.ValueObjects;
 using System;

@@ -140,44 +140,44 @@ public class TenantUserModel
         // Email and Name are taken through CopyOf so the archive record does not share
         // value-object instances with this model.
         return new TenantUser(
-            Id: Id,
-            TenantId: TenantId,
-            Created: Created,
-            Modified: Modified,
-            IdentityUserId: IdentityUserId,
-            Email: Email?.CopyOf(),
-            Name: Name?.CopyOf(),
-            SocialSecurityNumber: SocialSecurityNumber,
-            ReceiveBroadcastEmails: ReceiveBroadcastEmails,
-            IsSystemUser: IsSystemUser,
-            IntegrationId: IntegrationId,
-            IntegrationType: IntegrationType,
-            Disabled: Disabled,
-            Deleted: Deleted,
-            IsTenantAdmin: IsTenantAdmin,
-            Authentications: Authentications?.Select(
+            id: Id,
+            tenantId: TenantId,
+            created: Created,
+            modified: Modified,
+            identityUserId: IdentityUserId,
+            email: Email?.CopyOf(),
+            name: Name?.CopyOf(),
+            socialSecurityNumber: SocialSecurityNumber,
+            receiveBroadcastEmails: ReceiveBroadcastEmails,
+            isSystemUser: IsSystemUser,
+            integrationId: IntegrationId,
+            integrationType: IntegrationType,
+            disabled: Disabled,
+            deleted: Deleted,
+            isTenantAdmin: IsTenantAdmin,
+            authentications: Authentications?.Select(
                 a => new TenantUserAuthentication(
-                    Id: a.Id,
-                    AuthenticationType: a.AuthenticationType,
-                    Authentication: a.Authentication))
+                    id: a.Id,
+                    authenticationType: a.AuthenticationType,
+                    authentication: a.Authentication))
                 .ToList(),
-            Outlets: Outlets?.Select(
+            outlets: Outlets?.Select(
                 o => new TenantUserOutlet(
-                    Id: o.Id,
-                    OutletId: o.OutletId))
+                    id: o.Id,
+                    outletId: o.OutletId))
                 .ToList(),
-            PermissionGroups: PermissionGroups?.Select(
+            permissionGroups: PermissionGroups?.Select(
                 p => new TenantUserPermissionGroup(
-                    Id: p.Id,
-                    PermissionGroupId: p.PermissionGroupId,
-                    OutletId: p.OutletId))
+                    id: p.Id,
+                    permissionGroupId: p.PermissionGroupId,
+                    outletId: p.OutletId))
                 .ToList(),
-            ProductFavourites: ProductFavourites?.Select(
+            productFavourites: ProductFavourites?.Select(
                 pf => new TenantUserProductFavourite(
-                    ProductId: pf.ProductId,
-                    BackgroundColor: pf.BackgroundColor,
-                    OutletId: pf.OutletId,
-                    MenuTreeItemId: pf.MenuTreeItemId))
+                    productId: pf.ProductId,
+                    backgroundColor: pf.BackgroundColor,
+                    outletId: pf.OutletId,
+                    menuTreeItemId: pf.MenuTreeItemId))
                 .ToList());
     }
 }
