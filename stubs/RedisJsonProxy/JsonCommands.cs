@@ -64,9 +64,7 @@ public static class JsonCommands
             case "JSON.GET":
                 if (!exists) return (null, null);
                 var found = Find(document, path);
-                return (new JsonArray(found.Found ? found.Node?.DeepClone() : null) { }.Count == 1 && found.Found
-                    ? $"[{found.Node?.ToJsonString() ?? "null"}]"
-                    : "[]", null);
+                return (found.Found ? $"[{found.Node?.ToJsonString() ?? "null"}]" : "[]", null);
             case "JSON.TYPE":
                 if (!exists) return (null, null);
                 var typed = Find(document, path);

@@ -13,8 +13,13 @@ public sealed record RespSimple(string Value);
 public sealed class RespStream
 {
     private readonly Stream _stream;
+    private readonly Stream _output;
 
-    public RespStream(Stream stream) => _stream = new BufferedStream(stream);
+    public RespStream(Stream stream)
+    {
+        _stream = new BufferedStream(stream);
+        _output = stream;
+    }
 
     private string ReadLine(MemoryStream? raw)
     {
@@ -26,7 +31,8 @@ public sealed class RespStream
             raw?.WriteByte((byte)b);
             if (b == '\r')
             {
-                raw?.WriteByte((byte)_stream.ReadByte());
+                var newLine = _stream.ReadByte();
+                raw?.WriteByte((byte)newLine);
                 return line.ToString();
             }
 
@@ -75,9 +81,9 @@ public sealed class RespStream
         return raw.ToArray();
     }
 
-    public void WriteRaw(byte[] bytes) => _stream.Write(bytes);
+    public void WriteRaw(byte[] bytes) => _output.Write(bytes);
 
-    public void Flush() => _stream.Flush();
+    public void Flush() => _output.Flush();
 
     public object? Call(params string[] args)
     {
