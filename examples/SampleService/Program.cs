@@ -22,10 +22,12 @@ builder.Services.AddControllers();
 builder.Services.AddTrustedForwardedHeaders(builder.Configuration);
 builder.AddSampleAuthentication();
 builder.AddSampleCache();
+builder.AddSampleRateLimiting();
 
 var app = builder.Build();
 
 app.UseTrustedForwardedHeaders();
+app.UseSampleRateLimiting();
 app.UseSampleAuthentication();
 app.MapControllers();
 app.MapDeprecatedEndpointsPage();

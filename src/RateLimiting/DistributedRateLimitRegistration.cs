@@ -27,7 +27,7 @@ public static class DistributedRateLimitRegistration
         // TryAdd keeps any TimeProvider registered earlier, which lets tests control time.
         services.TryAddSingleton(TimeProvider.System);
         services.AddSingleton(provider => new RateLimitMetrics(
-            Metrics.DefaultRegistry,
+            Prometheus.Metrics.DefaultRegistry,
             provider.GetRequiredService<IOptions<DistributedRateLimitOptions>>()));
         services.AddSingleton<RateLimitFallback>();
         services.AddSingleton<DistributedRateLimiter>();

@@ -16,61 +16,103 @@ public sealed class RateLimitFallback(
 
     public RateLimitDecision Acquire(string key, string policyName)
     {
-        var policy = _options.GetPolicy(policyName);
+        lock (_sync)
+        {
+            var now = _time.GetTimestamp();
 
+            return GetBucket(key, policyName, _options.GetPolicy(policyName), now).Acquire(_time, now);
+        }
+    }
+
+    /// <summary>
+    /// The local form of <see cref="IRateLimitStore.AcquireManyAsync"/>, over each bucket's own policy; there is no
+    /// block or allow list here.
+    /// </summary>
+    public RateLimitBatchDecision AcquireMany(IReadOnlyList<string> keys, IReadOnlyList<RateLimitBucket> buckets)
+    {
+        lock (_sync)
+        {
+            var now = _time.GetTimestamp();
+            var local = new TokenBucket[buckets.Count];
+            var empty = new bool[buckets.Count];
+            var allowed = true;
+            var retry = 0;
+
+            for (var index = 0; index < buckets.Count; index++)
+            {
+                local[index] = GetBucket(keys[index], buckets[index].PolicyName, buckets[index].Policy, now);
+                var probe = local[index].Probe(_time, now);
+                empty[index] = !probe.Allowed;
+
+                if (empty[index] && buckets[index].Policy.Enforce)
+                {
+                    allowed = false;
+                    retry = Math.Max(retry, probe.RetryAfterSeconds);
+                }
+            }
+
+            for (var index = 0; allowed && index < buckets.Count; index++)
+            {
+                if (!buckets[index].Peek && !empty[index])
+                {
+                    local[index].Acquire(_time, now);
+                }
+            }
+
+            return new RateLimitBatchDecision(allowed, retry, "fallback", empty);
+        }
+    }
+
+    private TokenBucket GetBucket(string key, string policyName, RateLimitPolicy policy, long now)
+    {
         // A multiplied per-process limit derives the outage ceiling from the
         // configured distributed capacity; it is not an independent quota.
         var rate = policy.TokensPerSecond!.Value * _options.FallbackMultiplier;
         var burst = policy.BurstCapacity!.Value * _options.FallbackMultiplier;
 
-        lock (_sync)
+        // The fixed-size map remains bounded under distributed high-cardinality
+        // keys; the overflow bucket is the shared per-policy fallback.
+        if (_buckets.Count >= _options.MaximumFallbackBuckets &&
+            _time.GetElapsedTime(_lastSweep, now) >= TimeSpan.FromSeconds(1))
         {
-            var now = _time.GetTimestamp();
+            List<string> removable = [];
 
-            // The fixed-size map remains bounded under distributed high-cardinality
-            // keys; the overflow bucket is the shared per-policy fallback.
-            if (_buckets.Count >= _options.MaximumFallbackBuckets &&
-                _time.GetElapsedTime(_lastSweep, now) >= TimeSpan.FromSeconds(1))
+            foreach (var pair in _buckets)
             {
-                List<string> removable = [];
-
-                foreach (var pair in _buckets)
+                if (pair.Value.IsFull(_time, now))
                 {
-                    if (pair.Value.IsFull(_time, now))
-                    {
-                        removable.Add(pair.Key);
-                    }
+                    removable.Add(pair.Key);
                 }
-
-                foreach (var value in removable)
-                {
-                    _ = _buckets.Remove(value);
-                }
-
-                _lastSweep = now;
             }
 
-            if (!_buckets.TryGetValue(key, out var bucket))
+            foreach (var value in removable)
             {
-                if (_buckets.Count >= _options.MaximumFallbackBuckets)
-                {
-                    // With the map full, new keys share one bucket per policy, which can reject
-                    // callers who never exceeded their own limit.
-                    if (!_overflow.TryGetValue(policyName, out bucket))
-                    {
-                        bucket = new TokenBucket(rate, burst, now);
-                        _overflow.Add(policyName, bucket);
-                    }
-
-                    return bucket.Acquire(_time, now);
-                }
-
-                bucket = new TokenBucket(rate, burst, now);
-                _buckets.Add(key, bucket);
+                _ = _buckets.Remove(value);
             }
 
-            return bucket.Acquire(_time, now);
+            _lastSweep = now;
         }
+
+        if (!_buckets.TryGetValue(key, out var bucket))
+        {
+            if (_buckets.Count >= _options.MaximumFallbackBuckets)
+            {
+                // With the map full, new keys share one bucket per policy, which can reject
+                // callers who never exceeded their own limit.
+                if (!_overflow.TryGetValue(policyName, out bucket))
+                {
+                    bucket = new TokenBucket(rate, burst, now);
+                    _overflow.Add(policyName, bucket);
+                }
+
+                return bucket;
+            }
+
+            bucket = new TokenBucket(rate, burst, now);
+            _buckets.Add(key, bucket);
+        }
+
+        return bucket;
     }
 }
 
@@ -88,12 +130,24 @@ internal sealed class TokenBucket(double rate, int capacity, long timestamp)
 
     public RateLimitDecision Acquire(TimeProvider time, long now)
     {
+        var decision = Probe(time, now);
+
+        if (decision.Allowed)
+        {
+            _tokens--;
+        }
+
+        return decision;
+    }
+
+    /// <summary>Refills, then tells whether a token is there without taking it.</summary>
+    public RateLimitDecision Probe(TimeProvider time, long now)
+    {
         _tokens = Available(time, now);
         _updated = now;
 
         if (_tokens >= 1)
         {
-            _tokens--;
             return new RateLimitDecision(true, 0, "fallback");
         }
 

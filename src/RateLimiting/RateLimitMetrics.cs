@@ -8,12 +8,14 @@ public sealed class RateLimitMetrics
 {
     private readonly Counter _requests;
     private readonly Counter _failures;
+    private readonly Counter _logOverflows;
+    private readonly Counter _overrideReadFailures;
     private readonly string _namespace;
 
     public RateLimitMetrics(CollectorRegistry registry, IOptions<DistributedRateLimitOptions> options)
     {
         _namespace = options.Value.Namespace;
-        var factory = Metrics.WithCustomRegistry(registry);
+        var factory = Prometheus.Metrics.WithCustomRegistry(registry);
 
         _requests = factory.CreateCounter(
             "wildcat_rate_limit_requests_total",
@@ -30,6 +32,22 @@ public sealed class RateLimitMetrics
             {
                 LabelNames = ["service"]
             });
+
+        _logOverflows = factory.CreateCounter(
+            "wildcat_rate_limit_log_overflows_total",
+            "Rejections neither stored nor logged because the rejection log's partition map was full.",
+            new CounterConfiguration
+            {
+                LabelNames = ["service"]
+            });
+
+        _overrideReadFailures = factory.CreateCounter(
+            "wildcat_rate_limit_override_read_failures_total",
+            "Failed reads of the rate limit overrides; the last known overrides stay in force.",
+            new CounterConfiguration
+            {
+                LabelNames = ["service"]
+            });
     }
 
     /// <summary>
@@ -39,4 +57,8 @@ public sealed class RateLimitMetrics
         _requests.WithLabels(_namespace, policyName, outcome, backend).Inc();
 
     public void RedisFailed() => _failures.WithLabels(_namespace).Inc();
+
+    public void LogOverflowed() => _logOverflows.WithLabels(_namespace).Inc();
+
+    public void OverrideReadFailed() => _overrideReadFailures.WithLabels(_namespace).Inc();
 }

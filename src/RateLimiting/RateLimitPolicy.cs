@@ -14,6 +14,16 @@ public sealed class RateLimitPolicy
     /// </summary>
     public bool IsConfigured => TokensPerSecond.HasValue && BurstCapacity.HasValue;
 
+    /// <summary>
+    /// A copy with the given values replacing this policy's; null leaves a value as it is.
+    /// </summary>
+    public RateLimitPolicy With(double? tokensPerSecond = null, int? burstCapacity = null, bool? enforce = null) => new()
+    {
+        Enforce = enforce ?? Enforce,
+        TokensPerSecond = tokensPerSecond ?? TokensPerSecond,
+        BurstCapacity = burstCapacity ?? BurstCapacity
+    };
+
     public bool IsValid()
     {
         if (!TokensPerSecond.HasValue && !BurstCapacity.HasValue)

@@ -8,15 +8,15 @@ namespace Weltetor.Wildcat.Shared.RateLimiting;
 
 public static class RateLimitResponse
 {
-    public static Task WriteAsync(HttpContext context, RateLimitDecision decision, string policyName)
+    public static Task WriteAsync(HttpContext context, int retryAfterSeconds, string policyName, int statusCode)
     {
-        context.Response.StatusCode = StatusCodes.Status429TooManyRequests;
+        context.Response.StatusCode = statusCode;
         // Invariant culture keeps the header a plain integer.
-        context.Response.Headers.RetryAfter = decision.RetryAfterSeconds.ToString(CultureInfo.InvariantCulture);
+        context.Response.Headers.RetryAfter = retryAfterSeconds.ToString(CultureInfo.InvariantCulture);
 
         var problem = new ProblemDetails
         {
-            Status = StatusCodes.Status429TooManyRequests,
+            Status = statusCode,
             Title = "Rate limit exceeded",
             Detail = "Retry after the number of seconds in the Retry-After header."
         };
