@@ -28,11 +28,13 @@ builder.AddSampleCache();
 builder.AddSampleObservability();
 builder.AddSampleCommunication();
 builder.AddSamplePrinting();
+builder.AddSampleRateLimiting();
 
 var app = builder.Build();
 
 app.UseTrustedForwardedHeaders();
 app.UseSampleObservability();
+app.UseSampleRateLimiting();
 app.UseSampleAuthentication();
 app.MapControllers();
 app.MapDeprecatedEndpointsPage();

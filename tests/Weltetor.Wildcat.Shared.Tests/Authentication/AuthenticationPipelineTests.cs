@@ -26,14 +26,14 @@ namespace Weltetor.Wildcat.Shared.Tests.Authentication;
 /// <summary>
 /// The schemes, handlers, request identity and Firebase as the sample service joins them (settings from its appsettings.json).
 /// </summary>
-public class AuthenticationPipelineTests : IClassFixture<WebApplicationFactory<Program>>
+public class AuthenticationPipelineTests : IClassFixture<SampleServiceFactory>
 {
     private const string AccessToken = "3f2b8c1d-6e4a-4b7f-9c0d-2a1e5f8b7c63";
     private const string WoltKey = "sample-wolt-secret-key-of-at-least-fifty-characters-0123456789";
-    private readonly WebApplicationFactory<Program> _factory;
+    private readonly SampleServiceFactory _factory;
     private readonly HttpClient _client;
 
-    public AuthenticationPipelineTests(WebApplicationFactory<Program> factory)
+    public AuthenticationPipelineTests(SampleServiceFactory factory)
     {
         _factory = factory;
         _client = factory.CreateClient();

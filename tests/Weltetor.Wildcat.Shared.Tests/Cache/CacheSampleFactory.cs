@@ -11,7 +11,7 @@ namespace Weltetor.Wildcat.Shared.Tests.Cache;
 /// The sample service against the local Redis, under a service name of its own so its keys stay apart;
 /// the keys are deleted when the tests are done.
 /// </summary>
-public sealed class CacheSampleFactory : WebApplicationFactory<Program>, IAsyncLifetime
+public sealed class CacheSampleFactory : SampleServiceFactory, IAsyncLifetime
 {
     public string ServiceName { get; } = "cache-tests-" + Guid.NewGuid().ToString("N")[..8];
 

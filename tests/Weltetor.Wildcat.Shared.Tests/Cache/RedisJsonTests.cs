@@ -16,7 +16,7 @@ namespace Weltetor.Wildcat.Shared.Tests.Cache;
 /// JSON documents through the sample service's RedisCacheDatabase, with its Redis address at the RedisJSON proxy
 /// in front of the local Redis: the one .ci/run starts (WILDCAT_TEST_REDISJSON), else one of the test's own.
 /// </summary>
-public sealed class RedisJsonTests : WebApplicationFactory<Program>, IAsyncLifetime
+public sealed class RedisJsonTests : SampleServiceFactory, IAsyncLifetime
 {
     private readonly RedisJsonProxyServer? _proxy = Environment.GetEnvironmentVariable("WILDCAT_TEST_REDISJSON") is null
         ? new RedisJsonProxyServer(new IPEndPoint(IPAddress.Loopback, 0), new IPEndPoint(IPAddress.Loopback, 6379)).Start()
@@ -37,8 +37,8 @@ public sealed class RedisJsonTests : WebApplicationFactory<Program>, IAsyncLifet
 
     async Task IAsyncLifetime.DisposeAsync()
     {
+        // xunit disposes this class (and so the sample) after this.
         await Cache.DeleteByPattern("*", false, CancellationToken.None);
-        await DisposeAsync();
         if (_proxy is not null) await _proxy.DisposeAsync();
     }
 

@@ -11,11 +11,11 @@ namespace Weltetor.Wildcat.Shared.Tests.Foundation;
 /// <summary>
 /// The deprecated-endpoints filter and page, and the trusted forwarded headers, through the sample service's pipeline.
 /// </summary>
-public class HttpFoundationTests : IClassFixture<WebApplicationFactory<Program>>
+public class HttpFoundationTests : IClassFixture<SampleServiceFactory>
 {
-    private readonly WebApplicationFactory<Program> _factory;
+    private readonly SampleServiceFactory _factory;
 
-    public HttpFoundationTests(WebApplicationFactory<Program> factory) => _factory = factory;
+    public HttpFoundationTests(SampleServiceFactory factory) => _factory = factory;
 
     [Fact]
     public async Task Deprecated_endpoints_send_headers_refuse_after_sunset_and_are_listed()

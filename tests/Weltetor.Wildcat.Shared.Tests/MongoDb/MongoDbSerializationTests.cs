@@ -14,7 +14,7 @@ using Xunit;
 
 namespace Weltetor.Wildcat.Shared.Tests.MongoDb;
 
-public class MongoDbSerializationTests(WebApplicationFactory<Program> factory) : IClassFixture<WebApplicationFactory<Program>>
+public class MongoDbSerializationTests(SampleServiceFactory factory) : IClassFixture<SampleServiceFactory>
 {
     private async Task<IBsonSerializer<T>> RegisterAsync<T>() where T : IArchiveModel
     {

@@ -256,25 +256,6 @@ public sealed class SpanListener : IDisposable
         _servers.GetOrAdd(path, _ => new TaskCompletionSource<Activity>(TaskCreationOptions.RunContinuationsAsynchronously));
 }
 
-/// <summary>
-/// Stops the sample service through its lifetime, so only the program's own Run stops and disposes
-/// the host: disposing a WebApplicationFactory of a minimal-hosting program stops the host twice at
-/// once (dotnet/aspnetcore#40271), and the second stop reaches hosted services already disposed.
-/// </summary>
-public sealed class SampleServiceFactory(Action<IWebHostBuilder>? configure = null) : WebApplicationFactory<Program>
-{
-    protected override void ConfigureWebHost(IWebHostBuilder builder) => configure?.Invoke(builder);
-
-    public override async ValueTask DisposeAsync()
-    {
-        var lifetime = Services.GetRequiredService<IHostApplicationLifetime>();
-        var stopped = new TaskCompletionSource();
-        lifetime.ApplicationStopped.Register(() => stopped.TrySetResult());
-        lifetime.StopApplication();
-        await stopped.Task.WaitAsync(TimeSpan.FromSeconds(20));
-    }
-}
-
 public sealed class LogCollector : ILoggerProvider
 {
     public ConcurrentQueue<(string Category, LogLevel Level)> Entries { get; } = new();

@@ -25,7 +25,7 @@ public sealed class HttpStandInFixture : IAsyncLifetime
         await _standIn.StartAsync();
         Url = _standIn.Urls.First();
         StandIn = new HttpClient { BaseAddress = new Uri(Url) };
-        Sample = new WebApplicationFactory<Program>().WithWebHostBuilder(b => b
+        Sample = new SampleServiceFactory(b => b
             .UseSetting("EmailProvider:SendGrid:Host", Url)
             .UseSetting("Slack:WebhookUrl", $"{Url}/services/T0TEST/B0TEST/default")
             .UseSetting("Slack:Webhooks:Alerts", $"{Url}/services/T0TEST/B0TEST/alerts")
