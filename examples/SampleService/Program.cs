@@ -15,6 +15,7 @@ builder.Host.ConfigureContainer<ContainerBuilder>(container =>
     container.RegisterInstance(Log.Logger).As<Serilog.ILogger>();
     container.RegisterType<EnvironmentService>().As<IEnvironmentService>().SingleInstance();
     container.RegisterType<XCorrelationIdProvider>().As<IXCorrelationIdProvider>().InstancePerLifetimeScope();
+    container.AddSampleLocking(builder.Configuration);
 });
 
 builder.Services.AddControllers();
@@ -25,6 +26,7 @@ var app = builder.Build();
 app.UseTrustedForwardedHeaders();
 app.MapControllers();
 app.MapDeprecatedEndpointsPage();
+app.MapSampleLocking();
 // Shows the client address and scheme as the forwarded-headers middleware left them.
 app.MapGet("/whoami", (HttpContext context) => new { remoteIp = context.Connection.RemoteIpAddress?.ToString(), scheme = context.Request.Scheme });
 

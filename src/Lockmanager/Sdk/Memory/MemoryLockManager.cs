@@ -4,17 +4,16 @@ using Weltetor.Wildcat.Shared.Services.Locking;
 
 namespace Weltetor.Wildcat.Shared.Lockmanager.Sdk.Memory;
 /// <summary>
-/// In-memory ILockManager for local or test use. Locks live in per-group dictionaries, and a lock
-/// is re-entrant only for the manager that created it.
+/// In-memory ILockManager for local or test use. Locks live in per-group dictionaries shared by all
+/// managers of the process, and a lock is re-entrant only for the manager that created it.
 /// </summary>
 public class MemoryLockManager : ILockManager
 {
     private const string _defaultGroup = "default";
-    private readonly ConcurrentDictionary<string, ConcurrentDictionary<Guid, MemoryLock>> _locks;
+    private static readonly ConcurrentDictionary<string, ConcurrentDictionary<Guid, MemoryLock>> _locks = new();
 
     public MemoryLockManager()
     {
-        _locks = new();
         Id = Guid.NewGuid();
     }
 
@@ -25,13 +24,13 @@ public class MemoryLockManager : ILockManager
         // Name registration does nothing here; kept for interface parity.
         RegisterLockName( lockRequest.LockId, lockRequest.Name, lockRequest.Reason, lockRequest.Caller );
         // Timeout requests go to the default group and ignore the request's group.
-        return lockRequest.Timeout != null ? this.TryLockWithTimeoutAsync( lockRequest.LockId, lockRequest.Timeout.Value, cancellationToken ) : LockAsync( lockRequest.LockId, lockRequest.Group, cancellationToken );
+        return lockRequest.Timeout != null ? this.TryLockWithTimeoutAsync( lockRequest.LockId, lockRequest.Timeout.Value, cancellationToken ) : LockAsync( lockRequest.LockId, lockRequest.Group ?? _defaultGroup, cancellationToken );
     }
 
     public Task<ILock> TryLockAsync( LockRequest lockRequest, CancellationToken cancellationToken )
     {
         RegisterLockName( lockRequest.LockId, lockRequest.Name, lockRequest.Reason, lockRequest.Caller );
-        return lockRequest.Timeout != null ? this.TryLockWithTimeoutAsync( lockRequest.LockId, lockRequest.Timeout.Value, cancellationToken ) : TryLockAsync( lockRequest.LockId, lockRequest.Group, cancellationToken );
+        return lockRequest.Timeout != null ? this.TryLockWithTimeoutAsync( lockRequest.LockId, lockRequest.Timeout.Value, cancellationToken ) : TryLockAsync( lockRequest.LockId, lockRequest.Group ?? _defaultGroup, cancellationToken );
     }
 
     public Task<ILock> LockAsync( Guid key, CancellationToken cancellationToken ) { return LockAsync( key, _defaultGroup, cancellationToken ); }
@@ -45,14 +44,14 @@ public class MemoryLockManager : ILockManager
         }
 
         var locks = _locks[group];
+        var setLock = new MemoryLock( key, this );
+        setLock.SetGroup( group );
         if ( locks.TryGetValue( key, out var existingLock ) )
         {
             // A lock from a foreign manager yields a new, never-taken MemoryLock, so Successful is
             // false.
-            return Task.FromResult( existingLock.ManagerId != Id ? new MemoryLock( key, this ) : existingLock.Lock() );
+            return Task.FromResult( existingLock.ManagerId != Id ? setLock : existingLock.Lock() );
         }
-
-        var setLock = new MemoryLock( key, this );
 
         // If another thread added the key first, this lock is returned untaken.
         if ( locks.TryAdd( key, setLock ) )
@@ -127,7 +126,6 @@ public class MemoryLockManager : ILockManager
         if ( memoryLock.TimesTaken > 0 )
             return;
 
-        // Group is never set by LockAsync, so this normally looks in the default group.
         var locks = _locks[memoryLock.Group ?? _defaultGroup];
 
         // only remove locks created by this lock manager

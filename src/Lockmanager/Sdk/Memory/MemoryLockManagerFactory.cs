@@ -3,9 +3,10 @@ using Weltetor.Wildcat.Shared.Services.Locking;
 namespace Weltetor.Wildcat.Shared.Lockmanager.Sdk.Memory;
 
 /// <summary>
-/// Owns one MemoryLockManager and disposes it along with itself.
+/// Owns one MemoryLockManager and disposes it along with itself; BuildLockManager gives a new
+/// manager over the same in-process locks.
 /// </summary>
-public class MemoryLockManagerFactory : IAsyncDisposable
+public class MemoryLockManagerFactory : ILockManagerFactory, IAsyncDisposable
 {
     private readonly ILockManager _lockManager;
 
@@ -15,6 +16,8 @@ public class MemoryLockManagerFactory : IAsyncDisposable
     }
 
     public ILockManager LockManager => _lockManager;
+
+    public ILockManager BuildLockManager() => new MemoryLockManager();
 
     public async ValueTask DisposeAsync()
     {

@@ -1,3 +1,5 @@
+using ProtoBuf;
+
 namespace Weltetor.Wildcat.Shared.Lockmanager.Sdk.Models;
 
 /// <summary>
@@ -29,12 +31,15 @@ public class CheckLockIsTakenResponse : BaseResponse
 }
 
 /// <summary>
-/// Error details returned by the service; Code is a Guid.
+/// Error details returned by the service; Code is a Guid. Exception names the server's exception
+/// type; a reply that carries it makes the client throw.
 /// </summary>
+[ProtoContract]
 public class Error
 {
-    public string Type { get; set; }
-    public string Message { get; set; }
+    [ProtoMember(1)] public string Type { get; set; }
+    [ProtoMember(2)] public string Message { get; set; }
 
-    public Guid Code { get; set; }
+    [ProtoMember(3)] public Guid Code { get; set; }
+    [ProtoMember(4)] public string Exception { get; set; }
 }

@@ -55,7 +55,7 @@ public class TcpConnectionManager : IDisposable
         LongLockWaringTime = TimeSpan.FromMinutes(5);
     }
 
-    public TcpConnectionManager(ILockmanagerSettings lockServiceConnectionInfo, ILogger logger, IMetricsManager? metricsManager)
+    public TcpConnectionManager(ILockmanagerSettings lockServiceConnectionInfo, ILogger logger, IMetricsManager? metricsManager = null)
     {
         _cancellationTokenSource = new CancellationTokenSource();
         ApplicationSessionId = Guid.NewGuid();

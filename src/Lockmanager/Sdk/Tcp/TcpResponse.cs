@@ -70,7 +70,7 @@ public class TcpResponse
     }
 
     internal T GetData<T>() { return Data.GetData<T>(); }
-    internal TcpResponse UpdateStatus(ResponseStatus responseStatus, TcpMessage tcpMessage)
+    internal TcpResponse UpdateStatus(ResponseStatus responseStatus, TcpMessage tcpMessage = null)
     {
         Data = tcpMessage;
         Status = responseStatus;
