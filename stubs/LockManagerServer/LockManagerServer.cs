@@ -35,8 +35,8 @@ public sealed class LockManagerServer : IAsyncDisposable
         _listener = new TcpListener(address, port);
         _userName = userName;
         _password = password;
-        _pingTime = pingTime ?? TimeSpan.FromSeconds(5);
-        _timeout = timeout ?? TimeSpan.FromSeconds(30);
+        _pingTime = pingTime ?? TimeSpan.FromSeconds(2);
+        _timeout = timeout ?? TimeSpan.FromSeconds(10);
     }
 
     public int Port => ((IPEndPoint)_listener.LocalEndpoint).Port;

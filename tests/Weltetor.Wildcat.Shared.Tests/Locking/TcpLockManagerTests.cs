@@ -149,6 +149,35 @@ public sealed class TcpLockManagerTests : IAsyncLifetime
     }
 
     [Fact]
+    public async Task After_the_server_restarts_the_pool_reconnects_and_locks_again()
+    {
+        // The client finds a connection dead when nothing came back within the timeout handed out at sign-in.
+        var restarted = new LockManagerServer(IPAddress.Loopback, 0, "user", "secret", TimeSpan.FromMilliseconds(500), TimeSpan.FromSeconds(6));
+        restarted.Start();
+        var port = restarted.Port;
+        var connections = new TcpConnectionManager(new LockmanagerSettings("127.0.0.1", "user", "secret", port, 1, 1), Logger);
+        _owned.Add(connections);
+        await connections.WaitForConnection(true, CancellationToken.None).WaitAsync(TimeSpan.FromSeconds(10));
+        await using var manager = Manager(connections);
+        var id = Guid.NewGuid();
+        await using (var before = await manager.TryLockAsync(id, CancellationToken.None))
+            Assert.True(before.Successful);
+
+        await restarted.DisposeAsync();
+        restarted = new LockManagerServer(IPAddress.Loopback, port, "user", "secret");
+        restarted.Start();
+        try
+        {
+            await using var after = await manager.TryLockWithTimeoutAsync(id, TimeSpan.FromSeconds(20), CancellationToken.None);
+            Assert.True(after.Successful);
+        }
+        finally
+        {
+            await restarted.DisposeAsync();
+        }
+    }
+
+    [Fact]
     public async Task Error_replies_throw_and_a_refused_sign_in_leaves_no_connection()
     {
         await using var manager = Manager(await Connect());
