@@ -19,6 +19,7 @@ builder.Host.ConfigureContainer<ContainerBuilder>(container =>
     container.RegisterType<EnvironmentService>().As<IEnvironmentService>().SingleInstance();
     container.RegisterType<XCorrelationIdProvider>().As<IXCorrelationIdProvider>().InstancePerLifetimeScope();
     container.AddSampleMongoDb(builder.Configuration);
+    container.AddSampleLocking(builder.Configuration);
 });
 
 builder.Services.AddControllers();
@@ -42,6 +43,7 @@ app.UseSampleCache();
 app.UseSampleCommunication();
 app.MapSamplePrinting();
 app.UseSampleMongoDb();
+app.MapSampleLocking();
 // Shows the client address and scheme as the forwarded-headers middleware left them.
 app.MapGet("/whoami", (HttpContext context) => new { remoteIp = context.Connection.RemoteIpAddress?.ToString(), scheme = context.Request.Scheme });
 

@@ -114,12 +114,15 @@ namespace Weltetor.Wildcat.Shared.Lockmanager.Sdk.Tcp
 
         public static void SetPropertyInfoData()
         {
-            // Fills only once. It is not synchronized, so concurrent first calls can race on Add.
-            if (_messageQueuePropertyTypes.Count > 0)
-                return;
+            // Fills only once; the lock keeps concurrent first calls from racing on Add.
+            lock (_messageQueuePropertyTypes)
+            {
+                if (_messageQueuePropertyTypes.Count > 0)
+                    return;
 
-            foreach (var property in typeof(MessageData).GetProperties())
-                _messageQueuePropertyTypes.Add(property.Name, property);
+                foreach (var property in typeof(MessageData).GetProperties())
+                    _messageQueuePropertyTypes.Add(property.Name, property);
+            }
         }
 
         #endregion IDispose
