@@ -1,4 +1,5 @@
 using ProtoBuf;
+using Weltetor.Wildcat.Shared.Dtos;
 
 namespace Weltetor.Wildcat.Shared.MessageQueue;
 

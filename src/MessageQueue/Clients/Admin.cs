@@ -122,7 +122,7 @@ namespace Weltetor.Wildcat.Shared.MessageQueue.Clients
         {
             var result = new List<ITopic>();
 
-            using (var consumer = new Consumer(_settings, _logger))
+            using (var consumer = new Kafka.Clients.Consumer(_settings, _logger))
             {
                 foreach (Topic topic in GetTopicsRaw())
                 {
@@ -313,12 +313,12 @@ namespace Weltetor.Wildcat.Shared.MessageQueue.Clients
         {
             // A consumer is created only when offsets are requested, and the finally block always
             // disposes it.
-            Consumer? consumer = null;
+            Kafka.Clients.Consumer? consumer = null;
 
             try
             {
                 if (includeOffsets)
-                    consumer = new Consumer(_settings, _logger);
+                    consumer = new Kafka.Clients.Consumer(_settings, _logger);
 
                 foreach (Topic topic in topics)
                 {

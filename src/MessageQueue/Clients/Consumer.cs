@@ -102,7 +102,7 @@ public class Consumer : IConsumer, IDisposable, IPartitionRevocationSource
       if (!string.IsNullOrEmpty(this._kafkaClientSettings.TopicPrefix))
         topic = this._kafkaClientSettings.TopicPrefix + topic;
       TimeSpan timeSpan;
-      if (i.AssignType == AssignPositionType.Position)
+      if (i.AssignType == AssignPositionType.None)
         return new Kafka.Dtos.TopicPartitionOffset(topic, i.Partition, i.Position, SpecialOffset.None);
       if (i.AssignType == AssignPositionType.Beginning)
       {
@@ -112,7 +112,7 @@ public class Consumer : IConsumer, IDisposable, IPartitionRevocationSource
         // The offset lookup waits 20 seconds when no timeout is configured.
         TimeSpan? timeout = this._kafkaClientSettings.Timeout;
         timeSpan = timeout ?? TimeSpan.FromSeconds(20.0);
-        return new Kafka.Dtos.TopicPartitionOffset(topic, i.Partition, consumer.GetOffsets(topic1, partition, timeSpan).Start, SpecialOffset.None);
+        return new Kafka.Dtos.TopicPartitionOffset(topic, i.Partition, consumer.GetOffsets(topic1, partition, timeSpan).Low, SpecialOffset.None);
       }
       if (i.AssignType != AssignPositionType.End)
         return new Kafka.Dtos.TopicPartitionOffset(topic, i.Partition, 0L, SpecialOffset.Stored);

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Weltetor.Wildcat.Shared.MessageQueue;
 using Weltetor.Wildcat.Shared.MessageQueue.Models.Printing;
-using Weltetor.Wildcat.Shared.ValueObjects.Printing;
 using Newtonsoft.Json;
 using ProtoBuf;
 

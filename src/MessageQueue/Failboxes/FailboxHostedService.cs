@@ -132,7 +132,7 @@ public class FailboxHostedService : IHostedService, IDisposable
                 // is replaced by the time until the next retry.
                 var idleTime = TimeSpan.FromSeconds(5);
                 var failboxLock = await serviceScope.ServiceProvider.GetService<ILockManager>()!
-                    .TryLockAsync(_backgroundJobSettings.ShareLockId);
+                    .TryLockAsync(_backgroundJobSettings.ShareLockId, cancellationToken);
 
                 try
                 {

@@ -1,7 +1,6 @@
 using Weltetor.Wildcat.Shared.Dtos;
 using Weltetor.Wildcat.Shared.Helpers;
 using Weltetor.Wildcat.Shared.MessageQueue.Clients;
-using Weltetor.Wildcat.Shared.Models.Responses;
 using Weltetor.Wildcat.Shared.Services;
 using Microsoft.Extensions.Options;
 using Serilog;
@@ -132,7 +131,7 @@ namespace Weltetor.Wildcat.Shared.MessageQueue.MessageQueueMigrations
             {
                 messageBox.PostMessage("data_migration",
                                     EventTypes.Migration,
-                                    new(i));
+                                    [i]);
             }
             var result = await messageBox.Send(cancellationToken).ConfigureAwait(false);
             if (result is not null)

@@ -60,7 +60,7 @@ namespace Weltetor.Wildcat.Shared.MessageQueue.MessageQueueMigrations
 
             // Topic exists without tracked version: adopt it as is rather than deleting its data,
             // and record the current version.
-            if (previousData?.Version == null && admin.GetTopics().Any(i => string.Equals(i.Name, topicName, StringComparison.OrdinalIgnoreCase)))
+            if (previousData?.Version == null && admin.GetTopics(false).Any(i => string.Equals(i.Name, topicName, StringComparison.OrdinalIgnoreCase)))
             {
                 await CheckSettings(topicSettings, admin);
                 await CheckPartitionCount(topicSettings, admin);
@@ -72,7 +72,7 @@ namespace Weltetor.Wildcat.Shared.MessageQueue.MessageQueueMigrations
             // deletion is not visible at once.
             if (topicSettings.TopicVersion != null)
             {
-                while (admin.GetTopics().Any(i => string.Equals(i.Name, topicName,
+                while (admin.GetTopics(false).Any(i => string.Equals(i.Name, topicName,
                                                                 StringComparison.OrdinalIgnoreCase)))
                 {
                     await admin.DeleteTopic(topicName);
@@ -86,7 +86,7 @@ namespace Weltetor.Wildcat.Shared.MessageQueue.MessageQueueMigrations
                 await admin.CreateTopic(topicSettings);
                 await Task.Delay(1000);
             }
-            while (!admin.GetTopics().Any(i => string.Equals(i.Name, topicName, StringComparison.OrdinalIgnoreCase)));
+            while (!admin.GetTopics(false).Any(i => string.Equals(i.Name, topicName, StringComparison.OrdinalIgnoreCase)));
 
             await CheckSettings(topicSettings, admin);
 
@@ -148,7 +148,7 @@ namespace Weltetor.Wildcat.Shared.MessageQueue.MessageQueueMigrations
         /// </summary>
         private async Task CheckPartitionCount(MessageQueueTopicSettings messageQueueTopicSettings, IAdmin admin)
         {
-            var createdTopic = admin.GetTopics().FirstOrDefault(i => string.Equals(i.Name, messageQueueTopicSettings.Name, StringComparison.OrdinalIgnoreCase));
+            var createdTopic = admin.GetTopics(false).FirstOrDefault(i => string.Equals(i.Name, messageQueueTopicSettings.Name, StringComparison.OrdinalIgnoreCase));
             var updateConfig = false;
             if (createdTopic == null)
             {

@@ -1,7 +1,6 @@
 using System.Threading;
 using System.Threading.Tasks;
 using Weltetor.Wildcat.Shared.MessageQueue.Clients;
-using Weltetor.Wildcat.Shared.Retry.Services;
 using Weltetor.Wildcat.Shared.Services;
 using Weltetor.Wildcat.Shared.Services.Threads;
 using Serilog;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
+using Weltetor.Wildcat.Shared.MessageQueue.MessageQueueMigrations;
 
 namespace Weltetor.Wildcat.Shared.MessageQueue.Services;
 

@@ -54,7 +54,7 @@ public class MessageQueueBackgroundJobService
             _logger.Debug("Checking if type {TypeName} is in ConsumerBackgroundTypes", envelope.TypeName);
         }
 
-        var types = _cacheDatabase.GetHashSet("ConsumerBackgroundTypes");
+        var types = _cacheDatabase.GetHashSet("ConsumerBackgroundTypes", null);
 
         var hashValue = await types.GetValueAsync(envelope.TypeName);
 
@@ -99,7 +99,7 @@ public class MessageQueueBackgroundJobService
             _logger.Debug("Blocking type {Type} in ConsumerBackgroundTypes", type);
         }
 
-        var types = _cacheDatabase.GetHashSet("ConsumerBackgroundTypes");
+        var types = _cacheDatabase.GetHashSet("ConsumerBackgroundTypes", null);
 
         // The round-trip "O" format keeps the UTC kind, so CheckIsBackground parses back the same
         // instant. For example, now plus a ten minute ConsumerBlockType holds the type for ten
@@ -119,7 +119,7 @@ public class MessageQueueBackgroundJobService
             _logger.Debug("Blocking type {Type} in ConsumerBackgroundTypes until {DateTime}", type, dateTime);
         }
 
-        var types = _cacheDatabase.GetHashSet("ConsumerBackgroundTypes");
+        var types = _cacheDatabase.GetHashSet("ConsumerBackgroundTypes", null);
 
         if (!dateTime.HasValue)
         {

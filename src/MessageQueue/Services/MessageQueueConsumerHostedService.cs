@@ -18,7 +18,7 @@ using Serilog.Context;
 using System.Runtime.ExceptionServices;
 using System.Diagnostics;
 using System.Collections.Concurrent;
-using AskPosition = Weltetor.Wildcat.Shared.MessageQueue.Clients.AssignPositionType;
+using AskPosition = Weltetor.Wildcat.Shared.MessageQueue.AssignPositionType;
 using ConsumeResult = Confluent.Kafka.ConsumeResult<Confluent.Kafka.Ignore, byte[]>;
 
 namespace Weltetor.Wildcat.Shared.MessageQueue.Services
@@ -422,7 +422,7 @@ namespace Weltetor.Wildcat.Shared.MessageQueue.Services
                         _messageQueueTopicsService.GetTopics().Distinct().ToList(),
                         _logger))
                     {
-                        IReadOnlyCollection<ITopic> knownTopics = admin.GetTopics(throwIfNotExists: false);
+                        IReadOnlyCollection<ITopic> knownTopics = admin.GetTopics(false);
                         cancellationToken.ThrowIfCancellationRequested();
 
                         List<IReadOnlyCollection<string>> subscriptionTopicNames = _messageQueueTopicsService
@@ -611,7 +611,7 @@ namespace Weltetor.Wildcat.Shared.MessageQueue.Services
             {
                 using (IAdmin admin = _messageQueueFactory.CreateNewAdmin())
                 {
-                    knownTopics = admin.GetTopics(throwIfNotExists: false, topicNames: topicNames);
+                    knownTopics = admin.GetTopics(false, topicNames);
                 }
                 consumedTopics = SelectConsumed(knownTopics, topicNames);
             }
@@ -627,7 +627,7 @@ namespace Weltetor.Wildcat.Shared.MessageQueue.Services
             }
 
             using IConsumer consumer = messageQueueConsumerContext.ConsumeTopics.Any() && messageQueueConsumerContext.ConsumeTopics.All(i => _kafkaClientSettings.IsOrderedTopic(i.Topic))
-                ? _messageQueueFactory.CreateNewConsumer(isolatedRead: true)
+                ? _messageQueueFactory.CreateNewConsumer(true)
                 : _messageQueueFactory.CreateNewConsumer();
 
             using var orderedDispatcher = new OrderedPartitionDispatcher(
@@ -845,9 +845,9 @@ namespace Weltetor.Wildcat.Shared.MessageQueue.Services
                         // The failbox runs in its own scope, so the correlation id is set again on
                         // that scope's provider.
                         scope.ServiceProvider.GetService<IXCorrelationIdProvider>()!.SetCorrelationId(correlationId);
-                        if (await failboxService!.AddAsync(ex, envelope))
+                        if (await failboxService!.AddAsync(ex, envelope, CancellationToken.None))
                         {
-                            await failboxService.CommitAsync();
+                            await failboxService.CommitAsync(CancellationToken.None);
                             written = true;
                         }
                     }

@@ -178,7 +178,7 @@ public class MessageQueueMigrationHostedService : IHostedService, IDisposable
                     if (cache != null)
                     {
                         migration.CacheDatabase = cache;
-                        migration.MigrationTracker = cache?.GetHashSet(MigrationHistoryPostName);
+                        migration.MigrationTracker = cache?.GetHashSet(MigrationHistoryPostName, null);
                     }
 
                     migration.MigrationScope = scopedProvider;
@@ -508,7 +508,7 @@ public class MessageQueueMigrationHostedService : IHostedService, IDisposable
     {
         // The history is read from partition 0 from the beginning; the meta topic is created with
         // a single partition, so this covers all records.
-        consumer.SetAssign(new AssignPartition(MetaTopic, 0, AssignPositionType.Beginning));
+        consumer.SetAssign([new AssignPartition(MetaTopic, 0, AssignPositionType.Beginning)]);
 
         List<QueueMigrationMetadata> queueMigrationMetadatas = new List<QueueMigrationMetadata>();
         var envelope = consumer.Consume(cancellationToken);

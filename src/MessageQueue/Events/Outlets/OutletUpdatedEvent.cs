@@ -20,6 +20,10 @@ public class OutletUpdatedEvent : BaseEvent
         OldOutlet = oldOutlet;
     }
 
+    private OutletUpdatedEvent()
+    {
+    }
+
     [ProtoMember(1)] public Outlet Outlet { get; set; }
 
     [ProtoMember(2)] public Outlet OldOutlet { get; set; }

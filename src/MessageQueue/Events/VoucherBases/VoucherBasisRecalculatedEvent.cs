@@ -1,5 +1,4 @@
 using Weltetor.Wildcat.Shared.MessageQueue;
-using Weltetor.Wildcat.Shared.Models.Vouchers;
 using Newtonsoft.Json;
 using ProtoBuf;
 using System;

@@ -1,6 +1,5 @@
 using Weltetor.Wildcat.Shared.MessageQueue;
 using Weltetor.Wildcat.Shared.MessageQueue.Models.Wallets;
-using Weltetor.Wildcat.Shared.Models.Payments.PosIntegrationPayments;
 using Newtonsoft.Json;
 using ProtoBuf;
 using System;

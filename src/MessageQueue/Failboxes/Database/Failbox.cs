@@ -129,7 +129,7 @@ public class Failbox : Entity, IAggregateRoot, IEnvelope
     {
         var headers = new Dictionary<string, string>(10);
         // Payload meta uses local time, while NextRetryTime uses UTC.
-        var payload = new MessagePayload(new MessagePayloadMeta(Topic, Partition, DateTime.Now), Id.ToString(), JToken.Parse(ToJson()), headers);
+        var payload = new MessagePayload(new MessagePayloadMeta(Topic, Partition, DateTime.Now, null), Id.ToString(), JToken.Parse(ToJson()), headers);
         payload.AddHeader("Tries", Tries);
         payload.AddHeader("Type", TypeName);
         payload.AddHeader("Version", Version);

@@ -3,6 +3,7 @@ using Confluent.Kafka;
 using Serilog;
 using Serilog.Events;
 using System.Text;
+using TopicPartitionOffset = Confluent.Kafka.TopicPartitionOffset;
 
 namespace Weltetor.Wildcat.Shared.MessageQueue.Kafka.Clients;
 

@@ -276,7 +276,7 @@ public class Producer : Client
 
                 if (messageQueueResult?.Envelopes?.OnDelivery != null)
                 {
-                    await messageQueueResult.Envelopes.OnDelivery(delivered.Status, payload, null, cancellationToken);
+                    await messageQueueResult.Envelopes.OnDelivery((MessageQueueDeliveryStatus)delivered.Status, payload, null, cancellationToken);
                 }
             }
             catch (OperationCanceledException) when (cancellationToken.IsCancellationRequested)

@@ -9,7 +9,7 @@ namespace Weltetor.Wildcat.Shared.MessageQueue.Kafka.Dtos
     /// </summary>
     internal class AssignedTopic : IAssignedTopic
     {
-        internal AssignedTopic(string name, IEnumerable<Partition> partitions) 
+        internal AssignedTopic(string name, IEnumerable<Confluent.Kafka.Partition> partitions) 
         {
             Name = name;
             // Keeps only the integer partition number from each Kafka partition.

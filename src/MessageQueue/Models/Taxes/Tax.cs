@@ -42,7 +42,7 @@ public class Tax : IMessageQueueDto
   /// Starts as a new value so a message without field 5 still has a non-null Value.
   /// </summary>
   [ProtoMember(5)]
-  public TaxValue Value { get; set; } = new();
+  public TaxValue Value { get; set; } = new(0m);
 
   [ProtoMember(6)]
   public bool IsMandatory { get; set; }
