@@ -19,12 +19,14 @@ builder.Host.ConfigureContainer<ContainerBuilder>(container =>
 
 builder.Services.AddControllers();
 builder.Services.AddTrustedForwardedHeaders(builder.Configuration);
+builder.AddSampleMessageQueue();
 
 var app = builder.Build();
 
 app.UseTrustedForwardedHeaders();
 app.MapControllers();
 app.MapDeprecatedEndpointsPage();
+app.UseSampleMessageQueue();
 // Shows the client address and scheme as the forwarded-headers middleware left them.
 app.MapGet("/whoami", (HttpContext context) => new { remoteIp = context.Connection.RemoteIpAddress?.ToString(), scheme = context.Request.Scheme });
 

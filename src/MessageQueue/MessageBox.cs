@@ -127,7 +127,7 @@ public class MessageBox : IMessageBox
             var results = new List<IMessageQueueResult?>();
             foreach (var item in producerEnvelopes)
             {
-                var result = await item.Key.Produce(new Kafka.Clients.Data.MessageQueueQueue(item.Value), cancellationToken);
+                var result = await item.Key.Produce(new Kafka.Clients.Data.MessageQueueQueue(item.Value, OnDelivery), cancellationToken);
                 if (result != null)
                 {
                     results.Add(result);

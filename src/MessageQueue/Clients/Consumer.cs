@@ -135,8 +135,8 @@ public class Consumer : IConsumer, IDisposable, IPartitionRevocationSource
     MessagePayloadMeta metadata = envelope.GetPayload()?.Metadata;
     if (metadata == null)
       return;
-    // Only messages from a currently subscribed topic are committed; after a revocation or
-    // resubscription, stale envelopes are dropped silently.
+    // Only messages from a currently subscribed or assigned topic are committed; after a
+    // revocation or resubscription, stale envelopes are dropped silently.
     IEnumerable<string> subscribedTopics = this._consumer.SubscribedTopics;
     bool flag;
     if (subscribedTopics == null)
@@ -147,6 +147,7 @@ public class Consumer : IConsumer, IDisposable, IPartitionRevocationSource
     {
       flag = subscribedTopics.Any<string>((Func<string, bool>) (i => i == metadata.Topic));
     }
+    flag = flag || this._consumer.GetCurrentAssignment().Any<IAssignedTopic>((Func<IAssignedTopic, bool>) (i => i.Name == metadata.Topic));
     if (!flag)
       return;
     this._consumer.Commit(metadata, this._kafkaClientSettings.IsOrderedTopic(envelope.Topic));

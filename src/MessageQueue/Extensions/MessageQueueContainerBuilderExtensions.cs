@@ -2,6 +2,7 @@ using Weltetor.Wildcat.Shared.MessageQueue.Failboxes;
 using Weltetor.Wildcat.Shared.MessageQueue.Failboxes.BackgroundWorker;
 using Weltetor.Wildcat.Shared.MessageQueue.Services;
 using Autofac;
+using Microsoft.Extensions.Hosting;
 
 namespace Weltetor.Wildcat.Shared.MessageQueue.Extensions;
 
@@ -25,6 +26,13 @@ public static class MessageQueueContainerBuilderExtensions
         // This overload always wires the background-worker failbox; the database failbox is not
         // registered here.
         builder.RegisterType<FailboxBackgroundWorkerService>().As<IFailboxService>().InstancePerLifetimeScope();
+        // The migrations run first: they set the ready flag Send waits for. FailboxHostedService
+        // is not registered here: it polls a stored failbox, which the background-worker failbox
+        // does not keep (its retry queries throw NotSupportedException); a service that registers
+        // FailboxDatabaseWorkerService adds it, with the idle object registered here.
+        builder.RegisterType<MessageQueueMigrationHostedService>().As<IHostedService>().SingleInstance();
+        builder.RegisterType<MessageQueueConsumerHostedService>().As<IHostedService>().SingleInstance();
+        builder.RegisterType<FailboxIdleObject>().AsSelf().As<IFailboxInteruptObject>().SingleInstance();
 
         return builder;
     }

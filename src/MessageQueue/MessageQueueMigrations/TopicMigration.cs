@@ -117,8 +117,9 @@ namespace Weltetor.Wildcat.Shared.MessageQueue.MessageQueueMigrations
 
             var wasConfigUpdated = false;
 
-            // A null limit maps to -1, meaning unlimited retention in Kafka.
-            var retentionBytes = messageQueueTopicSettings.RetationBytes is null ? -1 : messageQueueTopicSettings.RetationBytes.Value;
+            // A null or non-positive limit maps to -1, meaning unlimited retention in Kafka, as
+            // Admin.CreateTopic sends it.
+            var retentionBytes = messageQueueTopicSettings.RetationBytes is null or <= 0 ? -1 : messageQueueTopicSettings.RetationBytes.Value;
             if (long.Parse(topicConfig["retention.bytes"]) != retentionBytes)
             {
                 await admin.SetTopicConfig(messageQueueTopicSettings.Name,
@@ -127,7 +128,7 @@ namespace Weltetor.Wildcat.Shared.MessageQueue.MessageQueueMigrations
                 wasConfigUpdated = true;
             }
             // Example: a 7-day RetentionTime becomes 604800000 ms.
-            var retentionTime = messageQueueTopicSettings.RetentionTime is null ? -1 : Convert.ToInt64(messageQueueTopicSettings.RetentionTime.Value.TotalMilliseconds);
+            var retentionTime = messageQueueTopicSettings.RetentionTime is null || messageQueueTopicSettings.RetentionTime.Value <= TimeSpan.Zero ? -1 : Convert.ToInt64(messageQueueTopicSettings.RetentionTime.Value.TotalMilliseconds);
             if (long.Parse(topicConfig["retention.ms"]) != retentionTime)
             {
                 await admin.SetTopicConfig(messageQueueTopicSettings.Name,

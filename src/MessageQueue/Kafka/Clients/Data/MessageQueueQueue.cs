@@ -10,9 +10,10 @@ public class MessageQueueQueue : IMessageQueueBatch
 {
     private readonly Queue<MessagePayload> _envelopes;
 
-    public MessageQueueQueue(IEnumerable<MessagePayload> envelopes) : this()
+    public MessageQueueQueue(IEnumerable<MessagePayload> envelopes, Func<MessageQueueDeliveryStatus, MessagePayload, Exception?, CancellationToken, Task>? onDelivery = null) : this()
     {
         _envelopes = new Queue<MessagePayload>(envelopes);
+        OnDelivery = onDelivery;
         Any = _envelopes.Count > 0;
     }
 
