@@ -75,6 +75,7 @@ public class OrderedPartitionDispatcher : IDisposable
         {
             Channel.Writer.TryComplete();
             _cancellationTokenSource.Cancel();
+            _cancellationTokenSource.Dispose();
         }
 
         private async Task RunAsync(string topic, int partition, CancellationToken cancellationToken)
@@ -101,12 +102,9 @@ public class OrderedPartitionDispatcher : IDisposable
                     }
                 }
             }
-            catch (OperationCanceledException)
+            catch (Exception) when (cancellationToken.IsCancellationRequested)
             {
-            }
-            finally
-            {
-                _cancellationTokenSource.Dispose();
+                // The lane was revoked or the consumer stopped; its queued jobs are not run.
             }
         }
     }
