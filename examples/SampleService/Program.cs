@@ -30,6 +30,7 @@ builder.AddSampleObservability();
 builder.AddSampleCommunication();
 builder.AddSamplePrinting();
 builder.AddSampleRateLimiting();
+builder.AddSampleMessageQueue();
 
 var app = builder.Build();
 
@@ -44,6 +45,7 @@ app.UseSampleCommunication();
 app.MapSamplePrinting();
 app.UseSampleMongoDb();
 app.MapSampleLocking();
+app.UseSampleMessageQueue();
 // Shows the client address and scheme as the forwarded-headers middleware left them.
 app.MapGet("/whoami", (HttpContext context) => new { remoteIp = context.Connection.RemoteIpAddress?.ToString(), scheme = context.Request.Scheme });
 

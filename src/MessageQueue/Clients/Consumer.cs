@@ -102,7 +102,7 @@ public class Consumer : IConsumer, IDisposable, IPartitionRevocationSource
       if (!string.IsNullOrEmpty(this._kafkaClientSettings.TopicPrefix))
         topic = this._kafkaClientSettings.TopicPrefix + topic;
       TimeSpan timeSpan;
-      if (i.AssignType == AssignPositionType.Position)
+      if (i.AssignType == AssignPositionType.None)
         return new Kafka.Dtos.TopicPartitionOffset(topic, i.Partition, i.Position, SpecialOffset.None);
       if (i.AssignType == AssignPositionType.Beginning)
       {
@@ -112,7 +112,7 @@ public class Consumer : IConsumer, IDisposable, IPartitionRevocationSource
         // The offset lookup waits 20 seconds when no timeout is configured.
         TimeSpan? timeout = this._kafkaClientSettings.Timeout;
         timeSpan = timeout ?? TimeSpan.FromSeconds(20.0);
-        return new Kafka.Dtos.TopicPartitionOffset(topic, i.Partition, consumer.GetOffsets(topic1, partition, timeSpan).Start, SpecialOffset.None);
+        return new Kafka.Dtos.TopicPartitionOffset(topic, i.Partition, consumer.GetOffsets(topic1, partition, timeSpan).Low, SpecialOffset.None);
       }
       if (i.AssignType != AssignPositionType.End)
         return new Kafka.Dtos.TopicPartitionOffset(topic, i.Partition, 0L, SpecialOffset.Stored);
@@ -135,8 +135,8 @@ public class Consumer : IConsumer, IDisposable, IPartitionRevocationSource
     MessagePayloadMeta metadata = envelope.GetPayload()?.Metadata;
     if (metadata == null)
       return;
-    // Only messages from a currently subscribed topic are committed; after a revocation or
-    // resubscription, stale envelopes are dropped silently.
+    // Only messages from a currently subscribed or assigned topic are committed; after a
+    // revocation or resubscription, stale envelopes are dropped silently.
     IEnumerable<string> subscribedTopics = this._consumer.SubscribedTopics;
     bool flag;
     if (subscribedTopics == null)
@@ -147,6 +147,7 @@ public class Consumer : IConsumer, IDisposable, IPartitionRevocationSource
     {
       flag = subscribedTopics.Any<string>((Func<string, bool>) (i => i == metadata.Topic));
     }
+    flag = flag || this._consumer.GetCurrentAssignment().Any<IAssignedTopic>((Func<IAssignedTopic, bool>) (i => i.Name == metadata.Topic));
     if (!flag)
       return;
     this._consumer.Commit(metadata, this._kafkaClientSettings.IsOrderedTopic(envelope.Topic));

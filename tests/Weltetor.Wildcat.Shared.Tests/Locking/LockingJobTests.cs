@@ -11,6 +11,7 @@ namespace Weltetor.Wildcat.Shared.Tests.Locking;
 /// <summary>
 /// The sample service's locking endpoints, with the TCP lock manager (against the stand-in server) and in memory.
 /// </summary>
+[Collection("In-process locks")]
 public class LockingJobTests
 {
     private record Outcome(bool Taken);
@@ -23,7 +24,7 @@ public class LockingJobTests
     {
         await using var server = new LockManagerServer(IPAddress.Loopback, 0, "sample", "sample");
         server.Start();
-        await using var factory = new WebApplicationFactory<Program>().WithWebHostBuilder(b => b
+        await using var factory = new SampleServiceFactory(b => b
             .UseSetting("Lockmanager:Port", server.Port.ToString())
             .UseSetting("Lockmanager:InMemory", inMemory.ToString()));
         var client = factory.CreateClient();

@@ -7,6 +7,7 @@ namespace Weltetor.Wildcat.Shared.Tests.Locking;
 /// <summary>
 /// In-process locks: managers from one factory exclude each other; a manager re-enters its own lock.
 /// </summary>
+[Collection("In-process locks")]
 public class MemoryLockManagerTests
 {
     [Fact]
