@@ -21,11 +21,13 @@ builder.Host.ConfigureContainer<ContainerBuilder>(container =>
 builder.Services.AddControllers();
 builder.Services.AddTrustedForwardedHeaders(builder.Configuration);
 builder.AddSampleAuthentication();
+// builder.AddSampleBackgroundJobs(); // waits on issue 3 (see SampleService.csproj)
 
 var app = builder.Build();
 
 app.UseTrustedForwardedHeaders();
 app.UseSampleAuthentication();
+// app.UseSampleBackgroundJobs(); // waits on issue 3
 app.MapControllers();
 app.MapDeprecatedEndpointsPage();
 // Shows the client address and scheme as the forwarded-headers middleware left them.

@@ -6,6 +6,7 @@ using Weltetor.Wildcat.Shared.BackgroundWorkers.Hangfire;
 using Weltetor.Wildcat.Shared.BackgroundWorkers.Hangfire.Extensions;
 using Weltetor.Wildcat.Shared.BackgroundWorkers.Hangfire.Filters;
 using Weltetor.Wildcat.Shared.BackgroundWorkers.Hangfire.JobRunners;
+using Weltetor.Wildcat.Shared.BackgroundWorkers.Hangfire.Resolvers;
 using Weltetor.Wildcat.Shared.BackgroundWorkers.Models;
 using Weltetor.Wildcat.Shared.BackgroundWorkers.Models.BackgroundJobs;
 using Weltetor.Wildcat.Shared.BackgroundWorkers.Services;
@@ -266,6 +267,7 @@ public static class BackgroundWorkerServiceCollectionExtensions
             // default of 5, a throttled job is retried after at least 5 seconds.
             configuration
                 .UseActivator(new HangfireJobActivator(provider))
+                .UseTypeResolver(LegacyNamespaceTypeResolver.Resolve)
                 .SetDataCompatibilityLevel(CompatibilityLevel.Version_170)
                 .UseHangfireSerializerSettings()
                 .UseSerilogLogProvider()

@@ -113,7 +113,7 @@ public class HangfireWorker : IBackgroundWorker, IDisposable
     /// its item followed by all of parameters, e.g. item 5 with parameters [info, "x"] becomes (5,
     /// info, "x").
     /// </summary>
-    public (string parentBatchId, IEnumerable<string> childJobIds) EnqueueBatch<TItem>(IEnumerable<TItem> items, Delegate methodCall, string description, params object[] parameters)
+    public (string batchId, IEnumerable<string> jobIds) EnqueueBatch<TItem>(IEnumerable<TItem> items, Delegate methodCall, string description, params object[] parameters)
     {
         var methodParams = methodCall.Method.GetParameters();
 
@@ -208,7 +208,7 @@ public class HangfireWorker : IBackgroundWorker, IDisposable
     /// Same contract and checks as EnqueueBatch, but the new batch runs as a continuation of
     /// parentBatchId, as batchContinuationOptions specify.
     /// </summary>
-    public (string parentBatchId, IEnumerable<string> childJobIds) ContinueBatchWith<TItem>(
+    public (string batchId, IEnumerable<string> jobIds) ContinueBatchWith<TItem>(
         string parentBatchId,
         BackgroundJobBatchContinuationOptions batchContinuationOptions, IEnumerable<TItem> items,
         Delegate methodCall, string description, params object[] parameters)
@@ -241,7 +241,7 @@ public class HangfireWorker : IBackgroundWorker, IDisposable
 
                 childJobIds.Add(jobId);
             }
-        }, !string.IsNullOrWhiteSpace(description) ? description : methodCall.Method.DeclaringType?.Name, batchContinuationOptions);
+        }, !string.IsNullOrWhiteSpace(description) ? description : methodCall.Method.DeclaringType?.Name, (BatchContinuationOptions)batchContinuationOptions);
 
         return (parentId, childJobIds);
     }
@@ -255,19 +255,19 @@ public class HangfireWorker : IBackgroundWorker, IDisposable
     public string ContinueBatchWith(string batchId, Expression<Func<Task>> methodCall, BackgroundJobBatchContinuationOptions options)
     {
         return new BackgroundJobClient()
-            .ContinueBatchWith(batchId, methodCall,  null, options);
+            .ContinueBatchWith(batchId, methodCall,  null, (BatchContinuationOptions)options);
     }
 
     public string ContinueJobWith(string parentId, Expression<Action> methodCall, BackgroundJobContinuationOptions options)
     {
         return BackgroundJob
-            .ContinueJobWith(parentId, methodCall, options);
+            .ContinueJobWith(parentId, methodCall, (JobContinuationOptions)options);
     }
 
     public string ContinueJobWith(string parentId, Expression<Func<Task>> methodCall, BackgroundJobContinuationOptions options)
     {
         return BackgroundJob
-            .ContinueJobWith(parentId, methodCall, options);
+            .ContinueJobWith(parentId, methodCall, (JobContinuationOptions)options);
     }
 
     public void SetJobParameter(string jobId, string paramName, string value)

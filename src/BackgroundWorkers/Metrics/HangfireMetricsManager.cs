@@ -1,6 +1,6 @@
+using Weltetor.Wildcat.Shared.BackgroundWorkers.Extensions;
 using Weltetor.Wildcat.Shared.Metrics;
 using Weltetor.Wildcat.Shared.Metrics.Gauges;
-using Prometheus;
 
 namespace Weltetor.Wildcat.Shared.BackgroundWorkers.Metrics;
 
@@ -22,6 +22,7 @@ public class HangfireMetricsManager : IHangfireMetricsManager
 
     public HangfireMetricsManager(IMetricsManager metricsManager)
     {
+        metricsManager.InitialzieHangfireMetrics();
         _workersGauge = metricsManager.GetMetric("hangfire_current_workers") as IGauge;
         _recurringGauge = metricsManager.GetMetric("hangfire_current_recurring") as IGauge;
         _enqueuedGague = metricsManager.GetMetric("hangfire_current_enqueued") as IGauge;

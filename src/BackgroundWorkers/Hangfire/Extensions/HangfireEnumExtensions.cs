@@ -39,8 +39,8 @@ public static class HangfireEnumExtensions
     public static ThrottlingAction ToThrottlingAction(this ThrottlingLimitExceededAction action) =>
         action switch
         {
-            ThrottlingLimitExceededAction.RetryJob => ThrottlingAction.Retry,
-            ThrottlingLimitExceededAction.DeleteJob => ThrottlingAction.Delete,
+            ThrottlingLimitExceededAction.RetryJob => ThrottlingAction.RetryJob,
+            ThrottlingLimitExceededAction.DeleteJob => ThrottlingAction.DeleteJob,
             _ => throw new ArgumentOutOfRangeException(nameof(action), action, null)
         };
 }

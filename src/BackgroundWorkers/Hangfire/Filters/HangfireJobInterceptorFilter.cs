@@ -24,7 +24,7 @@ namespace Weltetor.Wildcat.Shared.BackgroundWorkers.Hangfire.Filters;
 /// <summary>
 /// A client and server filter for global configuration.
 /// </summary>
-public class HangfireJobInterceptorFilter : IClientFilter, IServerFilter, IElectStateFilter, IApplyStateFilter
+public class HangfireJobInterceptorFilter : IClientFilter, global::Hangfire.Server.IServerFilter, IElectStateFilter, IApplyStateFilter
 {
     // If a job is scheduled to start within this tolerance, don't override its enqueued state.
     public static readonly TimeSpan ScheduledStartTolerance = TimeSpan.FromSeconds(1);

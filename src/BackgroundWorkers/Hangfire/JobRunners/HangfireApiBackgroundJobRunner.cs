@@ -320,7 +320,7 @@ public class HangfireApiBackgroundJobRunner<TBaseResponse, TBadRequestResponse, 
 
                 unitOfWork.AddDirectEvent(new BackgroundWorkerStatusDirectEvent(jobId, status, clientId.Value, xCorrelationId));
                 // This blocks on the async save, because Perform and ChangeState are synchronous.
-                unitOfWork.SaveChangesAsync().GetAwaiter().GetResult();
+                unitOfWork.SaveChangesAsync(default).GetAwaiter().GetResult();
             }
 
             if (_willLogDebug)

@@ -76,25 +76,25 @@ public class HangfireJobRunners<TBaseResponse, TBadRequestResponse, TRequestErro
         {
             // The gauge is raised before the run and lowered in finally, so it returns to its
             // earlier value even when the job throws.
-            jobGauge?.Increase(tags: jobName);
+            jobGauge?.Increase(labels: jobName);
 
             var result = jobRunner.Perform(context);
 
             // API jobs that turned a custom exception into an error response return normally, so
             // they are counted as successes here.
-            successCounter?.Increase(tags: jobName);
+            successCounter?.Increase(label: jobName);
 
             return result;
         }
         catch (Exception)
         {
-            failureCounter?.Increase(tags: jobName);
+            failureCounter?.Increase(label: jobName);
 
             throw;
         }
         finally
         {
-            jobGauge?.Decrease(tags: jobName);
+            jobGauge?.Decrease(labels: jobName);
         }
     }
 
