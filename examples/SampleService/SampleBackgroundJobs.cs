@@ -4,6 +4,7 @@ using CorrelationId.DependencyInjection;
 using Hangfire;
 using Hangfire.Common;
 using Hangfire.Storage;
+using System.Text.Json.Nodes;
 using Prometheus;
 using Weltetor.Wildcat.Shared.Authentication.Models;
 using Weltetor.Wildcat.Shared.BackgroundWorkers;
@@ -11,6 +12,7 @@ using Weltetor.Wildcat.Shared.BackgroundWorkers.ConfigurationOptions;
 using Weltetor.Wildcat.Shared.BackgroundWorkers.Extensions;
 using Weltetor.Wildcat.Shared.BackgroundWorkers.Models;
 using Weltetor.Wildcat.Shared.BackgroundWorkers.Models.BackgroundJobs;
+using Weltetor.Wildcat.Shared.Exceptions;
 using Weltetor.Wildcat.Shared.Metrics;
 using Weltetor.Wildcat.Shared.Models;
 using WildcatAuthenticationOptions = Weltetor.Wildcat.Shared.Authentication.AuthenticationOptions;
@@ -70,6 +72,10 @@ public static class SampleBackgroundJobs
             return new { jobId };
         });
 
+        // Runs on the API job runner: a bad request (note "fail") becomes the job's error response.
+        group.MapPost("/api", (string note, IBackgroundWorker worker, SampleJobs jobs) =>
+            new { jobId = worker.Enqueue(() => jobs.Api(note, new SampleApiJobInfo())) });
+
         group.MapPost("/{jobId}/continuation", (string jobId, string note, IBackgroundWorker worker, SampleJobs jobs) =>
             new { jobId = worker.ContinueJobWith(jobId, () => jobs.Echo(note, new SampleJobInfo()), BackgroundJobContinuationOptions.OnlyOnSucceededState) });
 
@@ -92,7 +98,7 @@ public static class SampleBackgroundJobs
             return new
             {
                 status = status.ToString(),
-                result = status == BackgroundWorkerStatus.Succeeded ? await worker.GetWorkerResult<SampleJobResult>(jobId, cancellationToken) : null
+                result = status == BackgroundWorkerStatus.Succeeded ? JsonNode.Parse(await worker.GetWorkerResult(jobId, cancellationToken)) : null
             };
         });
 
@@ -138,7 +144,7 @@ public static class SampleBackgroundJobs
 }
 
 /// <summary>
-/// The sample's response type for the API job runner's error results.
+/// The sample's response type for the API job runner's error results (one type for every kind of error).
 /// </summary>
 public class SampleJobResponse
 {
@@ -159,6 +165,13 @@ public record SampleJobResult(string Note, string? CorrelationId, Guid ScopeId, 
 public class SampleJobs(ICorrelationContextAccessor correlationContextAccessor, SampleJobScope scope)
 {
     public Task<SampleJobResult> Echo(string note, SampleJobInfo info) => Run(note, TimeSpan.Zero);
+
+    public async Task<SampleJobResult> Api(string note, SampleApiJobInfo info)
+    {
+        if (note == "fail")
+            throw new BadRequestException("The sample API job was asked to fail.");
+        return await Run(note, TimeSpan.Zero);
+    }
 
     public Task<SampleJobResult> Throttled(SampleThrottledJobInfo info) => Run("throttled", TimeSpan.FromSeconds(1));
 
@@ -188,6 +201,10 @@ public class SampleJobInfo : IBackgroundJobInfo
     public Guid? GetJobId() => null;
 
     public bool GetDisallowConcurrentExecution() => false;
+}
+
+public class SampleApiJobInfo : SampleJobInfo, IApiBackgroundJobInfo
+{
 }
 
 public class SampleThrottledJobInfo : SampleJobInfo, IThrottledBackgroundJobInfo

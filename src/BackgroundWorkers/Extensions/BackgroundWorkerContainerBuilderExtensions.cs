@@ -1,6 +1,7 @@
 using Weltetor.Wildcat.Shared.BackgroundWorkers.Hangfire;
 using Weltetor.Wildcat.Shared.BackgroundWorkers.Metrics;
 using Weltetor.Wildcat.Shared.Databases.Redis;
+using Weltetor.Wildcat.Shared.Metrics;
 using Autofac;
 
 namespace Weltetor.Wildcat.Shared.BackgroundWorkers.Extensions;
@@ -22,6 +23,8 @@ public static class BackgroundWorkerContainerBuilderExtensions
         builder.RegisterType<HangfireMetricsManager>()
             .As<IHangfireMetricsManager>()
             .SingleInstance();
+        // The Hangfire metrics exist before the job runners and the Hangfire metrics manager read them.
+        builder.RegisterBuildCallback(context => context.ResolveOptional<IMetricsManager>()?.InitialzieHangfireMetrics());
         
         // Keyed by connection type, so the dashboard can resolve this factory apart from other
         // Redis factories.

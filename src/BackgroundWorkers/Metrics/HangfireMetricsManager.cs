@@ -1,4 +1,3 @@
-using Weltetor.Wildcat.Shared.BackgroundWorkers.Extensions;
 using Weltetor.Wildcat.Shared.Metrics;
 using Weltetor.Wildcat.Shared.Metrics.Gauges;
 
@@ -22,7 +21,6 @@ public class HangfireMetricsManager : IHangfireMetricsManager
 
     public HangfireMetricsManager(IMetricsManager metricsManager)
     {
-        metricsManager.InitialzieHangfireMetrics();
         _workersGauge = metricsManager.GetMetric("hangfire_current_workers") as IGauge;
         _recurringGauge = metricsManager.GetMetric("hangfire_current_recurring") as IGauge;
         _enqueuedGague = metricsManager.GetMetric("hangfire_current_enqueued") as IGauge;

@@ -20,8 +20,8 @@ public class BackgroundJobTests(BackgroundJobsFixture fixture)
         var first = await fixture.Result((await fixture.Post($"/background-jobs/echo?note=one&correlationId={correlationId}")).Value<string>("jobId")!);
         var second = await fixture.Result((await fixture.Post("/background-jobs/echo?note=two")).Value<string>("jobId")!);
 
-        Assert.Equal(correlationId, first.Value<string>("correlationId"));
-        Assert.NotEqual(first.Value<string>("scopeId"), second.Value<string>("scopeId"));
+        Assert.Equal(correlationId, first.Value<string>("CorrelationId"));
+        Assert.NotEqual(first.Value<string>("ScopeId"), second.Value<string>("ScopeId"));
     }
 
     [Fact]
@@ -37,7 +37,7 @@ public class BackgroundJobTests(BackgroundJobsFixture fixture)
 
         var job = await fixture.Result(jobId);
         var continuation = await fixture.Result(continuationId);
-        Assert.True(continuation.Value<DateTime>("startedAt") >= job.Value<DateTime>("endedAt"));
+        Assert.True(continuation.Value<DateTime>("StartedAt") >= job.Value<DateTime>("EndedAt"));
     }
 
     [Fact]
@@ -45,7 +45,17 @@ public class BackgroundJobTests(BackgroundJobsFixture fixture)
     {
         var jobIds = (await fixture.Post("/background-jobs/queued?note=a&note=b"))["jobIds"]!.Values<string>().ToList();
 
-        Assert.Equal(["a", "b"], await Task.WhenAll(jobIds.Select(async id => (await fixture.Result(id!)).Value<string>("note")!)));
+        Assert.Equal(["a", "b"], await Task.WhenAll(jobIds.Select(async id => (await fixture.Result(id!)).Value<string>("Note")!)));
+    }
+
+    [Fact]
+    public async Task ApiJob_TurnsABadRequestIntoItsErrorResponse()
+    {
+        var done = await fixture.Result((await fixture.Post("/background-jobs/api?note=ok")).Value<string>("jobId")!);
+        var refused = await fixture.Result((await fixture.Post("/background-jobs/api?note=fail")).Value<string>("jobId")!);
+
+        Assert.Equal("ok", done.Value<string>("Note"));
+        Assert.Equal("The sample API job was asked to fail.", refused.Value<string>("Message"));
     }
 
     [Fact]
@@ -58,9 +68,9 @@ public class BackgroundJobTests(BackgroundJobsFixture fixture)
     public async Task SemaphoreOfOne_KeepsTwoJobsFromOverlapping()
     {
         var jobIds = (await fixture.Post("/background-jobs/throttled?kind=semaphore&count=2"))["jobIds"]!.Values<string>().ToList();
-        var runs = (await Task.WhenAll(jobIds.Select(id => fixture.Result(id!)))).OrderBy(r => r.Value<DateTime>("startedAt")).ToList();
+        var runs = (await Task.WhenAll(jobIds.Select(id => fixture.Result(id!)))).OrderBy(r => r.Value<DateTime>("StartedAt")).ToList();
 
-        Assert.True(runs[1].Value<DateTime>("startedAt") >= runs[0].Value<DateTime>("endedAt"));
+        Assert.True(runs[1].Value<DateTime>("StartedAt") >= runs[0].Value<DateTime>("EndedAt"));
     }
 
     [Fact]
@@ -70,8 +80,8 @@ public class BackgroundJobTests(BackgroundJobsFixture fixture)
         var items = await Task.WhenAll(batch["jobIds"]!.Values<string>().Select(id => fixture.Result(id!)));
         var continuation = await fixture.Result(batch.Value<string>("continuationId")!);
 
-        Assert.All(items, item => Assert.True(continuation.Value<DateTime>("startedAt") >= item.Value<DateTime>("endedAt")));
-        Assert.Equal(["item 1", "item 2", "item 3"], items.Select(i => i.Value<string>("note")));
+        Assert.All(items, item => Assert.True(continuation.Value<DateTime>("StartedAt") >= item.Value<DateTime>("EndedAt")));
+        Assert.Equal(["item 1", "item 2", "item 3"], items.Select(i => i.Value<string>("Note")));
     }
 
     [Fact]
@@ -83,12 +93,13 @@ public class BackgroundJobTests(BackgroundJobsFixture fixture)
     }
 
     [Fact]
-    public async Task Scrape_ReadsTheHangfireGauges()
+    public async Task Scrape_ReadsTheHangfireGaugesAndTheRunnersCounters()
     {
+        await fixture.Result((await fixture.Post("/background-jobs/echo?note=counted")).Value<string>("jobId")!);
         var metrics = await fixture.Client.GetStringAsync("/background-jobs/metrics");
 
         Assert.Contains("hangfire_current_workers 5", metrics);
-        Assert.Contains("hangfire_current_recurring", metrics);
+        Assert.Contains("hangfire_background_jobs_success_count{background_job=\"SampleJobInfo\"}", metrics);
     }
 
     private async Task<HttpStatusCode> Dashboard(string? credentials)
