@@ -31,6 +31,7 @@ builder.AddSampleCommunication();
 builder.AddSamplePrinting();
 builder.AddSampleRateLimiting();
 builder.AddSampleMessageQueue();
+builder.AddSampleBackgroundJobs();
 
 var app = builder.Build();
 
@@ -38,6 +39,7 @@ app.UseTrustedForwardedHeaders();
 app.UseSampleObservability();
 app.UseSampleRateLimiting();
 app.UseSampleAuthentication();
+app.UseSampleBackgroundJobs();
 app.MapControllers();
 app.MapDeprecatedEndpointsPage();
 app.UseSampleCache();

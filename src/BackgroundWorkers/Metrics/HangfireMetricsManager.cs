@@ -1,6 +1,5 @@
 using Weltetor.Wildcat.Shared.Metrics;
 using Weltetor.Wildcat.Shared.Metrics.Gauges;
-using Prometheus;
 
 namespace Weltetor.Wildcat.Shared.BackgroundWorkers.Metrics;
 
