@@ -2,6 +2,11 @@ using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
+using Xunit;
+
+// Every host of the sample service configures Hangfire, whose configuration is process-wide: the test classes
+// run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Weltetor.Wildcat.Shared.Tests;
 

@@ -18,7 +18,7 @@ public class BackgroundJobsCollection : ICollectionFixture<BackgroundJobsFixture
     public const string Name = "Background jobs";
 }
 
-public class BackgroundJobsFixture : WebApplicationFactory<Program>
+public class BackgroundJobsFixture : SampleServiceFactory
 {
     private readonly string _serviceName = "sample-service-jobs-" + Guid.NewGuid().ToString("N")[..8];
 
