@@ -11,16 +11,21 @@ using Weltetor.Wildcat.Shared.MongoDb;
 using Weltetor.Wildcat.Shared.MongoDb.Abstractions;
 using Weltetor.Wildcat.Shared.MongoDb.Extensions;
 using Weltetor.Wildcat.Shared.MongoDb.Migrations;
+using Weltetor.Wildcat.Shared.MongoDb.Services.Permissions;
+using Weltetor.Wildcat.Shared.Authentication.HttpContexts;
 using Weltetor.Wildcat.Shared.Services;
+using Weltetor.Wildcat.Shared.Services.Permissions;
+using Weltetor.Wildcat.Shared.Warmup;
+using Weltetor.Wildcat.Shared.Warmup.Steps;
 using Weltetor.Wildcat.Shared.ValueObjects;
 
 namespace SampleService;
 
 /// <summary>
-/// Joins the MongoDB layer: AddMongoDb with the sample's model set (one collection, one view), its
-/// migration, archive-model provider and change consumer. The container wiring is always made, it
-/// opens no connection; the parts that talk to a server (change-stream watcher, /mongo endpoints)
-/// only when "MongoDb:Enabled" is true.
+/// Joins the MongoDB layer: AddMongoDb with the sample's model set (one collection, one view, the
+/// permission views), its migrations, archive-model provider and change consumer. The container wiring
+/// is always made, it opens no connection; the parts that talk to a server (warm-up step, change-stream
+/// watcher, permission checks, /mongo endpoints) only when "MongoDb:Enabled" is true.
 /// </summary>
 public static class SampleMongoDb
 {
@@ -35,6 +40,8 @@ public static class SampleMongoDb
             return;
         }
 
+        container.RegisterType<MongoDbWarmupStep>().As<IWarmupStep>().SingleInstance();
+        container.AddPermissions<HttpContextService>();
         container.Register(c => c.Resolve<IMongoDbManager>().GetMongoClient()).As<IMongoClient>().SingleInstance();
         container.RegisterType<SampleChangeConsumer>().As<IMongoDbChangeConsumerService>().SingleInstance();
         container.RegisterType<MongoDbWatchService>().As<IHostedService>()
@@ -59,6 +66,19 @@ public static class SampleMongoDb
         });
         // Reads the notes back through the view.
         app.MapGet("/mongo/notes", (IMongoDBView<SampleNoteSummary> view, CancellationToken cancellationToken) => view.ToListAsync(null, 100, cancellationToken));
+        // Checks the caller (bearer token or Access-Token) for a permission at a tenant, an outlet (with an optional
+        // PIN override) or both, through the permission views.
+        app.MapGet("/mongo/permissions", async (Guid permissionId, Guid? tenantId, Guid? outletId, string? pin, IPermissionService permissionService, CancellationToken cancellationToken) =>
+        {
+            IBasePermission command = (tenantId, outletId) switch
+            {
+                ({ } tenant, { } outlet) => new SampleOutletTenantPermission(outlet, tenant),
+                ({ } tenant, null) => new SampleTenantPermission(tenant),
+                _ => new SampleOutletPermission(outletId ?? Guid.Empty, pin),
+            };
+            var result = await permissionService.CheckPermissionAsync(command, permissionId, "No permission for this action", cancellationToken);
+            return new { identityUserId = result.PermissionUser?.IdentityUserId, tenantUserId = result.TenantUser?.Id, outletId = result.Outlet?.Id };
+        });
     }
 }
 
@@ -110,6 +130,32 @@ public class SampleMongoDbModels : IMongoDbModels
     {
         await mongoDbModelRegister.RegisterLibraryModelAsync<SampleNote>(false, false, cancellationToken);
         await mongoDbModelRegister.RegisterViewModelAsync<SampleNoteSummary>(cancellationToken);
+        await mongoDbModelRegister.RegisterPermissionModels(cancellationToken);
+    }
+}
+
+public record SampleTenantPermission(Guid TenantId) : ITenantPermission;
+
+public record SampleOutletPermission(Guid OutletId, string? PinOverride) : IPinPermission;
+
+public record SampleOutletTenantPermission(Guid OutletId, Guid TenantId) : IOutletPermission, ITenantPermission;
+
+/// <summary>
+/// Creates (or, when their version is old, rebuilds) the permission views over the user, tenant-user, outlet,
+/// permission-group and API-token collections; the user view first, since the other two look it up.
+/// </summary>
+public class SamplePermissionViewsMigration : MongoDbMigration
+{
+    public override string Name => "SamplePermissionViews";
+    public override bool IsSingle => false;
+    public override SortPosition Position => new(1);
+    public override bool RunAsync => false;
+
+    public override async Task ExecuteAsync(MongoDbMigrationManager mongoDbMigrationManager, MongoDbMigrationData mongoDbMigrationData, CancellationToken cancellationToken)
+    {
+        await MongoDbPermissionUser.CreateView(mongoDbMigrationManager, cancellationToken);
+        await MongoDbPermissionApiToken.CreateView(mongoDbMigrationManager, cancellationToken);
+        await MongoDbPermissionPinUser.CreateView(mongoDbMigrationManager, cancellationToken);
     }
 }
 
