@@ -215,7 +215,7 @@ public sealed class MongoDbStandInServer : IDisposable
         }
         catch (Exception ex)
         {
-            return new BsonDocument { { "ok", 0.0 }, { "errmsg", ex.Message }, { "code", 8000 }, { "codeName", "InternalError" } };
+            return new BsonDocument { { "ok", 0.0 }, { "errmsg", ex.ToString() }, { "code", 8000 }, { "codeName", "InternalError" } };
         }
     }
 
@@ -681,15 +681,20 @@ public sealed class MongoDbStandInServer : IDisposable
                 var after = copy.FirstOrDefault(i => Bson.Key(i["_id"]) == key);
                 var index = collection.Documents.FindIndex(i => Bson.Key(i["_id"]) == key);
                 var before = index >= 0 ? collection.Documents[index] : null;
-                if (after == null && index >= 0)
+                if (after == null && before == null)
+                {
+                    continue;
+                }
+
+                if (after == null)
                 {
                     collection.Documents.RemoveAt(index);
                 }
-                else if (after != null && index >= 0)
+                else if (index >= 0)
                 {
                     collection.Documents[index] = after;
                 }
-                else if (after != null)
+                else
                 {
                     collection.Documents.Add(after);
                 }
