@@ -215,7 +215,7 @@ public sealed class MongoDbStandInServer : IDisposable
         }
         catch (Exception ex)
         {
-            return new BsonDocument { { "ok", 0.0 }, { "errmsg", ex.ToString() }, { "code", 8000 }, { "codeName", "InternalError" } };
+            return new BsonDocument { { "ok", 0.0 }, { "errmsg", ex.Message }, { "code", 8000 }, { "codeName", "InternalError" } };
         }
     }
 

@@ -136,6 +136,7 @@ public class MongoDbServerJobsTests(MongoDbStandInFixture fixture)
         Assert.Equal("through the view", (await view.FirstOrDefaultAsync(i => i.Id == id, None))!.Text);
         Assert.Equal(1, await view.CountAsync(i => i.Id == id, None));
         Assert.True(await view.AnyAsync(i => i.Text == "through the view", None));
+        Assert.Contains("through the view", await view.DistinctAsync<string>("Text", Builders<SampleNoteSummary>.Filter.Eq(i => i.Id, id), None));
 
         var json = scope.ServiceProvider.GetRequiredService<IMongoDbConnection>().GetJson("SampleNote");
         var document = await json.FirstOrDefaultAsync(i => i["Id"] == (object)id.ToString(), None);
