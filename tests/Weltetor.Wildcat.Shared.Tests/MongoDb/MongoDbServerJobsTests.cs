@@ -62,6 +62,8 @@ public class MongoDbServerJobsTests(MongoDbStandInFixture fixture)
             Assert.Equal(0, await notes.UpdateAsync(b, None));
             Assert.Equal(1, await notes.UpdateAsync(new SampleNote(a.Id, "a2", a.Created), None));
             Assert.Equal(1, await notes.SetMetadataTagAsync(i => i.Id == a.Id, "colour", "red", None));
+            Assert.Equal(1, await notes.SetMetadataTagAsync(i => i.Id == a.Id, "size", "L", None));
+            Assert.Equal(1, await notes.RemovePropertyAsync(i => i.Id == a.Id, "_metadata.Tags.size", None));
             Assert.Equal(1, await notes.SynchronizeAsync(new SampleNote(a.Id, "a3", a.Created), None));
             Assert.Equal(1, await notes.UpdateMetadataAsync(i => i.Id == a.Id, "Source", JsonValue.Create("test"), None));
             Assert.Equal(1, await notes.SetPropertyAsync(i => i.Id == a.Id, i => i.Text, "a4", None));
@@ -74,6 +76,7 @@ public class MongoDbServerJobsTests(MongoDbStandInFixture fixture)
         var read = await ReadAsync(a.Id);
         Assert.Equal("a4", read!.Text);
         Assert.Equal("red", read.ArchiveMetadata.Tags["colour"]);
+        Assert.False(read.ArchiveMetadata.Tags.ContainsKey("size"));
         Assert.Equal("test", (string)read.ArchiveMetadata.Data["Source"]!);
         Assert.Null(await ReadAsync(b.Id));
     }
