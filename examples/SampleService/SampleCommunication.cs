@@ -29,6 +29,8 @@ using Weltetor.Wildcat.Shared.Communication.StarCloud.V1.StarCloudPrints;
 using Weltetor.Wildcat.Shared.Communication.StarCloud.V1.StarCloudPrints.V0;
 using Weltetor.Wildcat.Shared.Communication.User.V1.Companies;
 using Weltetor.Wildcat.Shared.Communication.User.V1.Customers;
+using Weltetor.Wildcat.Shared.Communication.User.V1.TenantUsers;
+using Weltetor.Wildcat.Shared.Communication.User.V1.TenantUsers.V0.Commands;
 using Weltetor.Wildcat.Shared.Communication.Voucher.V1.VoucherBases;
 using Weltetor.Wildcat.Shared.Enums;
 using Weltetor.Wildcat.Shared.Services;
@@ -79,6 +81,7 @@ public static class SampleCommunication
         s.AddSingleton<IStarCloudPrintClient, StarCloudPrintClient>();
         s.AddSingleton<ICompanyClient, CompanyClient>();
         s.AddSingleton<ICustomerClient, CustomerClient>();
+        s.AddSingleton<ITenantUserClient, TenantUserClient>();
         s.AddSingleton<IVoucherBasesClient, VoucherBasesClient>();
     }
 
@@ -114,6 +117,7 @@ public static class SampleCommunication
                 ["starCloudPrint"] = async () => await C<IStarCloudPrintClient>().CreateStarCloudPrintAsync(outlet, id, new List<PrintModel> { new() { Type = "receipt" } }, x, ct),
                 ["company"] = async () => await C<ICompanyClient>().CreateCompanyAsync(tenant, "Sample AB", "556000-0000", new EmailAddress("invoice@sample.se"), new GeneralAddress("Storgatan 1", "11122", "Stockholm", "SE"), "SE", "sample.se", "+4681234567", null, null, null, false, x, ct),
                 ["customer"] = async () => await C<ICustomerClient>().CreateCustomerAsync("Ada", "Lovelace", "ada@sample.se", "sv", "+46701234567", null, false, x, ct),
+                ["tenantUser"] = async () => await C<ITenantUserClient>().CreateTenantUserAsync(tenant, "Ada", "Lovelace", "ada@sample.se", "secret", "19151210-0000", false, new List<PermissionModel> { new(outlet, id) }, new List<AuthenticationModel>(), null, null, x, ct),
                 ["voucherBases"] = async () => await C<IVoucherBasesClient>().CreateVoucher(outlet, id, x, ct),
             };
             var results = new Dictionary<string, object?>();

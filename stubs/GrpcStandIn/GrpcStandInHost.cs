@@ -62,6 +62,7 @@ public static class GrpcStandInHost
         app.MapGrpcService<StarCloudPrintService>();
         app.MapGrpcService<CompanyService>();
         app.MapGrpcService<CustomerService>();
+        app.MapGrpcService<TenantUserService>();
         app.MapGrpcService<VoucherBasesService>();
         return app;
     }

@@ -20,6 +20,9 @@ using Weltetor.Wildcat.Shared.Communication.User.V1.Customers.V0;
 using Weltetor.Wildcat.Shared.Communication.User.V1.Customers.V0.Commands.AssignGuestGroup;
 using Weltetor.Wildcat.Shared.Communication.User.V1.Customers.V0.Commands.Create;
 using Weltetor.Wildcat.Shared.Communication.User.V1.Customers.V0.Queries.DetailListByTenant;
+using Weltetor.Wildcat.Shared.Communication.User.V1.TenantUsers;
+using Weltetor.Wildcat.Shared.Communication.User.V1.TenantUsers.V0;
+using Weltetor.Wildcat.Shared.Communication.User.V1.TenantUsers.V0.Commands.Create;
 using Weltetor.Wildcat.Shared.Communication;
 using Weltetor.Wildcat.Shared.Communication.Voucher.V1.VoucherBases;
 using Weltetor.Wildcat.Shared.Communication.Voucher.V1.VoucherBases.V0;
@@ -35,6 +38,7 @@ using Weltetor.Wildcat.Shared.Communication.Voucher.V1.VoucherBases.V0.Queries.S
 using Weltetor.Wildcat.Shared.Communication.Voucher.V1.VoucherBases.V0.Queries.Summation.PaymentMethod;
 using Weltetor.Wildcat.Shared.Enums;
 using Weltetor.Wildcat.Shared.Extensions;
+using Weltetor.Wildcat.Shared.ValueObjects;
 
 namespace GrpcStandIn;
 
@@ -97,6 +101,19 @@ public class CustomerService : ICustomerService
     // No customers are kept here.
     public ValueTask<DetailListCustomersByTenantIdQueryResponse> DetailListCustomersByTenantIdAsync(DetailListCustomersByTenantIdQuery query, CallContext context = default)
         => ValueTask.FromResult(new DetailListCustomersByTenantIdQueryResponse(new List<CustomerModel>(), new PagedResponseMetadataModel { Offset = query.Offset }));
+}
+
+public class TenantUserService : ITenantUserService
+{
+    // The user as asked for: its permissions become permission groups, its authentications are kept.
+    public ValueTask<CreateTenantUserCommandResponse> CreateTenantUserAsync(CreateTenantUserCommand command, CallContext context = default)
+        => ValueTask.FromResult(new CreateTenantUserCommandResponse(new TenantUserModel($"{command.TenantId}:{command.Email}".ToDeterministicGuid(), command.TenantId,
+            DateTime.UtcNow, DateTime.UtcNow, null, new EmailAddress(command.Email), new PersonalName(command.FirstName, command.LastName), command.SSN,
+            command.ReceiveBroadcastEmails, false, command.IntegrationId, command.IntegrationType, null, null,
+            (command.Authentications ?? new()).Select(a => new TenantUserAuthenticationModel(Guid.NewGuid(), a.AuthenticationType, a.Authentication, DateTime.UtcNow, DateTime.UtcNow)).ToList(),
+            new List<TenantUserOutletModel>(),
+            (command.Permissions ?? new()).Select(p => new TenantUserPermissionGroupModel(Guid.NewGuid(), p.PermissionGroupId, p.OutletId, DateTime.UtcNow, DateTime.UtcNow)).ToList(),
+            new List<TenantUserProductFavouriteModel>(), false)));
 }
 
 public class VoucherBasesService : IVoucherBasesService

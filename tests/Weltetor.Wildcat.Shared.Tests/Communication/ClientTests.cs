@@ -12,6 +12,8 @@ using Weltetor.Wildcat.Shared.Communication.Reservation.V1.Notifications.Queries
 using Weltetor.Wildcat.Shared.Communication.StarCloud.V1.StarCloudPrints;
 using Weltetor.Wildcat.Shared.Communication.StarCloud.V1.StarCloudPrints.V0;
 using Weltetor.Wildcat.Shared.Communication.User.V1.Companies;
+using Weltetor.Wildcat.Shared.Communication.User.V1.TenantUsers;
+using Weltetor.Wildcat.Shared.Communication.User.V1.TenantUsers.V0.Commands;
 using Weltetor.Wildcat.Shared.Communication.Voucher.V1.VoucherBases;
 using Weltetor.Wildcat.Shared.Enums;
 using Weltetor.Wildcat.Shared.ValueObjects;
@@ -119,6 +121,18 @@ public class ClientTests(GrpcStandInFixture standIn) : IClassFixture<GrpcStandIn
             new GeneralAddress("Storgatan 1", "11122", "Stockholm", "SE"), "SE", "acme.se", "+4681234567", null, null, null, false, Correlation(_correlationId), default);
         Assert.Equal(("Acme AB", "Stockholm"), (response.Company.CompanyName, response.Company.InvoiceAddress.City));
         AssertHeaders("CreateCompanyAsync");
+    }
+
+    [Fact]
+    public async Task User_tenant_user()
+    {
+        var client = new TenantUserClient(Options<Comm.User.ClientOptions>(standIn.Url), Logger);
+        Guid outletId = Guid.NewGuid(), groupId = Guid.NewGuid();
+        var response = await client.CreateTenantUserAsync(Guid.NewGuid(), "Ada", "Lovelace", "ada@acme.se", "secret", "19151210-0000", false,
+            new List<PermissionModel> { new(outletId, groupId) }, new List<AuthenticationModel>(), null, null, Correlation(_correlationId), default);
+        var group = Assert.Single(response.TenantUser.PermissionGroups);
+        Assert.Equal(("ada@acme.se", groupId, outletId), (response.TenantUser.Email.ToString(), group.PermissionGroupId, group.OutletId!.Value));
+        AssertHeaders("CreateTenantUserAsync");
     }
 
     [Fact]
