@@ -31,6 +31,7 @@ builder.AddSampleCommunication();
 builder.AddSamplePrinting();
 builder.AddSampleRateLimiting();
 builder.AddSampleMessageQueue();
+builder.AddSampleAuditLogs();
 builder.AddSampleBackgroundJobs();
 
 var app = builder.Build();
@@ -48,6 +49,7 @@ app.MapSamplePrinting();
 app.UseSampleMongoDb();
 app.MapSampleLocking();
 app.UseSampleMessageQueue();
+app.MapSampleAuditLogs();
 // Shows the client address and scheme as the forwarded-headers middleware left them.
 app.MapGet("/whoami", (HttpContext context) => new { remoteIp = context.Connection.RemoteIpAddress?.ToString(), scheme = context.Request.Scheme });
 

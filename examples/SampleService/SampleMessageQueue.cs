@@ -121,7 +121,7 @@ public class SampleMessageQueueTopicsService : IMessageQueueTopicsService
 
     public Guid SharedMigrationLockId { get; } = Guid.Parse("5c0f4d0e-2f55-4a52-9d0a-6a1b8e7e4a11");
 
-    public IEnumerable<string> GetTopics() => [EventsTopicName, OrderedTopicName];
+    public IEnumerable<string> GetTopics() => [EventsTopicName, OrderedTopicName, Topics.AuditLog];
 
     public IEnumerable<IReadOnlyCollection<string>> GetSubscriptionTopics(IReadOnlyCollection<ITopic> topics)
     {
@@ -191,6 +191,10 @@ public class SampleMessageQueueConsumerService : IMessageQueueConsumerService
         if (envelope.Version != _expectedVersion)
             throw new VersionException(_expectedVersion, envelope.Version, $"{envelope.TypeName} {envelope.Version} is not {_expectedVersion}");
 
+        // A key starting with "fail-once" fails its first handling: the message goes to the failbox and is retried.
+        if (envelope.GetData<InvalidateCacheEvent>().SelectMany(i => i.Keys ?? []).Any(i => i.StartsWith("fail-once") && _received.FailOnce(i)))
+            throw new InvalidOperationException("The sample's handler fails once for this key");
+
         foreach (var item in envelope.GetData<InvalidateCacheEvent>())
             _received.Add(new SampleReceivedMessage(envelope.Topic, envelope.Partition, envelope.TypeName, item.Keys ?? []));
 
@@ -227,7 +231,8 @@ public class SampleMessageConsumeJobContext : IMessageConsumeJobContext
         return this;
     }
 
-    public Guid? GetJobId() => null;
+    // The message's own id: the job filter locks on it (IBackgroundJobInfo disallows concurrent runs by default).
+    public Guid? GetJobId() => Guid.TryParse(Payload.Key, out var id) ? id : null;
 
     public string GetSemaphoreId() => null!;
 
@@ -286,8 +291,11 @@ public record SampleReceivedMessage(string Topic, int Partition, string Type, IR
 public class SampleReceivedMessages
 {
     private readonly ConcurrentQueue<SampleReceivedMessage> _messages = new();
+    private readonly ConcurrentDictionary<string, bool> _failed = new();
 
     public IReadOnlyCollection<SampleReceivedMessage> All => _messages.ToArray();
 
     public void Add(SampleReceivedMessage message) => _messages.Enqueue(message);
+
+    public bool FailOnce(string key) => _failed.TryAdd(key, true);
 }

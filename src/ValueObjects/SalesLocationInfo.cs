@@ -8,6 +8,7 @@ namespace Weltetor.Wildcat.Shared.ValueObjects
     /// type still reads as the base type.
     /// </summary>
     [ProtoContract(IgnoreUnknownSubTypes = true)]
+    [ProtoInclude(100, typeof(SalesLocationInfoWithName))]
     public class SalesLocationInfo : ValueObject<SalesLocationInfo>
     {
         [Newtonsoft.Json.JsonConstructor]
@@ -75,7 +76,8 @@ namespace Weltetor.Wildcat.Shared.ValueObjects
         protected SalesLocationInfoWithName() { }
 
         /// <summary>
-        /// Tag 101 keeps the derived member apart from the base tags 1 and 2.
+        /// Tag 101 keeps the derived member apart from the base tags 1 and 2; the base carries this
+        /// type in its member 100.
         /// </summary>
         [ProtoMember(101)]
         public string Name { get; private set; }
