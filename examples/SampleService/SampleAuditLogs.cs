@@ -40,7 +40,7 @@ public static class SampleAuditLogs
             return new { sent = result.MessagesProcessed };
         });
 
-        app.MapGet("/auditlogs", (SampleReceivedAuditLogs received) => received.All.Select(i => new { type = i.GetType().Name, item = i }));
+        app.MapGet("/auditlogs", (SampleReceivedAuditLogs received) => received.All.Select(i => new { type = i.GetType().Name, item = (object)i }));
     }
 
     /// <summary>
