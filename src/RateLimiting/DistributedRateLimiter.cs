@@ -48,56 +48,10 @@ namespace Weltetor.Wildcat.Shared.RateLimiting
                 return new(true, 0, "none");
             }
 
-            RateLimitDecision decision;
-            var degraded = false;
-
-            // The lock is released before awaiting, so concurrent callers may all try Redis just
-            // before the retry window opens.
-            lock (_sync)
-            {
-                degraded = _time.GetUtcNow() < _retryAt;
-            }
-
-            if (!degraded)
-            {
-                try
-                {
-                    // WaitAsync abandons the wait after the timeout but does not cancel the script
-                    // already sent to Redis.
-                    decision = await _store.AcquireAsync(key, policy, cancellationToken)
-                        .WaitAsync(
-                            TimeSpan.FromMilliseconds(_options.RedisTimeoutMilliseconds),
-                            cancellationToken);
-                }
-                catch (Exception exception) when (exception is RedisException or TimeoutException)
-                {
-                    // A caller's cancellation surfacing as a timeout is rethrown rather than
-                    // treated as a Redis outage.
-                    cancellationToken.ThrowIfCancellationRequested();
-
-                    lock (_sync)
-                    {
-                        // Only the first failure per retry window logs, counts and extends the
-                        // window, so an outage produces one warning per window.
-                        if (_time.GetUtcNow() >= _retryAt)
-                        {
-                            _retryAt = _time.GetUtcNow().AddSeconds(_options.RedisRetrySeconds);
-                            _metrics.RedisFailed();
-                            _logger.Warning(
-                                exception,
-                                "Rate limiting Redis is unavailable for {RateLimitNamespace}; using {FailureMode}",
-                                _options.Namespace,
-                                _options.FailureMode);
-                        }
-                    }
-
-                    decision = AcquireDegraded(key, policyName);
-                }
-            }
-            else
-            {
-                decision = AcquireDegraded(key, policyName);
-            }
+            var decision = await StoreAsync(
+                ct => _store.AcquireAsync(key, policy, ct),
+                () => AcquireDegraded(key, policyName),
+                cancellationToken);
 
             var outcome = decision.Allowed ? "allowed" : policy.Enforce ? "rejected" : "would_reject";
             _logger.Debug("Rate limit admission {BucketKey} {Policy} {Outcome} {Backend}", key, policyName, outcome, decision.Backend);
@@ -198,10 +152,12 @@ namespace Weltetor.Wildcat.Shared.RateLimiting
         private string Prefix => $"{_options.Namespace}:rate-limit:v1:";
 
         /// <summary>
-        /// The store call of <see cref="AcquireAsync"/> with its timeout and retry window, for the batch.
+        /// A store call with its timeout and retry window; while Redis is unavailable the degraded answer is used.
         /// </summary>
         private async Task<T> StoreAsync<T>(Func<CancellationToken, Task<T>> call, Func<T> degraded, CancellationToken cancellationToken)
         {
+            // The lock is released before awaiting, so concurrent callers may all try Redis just
+            // before the retry window opens.
             lock (_sync)
             {
                 if (_time.GetUtcNow() < _retryAt)
@@ -212,6 +168,8 @@ namespace Weltetor.Wildcat.Shared.RateLimiting
 
             try
             {
+                // WaitAsync abandons the wait after the timeout but does not cancel the script
+                // already sent to Redis.
                 return await call(cancellationToken)
                     .WaitAsync(
                         TimeSpan.FromMilliseconds(_options.RedisTimeoutMilliseconds),
@@ -219,10 +177,14 @@ namespace Weltetor.Wildcat.Shared.RateLimiting
             }
             catch (Exception exception) when (exception is RedisException or TimeoutException)
             {
+                // A caller's cancellation surfacing as a timeout is rethrown rather than
+                // treated as a Redis outage.
                 cancellationToken.ThrowIfCancellationRequested();
 
                 lock (_sync)
                 {
+                    // Only the first failure per retry window logs, counts and extends the
+                    // window, so an outage produces one warning per window.
                     if (_time.GetUtcNow() >= _retryAt)
                     {
                         _retryAt = _time.GetUtcNow().AddSeconds(_options.RedisRetrySeconds);
