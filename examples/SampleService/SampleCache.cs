@@ -218,6 +218,20 @@ namespace SampleService.Cache
         }
     }
 
+    /// <summary>Names the cache keys under which the repository's cached methods keep a saved item.</summary>
+    public class SampleItemKeyFetcher : ICacheKeyFetcher
+    {
+        public IEnumerable<Type> GetEntityTypes() => [typeof(SampleItem)];
+
+        public async IAsyncEnumerable<string> GetKeysForType(IEntity updatedEntity,
+            [System.Runtime.CompilerServices.EnumeratorCancellation] CancellationToken cancellationToken = default)
+        {
+            yield return $"item:{updatedEntity.Id}";
+            yield return $"dto:{updatedEntity.Id}";
+            yield return "all";
+        }
+    }
+
     /// <summary>Names the item cache keys an archived item invalidates.</summary>
     public class SampleItemArchiveKeyFetcher : IArchiveCacheKeyFetcher
     {

@@ -118,7 +118,7 @@ public static class SampleCommunication
                 ["company"] = async () => await C<ICompanyClient>().CreateCompanyAsync(tenant, "Sample AB", "556000-0000", new EmailAddress("invoice@sample.se"), new GeneralAddress("Storgatan 1", "11122", "Stockholm", "SE"), "SE", "sample.se", "+4681234567", null, null, null, false, x, ct),
                 ["customer"] = async () => await C<ICustomerClient>().CreateCustomerAsync("Ada", "Lovelace", "ada@sample.se", "sv", "+46701234567", null, false, x, ct),
                 ["tenantUser"] = async () => await C<ITenantUserClient>().CreateTenantUserAsync(tenant, "Ada", "Lovelace", "ada@sample.se", "secret", "19151210-0000", false, new List<PermissionModel> { new(outlet, id) }, new List<AuthenticationModel>(), null, null, x, ct),
-                ["voucherBases"] = async () => await C<IVoucherBasesClient>().CreateVoucher(outlet, id, x, ct),
+                ["voucherBases"] = async () => await C<IVoucherBasesClient>().CreateVoucher(id, outlet, x, ct),
             };
             var results = new Dictionary<string, object?>();
             foreach (var (name, call) in calls)

@@ -22,5 +22,12 @@ public enum ProductTypes
   [Display(Name = "MPS Gift Card")]
   MpsGiftCard = 9,
   [Display(Name = "Stammy Wallet")]
-  StammyWallet = 10
+  StammyWallet = 10,
+  Deposit = 11,
+  Charity = 12,
+  VoucherOutdoors = 13,
+  VoucherIndoors = 14,
+  VoucherIndoorsOutdoors = 15,
+  MealGiftCard = 16,
+  SportsGiftCard = 17
 }

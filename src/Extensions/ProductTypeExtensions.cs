@@ -10,9 +10,11 @@ public static class ProductTypeExtensions
     /// <returns></returns>
     public static bool IsSystemProductType(this ProductTypes type)
     {
-        // This version's ProductTypes has no system product types (Deposit, Charity, the vouchers).
         return type switch
         {
+            ProductTypes.Deposit or ProductTypes.Charity or
+                ProductTypes.VoucherOutdoors or ProductTypes.VoucherIndoors or ProductTypes.VoucherIndoorsOutdoors
+                => true,
             _ => false,
         };
     }
@@ -23,7 +25,7 @@ public static class ProductTypeExtensions
     /// <returns></returns>
     public static bool IsGiftCardProductType(this ProductTypes type)
     {
-        if (type is ProductTypes.GiftCard)
+        if (type is ProductTypes.GiftCard or ProductTypes.MealGiftCard or ProductTypes.SportsGiftCard)
         {
             return true;
         }

@@ -10,8 +10,6 @@ namespace Weltetor.Wildcat.Shared.ValueObjects;
 [ProtoContract]
 public class EmailAddress : ValueObject<EmailAddress>
 {
-    [JsonConstructor]
-    [System.Text.Json.Serialization.JsonConstructor]
     public EmailAddress(string email)
     {
         var trimmed = email?.Trim();
@@ -23,13 +21,21 @@ public class EmailAddress : ValueObject<EmailAddress>
         Email = trimmed;
     }
 
+    /// <summary>
+    /// Used by protobuf and JSON, which read back the address they wrote, <see cref="Unknown"/> included.
+    /// </summary>
+    [JsonConstructor]
+    [System.Text.Json.Serialization.JsonConstructor]
     private EmailAddress()
     {
     }
 
     public static EmailAddress Unknown => new() { Email = string.Empty };
 
-    [ProtoMember(1)] public string Email { get; private set; }
+    [ProtoMember(1)]
+    [JsonProperty]
+    [System.Text.Json.Serialization.JsonInclude]
+    public string Email { get; private set; }
 
     public static bool IsValidEmail(string? email)
     {

@@ -93,6 +93,22 @@ public class CacheJobTests(CacheSampleFactory factory) : IClassFixture<CacheSamp
         Assert.Equal(reads + 2, (await GetAsync($"/cache/items/{id}")).GetProperty("databaseReads").GetInt32());
     }
 
+    [Fact]
+    public async Task SavingAnItem_DropsItsOwnEntriesAndNoOtherItems()
+    {
+        var id = await CreateItemAsync("lingon");
+        var other = await CreateItemAsync("other");
+        await GetAsync($"/cache/items/{id}/dto");
+        var reads = (await GetAsync($"/cache/items/{other}/dto")).GetProperty("databaseReads").GetInt32();
+
+        await _client.PostAsJsonAsync("/cache/items", new { id, name = "lingon-renamed" });
+
+        var renamed = await GetAsync($"/cache/items/{id}/dto");
+        Assert.Equal("lingon-renamed", renamed.GetProperty("item").GetProperty("name").GetString());
+        Assert.Equal(reads + 1, renamed.GetProperty("databaseReads").GetInt32());
+        Assert.Equal(reads + 1, (await GetAsync($"/cache/items/{other}/dto")).GetProperty("databaseReads").GetInt32());
+    }
+
     private async Task<Guid> CreateItemAsync(string name)
     {
         var id = Guid.NewGuid();

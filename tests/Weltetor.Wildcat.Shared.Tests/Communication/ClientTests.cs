@@ -140,7 +140,7 @@ public class ClientTests(GrpcStandInFixture standIn) : IClassFixture<GrpcStandIn
     {
         IVoucherBasesClient client = new VoucherBasesClient(Options<Comm.Voucher.ClientOptions>(standIn.Url), Logger);
         Guid outletId = Guid.NewGuid(), voucherBasisId = Guid.NewGuid();
-        var response = await client.CreateVoucher(voucherBasisId: voucherBasisId, outletId: outletId, correlationIdProvider: Correlation(_correlationId), cancellationToken: default);
+        var response = await client.CreateVoucher(voucherBasisId, outletId, Correlation(_correlationId), default);
         Assert.Equal((outletId, voucherBasisId), (response.Voucher.OutletId, response.Voucher.BasisId!.Value));
         AssertHeaders("CreateVoucher");
     }

@@ -42,4 +42,13 @@ public class HelperRuleTests
         Assert.Equal(HttpStatusCode.BadRequest, StatusCode.FailedPrecondition.ToHttpStatusCode());
         Assert.Equal(HttpStatusCode.Unauthorized, StatusCode.Unauthenticated.ToHttpStatusCode());
     }
+
+    [Fact]
+    public void Product_types_tell_system_products_and_gift_cards()
+    {
+        Assert.True(ProductTypes.Deposit.IsSystemProductType());
+        Assert.True(ProductTypes.MealGiftCard.IsGiftCardProductType());
+        Assert.False(ProductTypes.Standard.IsSystemProductType());
+        Assert.False(ProductTypes.Standard.IsGiftCardProductType());
+    }
 }

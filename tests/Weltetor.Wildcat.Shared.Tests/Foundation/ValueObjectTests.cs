@@ -34,6 +34,9 @@ public class ValueObjectTests
         Assert.Equal(company, ProtoRoundTrip(company));
         Assert.Equal(company, JsonRoundTrip(company));
         Assert.Equal("kassa@krog.se", company.InvoiceEmail.Email);
+        var withoutInvoiceEmail = new CompanyInfo(Guid.NewGuid(), "Krog AB", null, GeneralAddress.Unknown, null!, null, null);
+        Assert.Equal(EmailAddress.Unknown, JsonRoundTrip(withoutInvoiceEmail).InvoiceEmail);
+        Assert.Equal(EmailAddress.Unknown, System.Text.Json.JsonSerializer.Deserialize<EmailAddress>(System.Text.Json.JsonSerializer.Serialize(EmailAddress.Unknown)));
         Assert.Equal(address, ProtoRoundTrip(address));
         Assert.Equal(new TelephoneNumber("+46701234567"), JsonRoundTrip(new TelephoneNumber("+46701234567")));
         Assert.Equal(new Password("hemligt"), ProtoRoundTrip(new Password("hemligt")));

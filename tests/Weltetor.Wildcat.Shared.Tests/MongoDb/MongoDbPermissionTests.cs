@@ -21,7 +21,7 @@ public class MongoDbPermissionTests(MongoDbStandInFixture fixture)
     private const string SampleAccessToken = "3f2b8c1d-6e4a-4b7f-9c0d-2a1e5f8b7c63";
     private static readonly Guid SampleTokenTenant = new("7e1d2c3b-4a59-4f68-8e7d-6c5b4a392817");
     private readonly Guid _p = Guid.NewGuid(), _t = Guid.NewGuid(), _outlet = Guid.NewGuid(), _group = Guid.NewGuid(), _manager = Guid.NewGuid();
-    private readonly Guid _apiTenantUser = Guid.NewGuid(), _apiOutlet = Guid.NewGuid();
+    private readonly Guid _apiTenantUser = Guid.NewGuid(), _apiOutlet = Guid.NewGuid(), _apiLogin = Guid.NewGuid();
     private readonly string _pin = Random.Shared.Next(100000, 999999).ToString();
 
     private static BsonDocument Document(params (string Name, BsonValue Value)[] fields)
@@ -61,7 +61,7 @@ public class MongoDbPermissionTests(MongoDbStandInFixture fixture)
             Document(("Id", _outlet.ToString()), ("TenantId", _t.ToString())), Document(("Id", _apiOutlet.ToString()), ("TenantId", SampleTokenTenant.ToString()))]);
         await database.GetCollection<BsonDocument>("PermissionGroup").InsertOneAsync(new BsonDocument
             { { "Id", _group.ToString() }, { "Name", "Managers" }, { "Permissions", new BsonArray { _p.ToString() } }, { "Type", 0 }, { "TenantId", _t.ToString() } });
-        await database.GetCollection<BsonDocument>("TenantUser").InsertOneAsync(TenantUser(_apiTenantUser, SampleTokenTenant, null, null, null, null));
+        await database.GetCollection<BsonDocument>("TenantUser").InsertOneAsync(TenantUser(_apiTenantUser, SampleTokenTenant, _apiLogin, null, _group, _apiOutlet));
         await database.GetCollection<BsonDocument>("ApiToken").DeleteManyAsync(new BsonDocument("AccessToken", SampleAccessToken));
         await database.GetCollection<BsonDocument>("ApiToken").InsertOneAsync(new BsonDocument
         {
@@ -69,6 +69,8 @@ public class MongoDbPermissionTests(MongoDbStandInFixture fixture)
             { "TenantId", SampleTokenTenant.ToString() }, { "IntegrationId", Guid.NewGuid().ToString() }, { "IntegrationType", 0 }, { "TenantUserId", _apiTenantUser.ToString() },
         });
 
+        // The API token's tenant user is linked to a login of its own.
+        await UserAsync(database, _apiLogin, "integration", null, null);
         return (await UserAsync(database, _manager, "manager", _pin, _group), await UserAsync(database, Guid.NewGuid(), "cashier", null, null));
     }
 
@@ -96,7 +98,7 @@ public class MongoDbPermissionTests(MongoDbStandInFixture fixture)
         Assert.Equal(_manager, (Guid)(await GrantedAsync($"outletId={_outlet}&pin={_pin}", ("Authorization", $"Bearer {cashier}")))["identityUserId"]!);
 
         var token = await GrantedAsync($"tenantId={SampleTokenTenant}", ("Access-Token", SampleAccessToken));
-        Assert.Equal(_apiTenantUser, (Guid)token["tenantUserId"]!);
+        Assert.Equal((_apiLogin, _apiTenantUser), ((Guid)token["identityUserId"]!, (Guid)token["tenantUserId"]!));
         Assert.Equal(_apiOutlet, (Guid)(await GrantedAsync($"tenantId={SampleTokenTenant}&outletId={_apiOutlet}", ("Access-Token", SampleAccessToken)))["outletId"]!);
     }
 

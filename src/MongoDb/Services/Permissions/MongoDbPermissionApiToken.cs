@@ -25,7 +25,7 @@ public class MongoDbPermissionApiToken(
     Guid integrationId,
     IntegrationTypes integrationType, 
     Weltetor.Wildcat.Shared.Services.Permissions.Dtos.PermissionTenantUser tenantUser,
-    MongoDbPermissionUser permissionCheckResult,
+    Weltetor.Wildcat.Shared.Services.Permissions.Dtos.PermissionUser permissionCheckResult,
     IReadOnlyCollection<Guid> outletIds) 
     : Weltetor.Wildcat.Shared.Services.Permissions.Dtos.PermissionApiToken(id, accessToken, isDisabled, name, outletId, tenantId, integrationId, integrationType, tenantUser, permissionCheckResult, outletIds)
 {

@@ -65,7 +65,7 @@ public interface IVoucherBasesClient
     /// <summary>
     /// Creates a voucher from the given voucher basis.
     /// </summary>
-    Task<CreateVoucherCommandResponse> CreateVoucher(Guid outletId, Guid voucherBasisId
+    Task<CreateVoucherCommandResponse> CreateVoucher(Guid voucherBasisId, Guid outletId
         , IXCorrelationIdProvider correlationIdProvider, CancellationToken cancellationToken);
 
     /// <summary>

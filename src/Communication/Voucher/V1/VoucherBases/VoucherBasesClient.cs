@@ -88,8 +88,8 @@ public class VoucherBasesClient : BaseClient, IVoucherBasesClient
     }
 
     public async Task<V0.Commands.CreateVoucher.CreateVoucherCommandResponse> CreateVoucher(
-        Guid outletId,
         Guid voucherBasisId,
+        Guid outletId,
         IXCorrelationIdProvider correlationIdProvider,
         CancellationToken cancellationToken)
     {
