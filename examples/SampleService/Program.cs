@@ -4,7 +4,6 @@ using SampleService;
 using Serilog;
 using Weltetor.Wildcat.Shared.Extensions;
 using Weltetor.Wildcat.Shared.Extensions.Deprecation;
-using SampleService;
 using Weltetor.Wildcat.Shared.Services;
 using Weltetor.Wildcat.Shared.Telemetry.Logging;
 

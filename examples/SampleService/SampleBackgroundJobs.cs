@@ -12,6 +12,9 @@ using Weltetor.Wildcat.Shared.BackgroundWorkers.ConfigurationOptions;
 using Weltetor.Wildcat.Shared.BackgroundWorkers.Extensions;
 using Weltetor.Wildcat.Shared.BackgroundWorkers.Models;
 using Weltetor.Wildcat.Shared.BackgroundWorkers.Models.BackgroundJobs;
+using Weltetor.Wildcat.Shared.Events.DirectEvents;
+using Weltetor.Wildcat.Shared.Events.DomainEvents;
+using Weltetor.Wildcat.Shared.Events.IntegrationEvents;
 using Weltetor.Wildcat.Shared.Exceptions;
 using Weltetor.Wildcat.Shared.Metrics;
 using Weltetor.Wildcat.Shared.Models;
@@ -49,6 +52,7 @@ public static class SampleBackgroundJobs
             container.RegisterHangfireWorker();
             container.RegisterType<SampleJobs>().InstancePerLifetimeScope();
             container.RegisterType<SampleJobScope>().InstancePerLifetimeScope();
+            container.RegisterType<SampleUnitOfWork>().As<IUnitOfWork>().InstancePerLifetimeScope();
         });
     }
 
@@ -146,6 +150,43 @@ public class SampleJobResponse
 {
     public string? Message { get; set; }
     public Guid? ErrorCode { get; set; }
+}
+
+/// <summary>
+/// The host's unit of work, as small as the API job runner needs: it keeps no data, and its save hands the direct
+/// events (the jobs' worker statuses) to the sample's <see cref="IDirectEventDispatcher"/>.
+/// </summary>
+public class SampleUnitOfWork(IDirectEventDispatcher directEventDispatcher) : IUnitOfWork
+{
+    private readonly List<IDomainEvent> _domainEvents = [];
+    private readonly List<IDirectEvent> _directEvents = [];
+    private readonly List<IIntegrationEvent> _integrationEvents = [];
+
+    public Guid Id { get; } = Guid.NewGuid();
+    public IEnumerable<IDomainEvent> DomainEvents => _domainEvents;
+    public IEnumerable<IDirectEvent> DirectEvents => _directEvents;
+    public IEnumerable<IIntegrationEvent> IntegrationEvents => _integrationEvents;
+
+    public T? GetDomainEvent<T>() where T : IDomainEvent => _domainEvents.OfType<T>().FirstOrDefault();
+    public List<T> GetDomainEvents<T>() where T : IDomainEvent => _domainEvents.OfType<T>().ToList();
+    public T? GetDirectEvent<T>() where T : IDirectEvent => _directEvents.OfType<T>().FirstOrDefault();
+    public List<T> GetDirectEvents<T>() where T : IDirectEvent => _directEvents.OfType<T>().ToList();
+    public T? GetIntegrationEvent<T>() where T : IIntegrationEvent => _integrationEvents.OfType<T>().FirstOrDefault();
+    public List<T> GetIntegrationEvents<T>() where T : IIntegrationEvent => _integrationEvents.OfType<T>().ToList();
+
+    public void AddDomainEvent(IDomainEvent eventItem) => _domainEvents.Add(eventItem);
+    public void AddDirectEvent(IDirectEvent eventItem) => _directEvents.Add(eventItem);
+    public void AddIntegrationEvent(IIntegrationEvent eventItem) => _integrationEvents.Add(eventItem);
+
+    public async Task<int> SaveChangesAsync(CancellationToken cancellationToken)
+    {
+        var directEvents = _directEvents.ToList();
+        _directEvents.Clear();
+        foreach (var directEvent in directEvents)
+            await directEventDispatcher.DispatchAsync(directEvent, cancellationToken);
+
+        return 0;
+    }
 }
 
 /// <summary>

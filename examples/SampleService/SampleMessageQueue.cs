@@ -6,6 +6,7 @@ using CorrelationId.Abstractions;
 using Microsoft.Extensions.DependencyInjection.Extensions;
 using Microsoft.Extensions.Options;
 using Weltetor.Wildcat.Shared.Authentication.HttpContexts;
+using Weltetor.Wildcat.Shared.BackgroundWorkers.Events;
 using Weltetor.Wildcat.Shared.Events.DirectEvents;
 using Weltetor.Wildcat.Shared.Events.DirectEvents.Deferral;
 using Weltetor.Wildcat.Shared.Events.DirectEvents.Deferral.Extensions;
@@ -266,21 +267,27 @@ public record SampleKeyInvalidated(string Key) : IDirectEvent;
 
 /// <summary>
 /// The sample's dispatcher: turns a <see cref="SampleKeyInvalidated"/> into an InvalidateCacheEvent
-/// on the scope's message box (the caller sends it).
+/// on the scope's message box (the caller sends it), and logs each worker status of an API job.
 /// </summary>
 public class SampleDirectEventDispatcher : IDirectEventDispatcher
 {
     private readonly IMessageBox _messageBox;
+    private readonly ILogger _logger;
 
-    public SampleDirectEventDispatcher(IMessageBox messageBox)
+    public SampleDirectEventDispatcher(IMessageBox messageBox, ILogger logger)
     {
         _messageBox = messageBox;
+        _logger = logger;
     }
 
     public Task DispatchAsync(IDirectEvent directEvent, CancellationToken cancellationToken)
     {
         if (directEvent is SampleKeyInvalidated keyInvalidated)
             _messageBox.PostMessage(SampleMessageQueue.EventsTopic, EventTypes.Updated, [new InvalidateCacheEvent(1, [keyInvalidated.Key])]);
+
+        if (directEvent is BackgroundWorkerStatusDirectEvent workerStatus)
+            _logger.Information("Worker status {BackgroundWorkerStatus} of job {BackgroundJobId} for client {ClientId}",
+                workerStatus.Status, workerStatus.WorkerId, workerStatus.ClientId);
 
         return Task.CompletedTask;
     }

@@ -1,5 +1,6 @@
 using Autofac;
 using CorrelationId;
+using CorrelationId.Abstractions;
 using CorrelationId.DependencyInjection;
 using MediatR;
 using Prometheus;
@@ -11,6 +12,7 @@ using Weltetor.Wildcat.Shared.Logging.Extensions;
 using Weltetor.Wildcat.Shared.Mediator;
 using Weltetor.Wildcat.Shared.Metrics;
 using Weltetor.Wildcat.Shared.Middlewares.Extensions;
+using Weltetor.Wildcat.Shared.Services;
 using Weltetor.Wildcat.Shared.Telemetry.Extensions;
 using Weltetor.Wildcat.Shared.Threading;
 using Weltetor.Wildcat.Shared.Warmup.Extensions;
@@ -60,6 +62,16 @@ public static class SampleObservability
     public static void UseSampleObservability(this WebApplication app)
     {
         app.UseCorrelationId();
+        // The request's correlation id goes on with the library's outgoing calls through the scoped provider.
+        app.Use((context, next) =>
+        {
+            if (Guid.TryParse(context.RequestServices.GetRequiredService<ICorrelationContextAccessor>().CorrelationContext?.CorrelationId, out var correlationId))
+            {
+                context.RequestServices.GetRequiredService<IXCorrelationIdProvider>().SetCorrelationId(correlationId);
+            }
+
+            return next(context);
+        });
         app.UseHttpMetricsExcludingConnectionLifetime();
         app.UseAddHeadersMiddleware();
         app.UseExcludeLogging();

@@ -2,6 +2,7 @@ using System.Net;
 using System.Net.Http.Headers;
 using System.Text;
 using Newtonsoft.Json.Linq;
+using Serilog.Events;
 using Xunit;
 
 namespace Weltetor.Wildcat.Shared.Tests.BackgroundJobs;
@@ -46,6 +47,26 @@ public class BackgroundJobTests(BackgroundJobsFixture fixture)
         var jobIds = (await fixture.Post("/background-jobs/queued?note=a&note=b"))["jobIds"]!.Values<string>().ToList();
 
         Assert.Equal(["a", "b"], await Task.WhenAll(jobIds.Select(async id => (await fixture.Result(id!)).Value<string>("Note")!)));
+    }
+
+    [Fact]
+    public async Task ApiJobWithAClientId_ReportsItsStatuses()
+    {
+        var clientId = Guid.NewGuid().ToString();
+        var request = new HttpRequestMessage(HttpMethod.Post, "/background-jobs/api?note=status");
+        request.Headers.Add("clientid", clientId);
+        var jobId = JObject.Parse(await (await fixture.Client.SendAsync(request)).EnsureSuccessStatusCode().Content.ReadAsStringAsync()).Value<string>("jobId")!;
+        await fixture.Result(jobId);
+
+        // Succeeded goes out once the job's new state is applied, just after the job reads as succeeded.
+        List<string> Statuses() => fixture.Logs
+            .Where(e => e.Properties.TryGetValue("BackgroundJobId", out var id) && id.ToString() == $"\"{jobId}\"" && e.Properties["ClientId"].ToString() == clientId)
+            .Select(e => e.Properties["BackgroundWorkerStatus"].ToString()).ToList();
+        for (var i = 0; i < 50 && Statuses().Count < 2; i++)
+            await Task.Delay(100);
+
+        Assert.Equal(["Processing", "Succeeded"], Statuses());
+        Assert.DoesNotContain(fixture.Logs, e => e.Level >= LogEventLevel.Error && e.MessageTemplate.Text.StartsWith("Could not send worker status"));
     }
 
     [Fact]

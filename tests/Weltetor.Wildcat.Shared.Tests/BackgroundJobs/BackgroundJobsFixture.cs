@@ -1,7 +1,13 @@
+using System.Collections.Concurrent;
+using Autofac;
 using Hangfire;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Mvc.Testing;
+using Microsoft.Extensions.Hosting;
 using Newtonsoft.Json.Linq;
+using Serilog;
+using Serilog.Core;
+using Serilog.Events;
 using StackExchange.Redis;
 using Weltetor.Wildcat.Shared.BackgroundWorkers.Hangfire.Filters;
 using Xunit;
@@ -33,7 +39,22 @@ public class BackgroundJobsFixture : SampleServiceFactory
 
     public HttpClient Client { get; }
 
+    /// <summary>What the service logged.</summary>
+    public ConcurrentQueue<LogEvent> Logs { get; } = new();
+
     protected override void ConfigureWebHost(IWebHostBuilder builder) => builder.UseSetting("ServiceName", _serviceName);
+
+    protected override IHost CreateHost(IHostBuilder builder)
+    {
+        builder.ConfigureContainer<ContainerBuilder>(container =>
+            container.RegisterInstance(new LoggerConfiguration().WriteTo.Sink(new LogSink(Logs)).CreateLogger()).As<Serilog.ILogger>());
+        return base.CreateHost(builder);
+    }
+
+    private sealed class LogSink(ConcurrentQueue<LogEvent> logs) : ILogEventSink
+    {
+        public void Emit(LogEvent logEvent) => logs.Enqueue(logEvent);
+    }
 
     public async Task<JObject> Post(string path) => JObject.Parse(await (await Client.PostAsync(path, null)).EnsureSuccessStatusCode().Content.ReadAsStringAsync());
 

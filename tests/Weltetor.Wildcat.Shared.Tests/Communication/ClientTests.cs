@@ -1,3 +1,5 @@
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.Extensions.Configuration;
 using Weltetor.Wildcat.Shared.AuditLogs;
 using Weltetor.Wildcat.Shared.Communication.Archive.V1.SkatteverketReport;
 using Weltetor.Wildcat.Shared.Communication.Card.V1.GiftCards;
@@ -143,5 +145,21 @@ public class ClientTests(GrpcStandInFixture standIn) : IClassFixture<GrpcStandIn
         var response = await client.CreateVoucher(voucherBasisId, outletId, Correlation(_correlationId), default);
         Assert.Equal((outletId, voucherBasisId), (response.Voucher.OutletId, response.Voucher.BasisId!.Value));
         AssertHeaders("CreateVoucher");
+    }
+
+    [Fact]
+    public async Task Sample_request_correlation_id_goes_on_with_every_call()
+    {
+        string[] areas = ["Archive", "Card", "Core", "Integration", "License", "Notification", "Reservation", "StarCloud", "User", "Voucher"];
+        await using var sample = new SampleServiceFactory(builder => builder.ConfigureAppConfiguration(config =>
+            config.AddInMemoryCollection(areas.ToDictionary(area => $"Communication:{area}:Host", _ => (string?)standIn.Url))));
+        var request = new HttpRequestMessage(HttpMethod.Get, "/communication");
+        request.Headers.Add("X-Correlation-Id", _correlationId.ToString());
+        (await sample.CreateClient().SendAsync(request)).EnsureSuccessStatusCode();
+
+        // The sample signs in with its own credentials, the other tests with user/secret.
+        var sampleCalls = standIn.Seen.Calls.Where(c => c.Authorization != "Basic dXNlcjpzZWNyZXQ=").ToList();
+        Assert.NotEmpty(sampleCalls);
+        Assert.All(sampleCalls, call => Assert.Equal(_correlationId.ToString(), call.CorrelationId));
     }
 }
