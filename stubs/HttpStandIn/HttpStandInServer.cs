@@ -1,5 +1,5 @@
 // Stands in for the outside HTTP services the library calls: SendGrid's mail API (POST /v3/mail/send), a Slack
-// incoming webhook (POST /services/...) and S3 / Spaces in path style (object PUT and GET, multi-delete, bucket
+// incoming webhook (POST /services/...) and S3 / Spaces in path style (object PUT and GET, multipart uploads, multi-delete, bucket
 // lifecycle). It keeps what it receives in memory; GET /received/mail, /received/slack and /received/s3 read it back.
 using System.Collections.Concurrent;
 using System.Security.Cryptography;
@@ -103,9 +103,68 @@ public static class HttpStandInServer
             var content = await ReadS3BodyAsync(request);
             var stored = new StoredObject(bucket, key, content, request.ContentType ?? "binary/octet-stream",
                 request.Headers.CacheControl.ToString(), request.Headers["x-amz-acl"].ToString());
-            store.Objects[(bucket, key)] = stored;
+            if (!request.Query.ContainsKey("uploadId"))
+            {
+                store.Objects[(bucket, key)] = stored;
+            }
+            else if (store.Uploads.TryGetValue(request.Query["uploadId"].ToString(), out var upload) && int.TryParse(request.Query["partNumber"], out var partNumber))
+            {
+                upload.Parts[partNumber] = stored;
+            }
+            else
+            {
+                return S3Error(404, "NoSuchUpload", "The specified upload does not exist.");
+            }
+
             return Results.Ok().WithETag(stored.ETag);
         });
+
+        // Multipart upload: initiate (?uploads) keeps the object's headers; complete (?uploadId=) joins the listed
+        // parts in part-number order into one object, kept as a single PUT keeps it.
+        app.MapPost("/{bucket}/{**key}", async (string bucket, string key, HttpRequest request) =>
+        {
+            if (request.Query.ContainsKey("uploads"))
+            {
+                var id = Guid.NewGuid().ToString("N");
+                store.Uploads[id] = (new StoredObject(bucket, key, [], request.ContentType ?? "binary/octet-stream",
+                    request.Headers.CacheControl.ToString(), request.Headers["x-amz-acl"].ToString()), new());
+                return Xml(200, new XElement(S3 + "InitiateMultipartUploadResult", new XElement(S3 + "Bucket", bucket), new XElement(S3 + "Key", key), new XElement(S3 + "UploadId", id)));
+            }
+
+            var uploadId = request.Query["uploadId"].ToString();
+            if (!store.Uploads.TryGetValue(uploadId, out var upload))
+            {
+                return S3Error(404, "NoSuchUpload", "The specified upload does not exist.");
+            }
+
+            XDocument body;
+            try
+            {
+                body = XDocument.Parse(Encoding.UTF8.GetString(await ReadS3BodyAsync(request)));
+            }
+            catch (System.Xml.XmlException)
+            {
+                return S3Error(400, "MalformedXML", "The XML you provided was not well-formed.");
+            }
+
+            var partNumbers = body.Descendants().Where(e => e.Name.LocalName == "PartNumber").Select(e => int.Parse(e.Value)).Order().ToList();
+            if (partNumbers.Count == 0 || partNumbers.Any(n => !upload.Parts.ContainsKey(n)))
+            {
+                return S3Error(400, "InvalidPart", "One or more of the specified parts could not be found.");
+            }
+
+            var head = upload.Head;
+            var stored = new StoredObject(bucket, key, partNumbers.SelectMany(n => upload.Parts[n].Content).ToArray(), head.ContentType, head.CacheControl, head.Acl);
+            store.Objects[(bucket, key)] = stored;
+            store.Uploads.TryRemove(uploadId, out _);
+            return Xml(200, new XElement(S3 + "CompleteMultipartUploadResult", new XElement(S3 + "Location", $"{request.Scheme}://{request.Host}/{bucket}/{key}"),
+                new XElement(S3 + "Bucket", bucket), new XElement(S3 + "Key", key), new XElement(S3 + "ETag", stored.ETag)));
+        });
+
+        app.MapDelete("/{bucket}/{**key}", (HttpRequest request) =>
+            store.Uploads.TryRemove(request.Query["uploadId"].ToString(), out _)
+                ? Results.NoContent()
+                : S3Error(404, "NoSuchUpload", "The specified upload does not exist."));
 
         app.MapGet("/{bucket}/{**key}", (string bucket, string key, HttpResponse response) =>
         {
@@ -271,6 +330,7 @@ public static class HttpStandInServer
         public ConcurrentQueue<ReceivedSlackMessage> SlackMessages { get; } = new();
         public ConcurrentDictionary<(string Bucket, string Key), StoredObject> Objects { get; } = new();
         public ConcurrentDictionary<string, string> Lifecycles { get; } = new();
+        public ConcurrentDictionary<string, (StoredObject Head, ConcurrentDictionary<int, StoredObject> Parts)> Uploads { get; } = new();
     }
 }
 

@@ -35,4 +35,20 @@ public class SpacesTests(HttpStandInFixture fixture)
         Assert.Equal(("expire", "Enabled", "30", "receipts/"), (Value("ID"), Value("Status"), Value("Days"), Value("Prefix")));
         Assert.DoesNotContain(rule.Elements(), e => e.Name.LocalName == "AbortIncompleteMultipartUpload");
     }
+
+    [Fact]
+    public async Task Sample_service_uploads_a_17_MB_body_in_parts_from_a_stream_and_a_file()
+    {
+        var bytes = new byte[17_000_000];
+        new Random(20).NextBytes(bytes);
+        foreach (var (key, query) in new[] { ("big/stream.bin", ""), ("big/file.bin", "?fromFile=true") })
+        {
+            var body = new ByteArrayContent(bytes);
+            body.Headers.ContentType = new("application/octet-stream");
+            Assert.Equal(HttpStatusCode.NoContent, (await fixture.Client.PostAsync($"/sample/media/{key}{query}", body)).StatusCode);
+            Assert.Equal(bytes, await fixture.StandIn.GetByteArrayAsync($"/sample-media/{key}"));
+            var stored = (await fixture.ReceivedAsync<List<JsonElement>>("s3")).Single(o => o.GetProperty("key").GetString() == key);
+            Assert.Equal(("application/octet-stream", 17_000_000, "public-read"), (stored.GetProperty("contentType").GetString(), stored.GetProperty("length").GetInt32(), stored.GetProperty("acl").GetString()));
+        }
+    }
 }
