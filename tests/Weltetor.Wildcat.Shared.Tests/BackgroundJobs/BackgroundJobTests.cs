@@ -102,9 +102,23 @@ public class BackgroundJobTests(BackgroundJobsFixture fixture)
         Assert.Contains("hangfire_background_jobs_success_count{background_job=\"SampleJobInfo\"}", metrics);
     }
 
-    private async Task<HttpStatusCode> Dashboard(string? credentials)
+    [Fact]
+    public async Task WaitingContinuation_ShowsInTheAwaitingGaugeAndOnTheDashboard()
     {
-        using var request = new HttpRequestMessage(HttpMethod.Get, "/hangfire");
+        var before = await AwaitingGauge();
+        var jobId = (await fixture.Post("/background-jobs/echo?note=a&delaySeconds=60")).Value<string>("jobId")!;
+        await fixture.Post($"/background-jobs/{jobId}/continuation?note=b");
+
+        Assert.Equal(before + 1, await AwaitingGauge());
+        Assert.Equal(HttpStatusCode.OK, await Dashboard("Dashboard-User:dashboard-jobs-password", "/hangfire/jobs/awaiting"));
+    }
+
+    private async Task<int> AwaitingGauge() =>
+        int.Parse((await fixture.Client.GetStringAsync("/metrics")).Split('\n').Single(l => l.StartsWith("hangfire_current_awaiting ")).Split(' ')[1]);
+
+    private async Task<HttpStatusCode> Dashboard(string? credentials, string path = "/hangfire")
+    {
+        using var request = new HttpRequestMessage(HttpMethod.Get, path);
         if (credentials != null)
             request.Headers.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(Encoding.UTF8.GetBytes(credentials)));
         return (await fixture.Client.SendAsync(request)).StatusCode;
