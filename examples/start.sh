@@ -5,6 +5,9 @@ set -euo pipefail
 cd "$(dirname "$0")/.."
 
 redis-cli -h 127.0.0.1 ping > /dev/null 2>&1 || redis-server --bind 127.0.0.1 --port 6379 --daemonize yes --save '' --appendonly no
+for i in $(seq 1 30); do redis-cli -h 127.0.0.1 ping > /dev/null 2>&1 && break; sleep 0.2; done
+# The project's Redis function that RedisExtensions.CyclicIncrementAsync calls.
+redis-cli -h 127.0.0.1 -x FUNCTION LOAD REPLACE < src/Databases/Redis/cyclic_increment.lua > /dev/null
 
 stand_ins=(LockManagerServer GrpcStandIn HttpStandIn MongoDbStandIn)
 dotnet build examples/SampleService

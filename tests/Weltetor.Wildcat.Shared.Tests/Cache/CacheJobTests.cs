@@ -44,6 +44,20 @@ public class CacheJobTests(CacheSampleFactory factory) : IClassFixture<CacheSamp
     }
 
     [Fact]
+    public async Task CyclicIncrement_WrapsFromTheUpperLimitToTheLowerOne_PerField()
+    {
+        // The Redis function that .ci/run and examples/start.sh load from src/Databases/Redis/cyclic_increment.lua.
+        var numbers = factory.CacheDatabase().GetHashSet("receipt-numbers", TimeSpan.FromMinutes(1));
+
+        var counted = new List<long>();
+        for (var i = 0; i < 5; i++) counted.Add(await numbers.CyclicIncrementAsync("kassa-1", 1, 1, 3));
+        Assert.Equal([1, 2, 3, 1, 2], counted);
+        Assert.Equal(10, await numbers.CyclicIncrementAsync("kassa-2", 2, 10, 13));
+        Assert.Equal(12, await numbers.CyclicIncrementAsync("kassa-2", 2, 10, 13));
+        Assert.Equal(3, await numbers.CyclicIncrementAsync("kassa-1", 1, 1, 3));
+    }
+
+    [Fact]
     public async Task Interceptors_AnswerRepeatReadsFromTheCache()
     {
         var id = await CreateItemAsync("interceptor");
