@@ -39,11 +39,13 @@ public class DeprecatedAttribute(string? dateTime = null, string? message = null
 
     private static DateTime ParseSunset(string dateTime)
     {
-        // The parse result is ignored. An unparsable string yields DateTime.MinValue, which is
-        // already past, so every call gets 405. Parsing is culture-sensitive and keeps the parsed
-        // Kind, but the value is compared against UtcNow.
-        DateTime.TryParse(dateTime, out var parsedDate);
-        return parsedDate;
+        // The invariant culture is tried first, so RFC 1123 text parses on any server, then the
+        // current culture. An unparsable string throws instead of becoming a past date.
+        if(DateTime.TryParse(dateTime, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal, out var parsedDate))
+            return parsedDate;
+        if(DateTime.TryParse(dateTime, out parsedDate))
+            return parsedDate;
+        throw new FormatException($"Invalid deprecation sunset date: '{dateTime}'.");
     }
 
     public override void OnActionExecuting(ActionExecutingContext context)
