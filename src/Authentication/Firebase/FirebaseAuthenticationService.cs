@@ -142,8 +142,7 @@ public class FirebaseAuthenticationService : IAuthenticationProviderService
     }
 
     /// <summary>
-    /// All fields are sent, so a null emailVerified sets the flag to false rather than keeping the
-    /// current value.
+    /// A null emailVerified is not sent, so the current value of the flag is kept.
     /// </summary>
     public async Task UpdateUserAsync(string providerUserId, EmailAddress email, PersonalName name, bool? emailVerified = default)
     {
@@ -152,7 +151,7 @@ public class FirebaseAuthenticationService : IAuthenticationProviderService
             Uid = providerUserId,
             Email = email.Email,
             DisplayName = name.ToString(),
-            EmailVerified = emailVerified ?? false
+            EmailVerified = emailVerified
         };
 
         try
