@@ -1,4 +1,5 @@
 using System.Security.Cryptography;
+using System.Text;
 using Microsoft.AspNetCore.Http;
 
 namespace Weltetor.Wildcat.Shared.Authentication.Services.Hmac;
@@ -12,7 +13,8 @@ public class HmacValidationService
         
         var computedHmacHash = BitConverter.ToString(await ComputeHashAsync(request.Body, hmacKey)).Replace("-", string.Empty).ToLower();
         request.Body.Position = 0;
-        return computedHmacHash == incomingHmacHash?.ToLower();
+        if (incomingHmacHash is null) return false;
+        return CryptographicOperations.FixedTimeEquals(Encoding.UTF8.GetBytes(computedHmacHash), Encoding.UTF8.GetBytes(incomingHmacHash.ToLower()));
     }
 
     private static async Task<byte[]> ComputeHashAsync(Stream body, byte[] key)
