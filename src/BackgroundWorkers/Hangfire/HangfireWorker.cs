@@ -122,7 +122,7 @@ public class HangfireWorker : IBackgroundWorker, IDisposable
 
         // parameters[0] is read without a length check, so an empty parameters array throws
         // IndexOutOfRangeException rather than ArgumentException.
-        if (methodParams.Length == 1 || methodParams[1].ParameterType.GetInterface("IBatchBackgroundJobInfo") != typeof(IBatchBackgroundJobInfo) ||
+        if (methodParams.Length == 1 || !typeof(IBatchBackgroundJobInfo).IsAssignableFrom(methodParams[1].ParameterType) ||
             parameters[0] is not IBatchBackgroundJobInfo batchBackgroundJobInfo)
             throw new ArgumentException("Second parameter of delegate method must be of type IBatchBackgroundJobInfo");
 
@@ -218,7 +218,7 @@ public class HangfireWorker : IBackgroundWorker, IDisposable
         if (methodParams.Length == 0 || methodParams[0].ParameterType != typeof(TItem))
             throw new ArgumentException($"First parameter of delegate method must be of type {typeof(TItem).Name}");
 
-        if (methodParams.Length == 1 || methodParams[1].ParameterType.GetInterface("IBatchBackgroundJobInfo") != typeof(IBatchBackgroundJobInfo) ||
+        if (methodParams.Length == 1 || !typeof(IBatchBackgroundJobInfo).IsAssignableFrom(methodParams[1].ParameterType) ||
             parameters[0] is not IBatchBackgroundJobInfo batchBackgroundJobInfo)
             throw new ArgumentException("Second parameter of delegate method must be of type IBatchBackgroundJobInfo");
 
