@@ -59,9 +59,18 @@ public class HangfireWorkerQueue : IBackgroundWorkerQueue
         // this same call.
         while (_backgroundJobs.TryDequeue(out var backgroundJob))
         {
-            // If Create throws, jobs already created stay created, and the rest stay in the queue
-            // for the next Send.
-            var jobId = client.Create(backgroundJob, new EnqueuedState());
+            // If Create throws, jobs already created stay created, the failed job is put back at the
+            // end of the queue, and the rest stay in the queue for the next Send.
+            string jobId;
+            try
+            {
+                jobId = client.Create(backgroundJob, new EnqueuedState());
+            }
+            catch
+            {
+                _backgroundJobs.Enqueue(backgroundJob);
+                throw;
+            }
             jobIds.Add(jobId);
         }
 
