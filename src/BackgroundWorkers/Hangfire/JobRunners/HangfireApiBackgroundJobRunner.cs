@@ -89,7 +89,7 @@ public class HangfireApiBackgroundJobRunner<TBaseResponse, TBadRequestResponse, 
 
     public override object Perform(PerformContext context)
     {
-        context.CancellationToken.ShutdownToken.Register(() =>
+        using var shutdownRegistration = context.CancellationToken.ShutdownToken.Register(() =>
         {
             _logger.Error(
                 "Hangfire job cancellation token cancelled for job {BackgroundJobId} executing in server {ServerId}",
