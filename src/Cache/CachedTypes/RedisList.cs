@@ -102,14 +102,20 @@ public class RedisList : IList<string>, ICollection<string>, IEnumerable<string>
 
     public void Insert(int index, string item)
     {
-        // The pivot is looked up by value, so when that value also appears earlier in the list,
-        // the new item goes in front of the first match instead of at the index asked for.
+        // The element at the index is swapped for a unique marker, so duplicates of its value
+        // elsewhere in the list cannot be mistaken for it.
         var pivot = this[index];
         // An index past the end yields null, and the item is appended to the end.
         if (pivot == null)
             _database.ListRightPush(_key, item);
         else
-            _database.ListInsertBefore(_key, pivot, item);
+        {
+            var marker = Guid.NewGuid().ToString();
+            _database.ListSetByIndex(_key, index, marker);
+            _database.ListInsertBefore(_key, marker, item);
+            _database.ListInsertBefore(_key, marker, pivot);
+            _database.ListRemove(_key, marker, 1);
+        }
         if (_ttl.HasValue) _database.KeyExpire(_key, _ttl);
     }
 
@@ -122,9 +128,11 @@ public class RedisList : IList<string>, ICollection<string>, IEnumerable<string>
 
     public void RemoveAt(int index)
     {
-        // Removes by value, so with duplicates the first match is removed rather than the one at
-        // this index.
-        Remove(this[index]!);
+        // The element at this index is swapped for a unique marker, which is then removed, so
+        // duplicates elsewhere in the list are left in place.
+        var marker = Guid.NewGuid().ToString();
+        _database.ListSetByIndex(_key, index, marker);
+        _database.ListRemove(_key, marker, 1);
         if (_ttl.HasValue) _database.KeyExpire(_key, _ttl);
     }
 
