@@ -107,9 +107,9 @@ public class RedisString : ICacheString
     /// <summary>
     /// This reads Redis on every call, so the hash changes whenever the stored value changes.
     /// </summary>
-    public override int GetHashCode() => Value!.GetHashCode();
+    public override int GetHashCode() => Value?.GetHashCode() ?? 0;
 
-    public override bool Equals(object? obj) => Value!.Equals(obj);
+    public override bool Equals(object? obj) => obj is RedisString other ? this == other : object.Equals(Value, obj);
 
     public async Task<bool> ExistsAsync() => await _database.KeyTypeAsync(_key).ConfigureAwait(false) == RedisType.String;
 
