@@ -141,6 +141,20 @@ public abstract class BaseInterceptor
 
         using var cacheCts = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken);
         using var fallbackCts = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken);
+        // Marks fallback failures so the handler below does not count them against the cache.
+        var fallbackThrew = false;
+        Func<CancellationToken, Task<T>> guardedFallback = async token =>
+        {
+            try
+            {
+                return await fallbackOperation(token);
+            }
+            catch
+            {
+                fallbackThrew = true;
+                throw;
+            }
+        };
         try
         {
             // Fire cache request immediately (non-blocking)
@@ -160,11 +174,11 @@ public abstract class BaseInterceptor
                 var cacheResult = await cacheTask;
                 // No fallback is running yet, so HandleCacheResult starts one only on a miss or
                 // when onCacheHit throws.
-                return await HandleCacheResult<T>(cacheResult, fallbackOperation, fallbackCts, invocation, hadHedgeDelay: false, fallbackTask: null, onCacheHit: onCacheHit);
+                return await HandleCacheResult<T>(cacheResult, guardedFallback, fallbackCts, invocation, hadHedgeDelay: false, fallbackTask: null, onCacheHit: onCacheHit);
             }
 
             // Case 2: Cache was slow - race cache, fallback and hard timeout
-            Task<T> fallbackTask = fallbackOperation(fallbackCts.Token);
+            Task<T> fallbackTask = guardedFallback(fallbackCts.Token);
 
             // Both delays were started before the first wait, so maxCacheMilliseconds counts from
             // when the cache call began, not from when the fallback started. Example: hedge 5 and
@@ -224,7 +238,7 @@ public abstract class BaseInterceptor
                     fallbackCts.Cancel();  // Cancel the pending fallback task
                     // The retry gets the caller's token rather than fallbackCts, because
                     // fallbackCts has just been cancelled and would abort the new call at once.
-                    return await fallbackOperation(cancellationToken);
+                    return await guardedFallback(cancellationToken);
                 }
             }
 
@@ -234,7 +248,7 @@ public abstract class BaseInterceptor
                 var cacheResult = await cacheTask;
                 // The fallback is already in flight here; HandleCacheResult awaits it on a miss or
                 // callback failure and cancels it on a clean hit.
-                return await HandleCacheResult<T>(cacheResult, fallbackOperation, fallbackCts, invocation, hadHedgeDelay: true, fallbackTask: fallbackTask, onCacheHit: onCacheHit);
+                return await HandleCacheResult<T>(cacheResult, guardedFallback, fallbackCts, invocation, hadHedgeDelay: true, fallbackTask: fallbackTask, onCacheHit: onCacheHit);
             }
 
             // Case 2b: Fallback won the race - cancel the abandoned cache task
@@ -256,8 +270,8 @@ public abstract class BaseInterceptor
             // slow cache does not trip the breaker on this path.
             _circuitBreaker.RecordCacheOperation("hedge_lost", elapsedMs);
 
-            // An exception from the fallback here is caught by the general handler below, so it is
-            // recorded as a cache failure and the fallback runs a second time.
+            // An exception from the fallback here is not handled by the general handler below and
+            // propagates to the caller.
             var fallbackResult = await fallbackTask;
             Logger.Warning(
                 "{Interceptor}: {Namespace}.{Method} hedged read: fallback won in {ElapsedMilliseconds} ms (cache slower than {HedgeDelay} ms)",
@@ -290,12 +304,12 @@ public abstract class BaseInterceptor
             // propagates to the caller.
             return await fallbackOperation(cancellationToken);
         }
-        catch (Exception exception)
+        catch (Exception exception) when (!fallbackThrew)
         {
             double elapsedMs = CacheTelemetry.Elapsed();
             _circuitBreaker.RecordCacheOperation("error", elapsedMs);
-            // Any non-cancellation exception, including one from an awaited fallbackTask, is
-            // counted as a cache failure and may open the breaker.
+            // Any non-cancellation exception from the cache path is counted as a cache failure
+            // and may open the breaker; a fallback exception propagates to the caller.
             _circuitBreaker.RecordCacheError(ClassifyError(exception));
             _circuitBreaker.RecordFailure();
             Logger.Error(
@@ -353,6 +367,20 @@ public abstract class BaseInterceptor
         }
 
         using var cacheCts = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken);
+        // Marks fallback failures so the handler below does not count them against the cache.
+        var fallbackThrew = false;
+        Func<CancellationToken, Task<T>> guardedFallback = async token =>
+        {
+            try
+            {
+                return await fallbackOperation(token);
+            }
+            catch
+            {
+                fallbackThrew = true;
+                throw;
+            }
+        };
         try
         {
             // Race cache operation against a hard limit like 50ms.
@@ -401,7 +429,7 @@ public abstract class BaseInterceptor
                         );
                     }
 
-                    return await fallbackOperation(cancellationToken);
+                    return await guardedFallback(cancellationToken);
                 }
 
                 // Apply the caller's cache-hit fix-up. When it throws we fall back to a fresh
@@ -418,7 +446,7 @@ public abstract class BaseInterceptor
                         );
                     }
 
-                    return await fallbackOperation(cancellationToken);
+                    return await guardedFallback(cancellationToken);
                 }
 
                 return cacheResult;
@@ -457,7 +485,7 @@ public abstract class BaseInterceptor
                 circuitInfo
             );
 
-            return await fallbackOperation(cancellationToken);
+            return await guardedFallback(cancellationToken);
         }
         catch (OperationCanceledException exception)
         {
@@ -476,7 +504,7 @@ public abstract class BaseInterceptor
             // count against Redis health.
             return await fallbackOperation(cancellationToken);
         }
-        catch (Exception exception)
+        catch (Exception exception) when (!fallbackThrew)
         {
             double elapsedMs = CacheTelemetry.Elapsed();
             _circuitBreaker.RecordCacheOperation("error", elapsedMs);
