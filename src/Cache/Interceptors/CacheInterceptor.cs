@@ -254,7 +254,7 @@ public class CacheInterceptor : IInterceptor
             }
             else
             {
-                outputList = cachedValues.Select(ci => (TOutput)Activator.CreateInstance(cacheAttribute.OutputType, ci!)!)
+                outputList = cachedValues.Select(ci => (TOutput)Activator.CreateInstance(cacheAttribute.OutputType.GenericTypeArguments[0], ci!)!)
                     .ToList();
 
                 outputList.ForEach(oi => _changeTracker.Track(oi!));
@@ -279,7 +279,7 @@ public class CacheInterceptor : IInterceptor
             {
                 cachedList = outputList
                     .Select(oi => ((IDtoable<TDto>)oi).CreateDto() as ICacheableDto)
-                    .ToList() as List<TCached>;
+                    .Cast<TCached>().ToList();
             }
             else
             {
@@ -427,7 +427,7 @@ public class CacheInterceptor : IInterceptor
             }
             else
             {
-                outputList = list.Select(ci => (TOutput)Activator.CreateInstance(hashSetCacheAttribute.OutputType, ci!)!).ToList();
+                outputList = list.Select(ci => (TOutput)Activator.CreateInstance(hashSetCacheAttribute.OutputType.GenericTypeArguments[0], ci!)!).ToList();
                 outputList.ForEach(oi => _changeTracker.Track(oi!));
             }
 
@@ -450,7 +450,7 @@ public class CacheInterceptor : IInterceptor
             {
                 cachedList = outputList
                     .Select(oi => ((IDtoable<TDto>)oi).CreateDto() as ICacheableDto)
-                    .ToList() as List<TCached>;
+                    .Cast<TCached>().ToList();
             }
             else
             {
