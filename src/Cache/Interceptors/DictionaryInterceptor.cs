@@ -214,9 +214,12 @@ public class DictionaryInterceptor : BaseInterceptor, IInterceptor
                             [outputItem.Key, context.Invocation.Arguments[1..]],
                             typeof(TCached), CancellationToken.None);
                     // Writes use None so a cancelled caller does not leave a partial set behind
-                    // mid-loop; the cast requires TValue to implement ICacheableDto at runtime
-                    // even though only TCached is constrained to it.
-                    await AddToCache((ICacheableDto)(object)outputItem.Value, cacheKey, context.CacheAttribute,
+                    // mid-loop; an entity value is stored as its DTO, and any other TValue that is
+                    // not an ICacheableDto needs a TCached constructor taking it.
+                    var cacheValue = outputItem.Value as ICacheableDto
+                        ?? (outputItem.Value as IDtoable<ICacheableDto>)?.CreateDto()
+                        ?? (ICacheableDto)Activator.CreateInstance(typeof(TCached), outputItem.Value)!;
+                    await AddToCache(cacheValue, cacheKey, context.CacheAttribute,
                         context.DatabaseModelProperties, CancellationToken.None);
                 }
             }
