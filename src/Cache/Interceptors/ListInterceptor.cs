@@ -213,7 +213,7 @@ public class ListInterceptor(
             if ( typeof( IEntity ).IsAssignableFrom( typeof( TOutput ) ) )
             {
                 // Reconstruct Entities from DTOs
-                outputItems = cachedItems.Select( ci => (TOutput)Activator.CreateInstance( context.CacheAttribute.OutputType, ci )! )
+                outputItems = cachedItems.Select( ci => (TOutput)Activator.CreateInstance( typeof( TOutput ), ci )! )
                                         .ToList();
             }
             else
