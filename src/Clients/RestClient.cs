@@ -61,11 +61,12 @@ public abstract class RestClient : IRestClient
             _ => throw new ArgumentOutOfRangeException()
         };
 
-        // The base URL is shared state on this instance, so concurrent calls for different tenant
-        // types can race on it.
-        _restClient.BaseUrl = new Uri(host);
+        // The host is joined to the path on each request, so concurrent calls for different tenant
+        // types do not share a base URL.
+        var baseUri = new Uri(host.EndsWith("/") ? host : host + "/");
 
-        var restRequest = new RestRequest(path, request.Method);
+        var restRequest = new RestRequest(
+            new Uri(baseUri, path.StartsWith("/") ? path.Substring(1) : path), request.Method);
         if (request.Method is Method.POST or Method.PUT)
         {
             // The whole Request object is sent as the JSON body; Type and Method are left out by
