@@ -16,8 +16,9 @@ public class MinutePrecisionDateTimeCompareStrategy : IDateTimeCompareStrategy
 
     public int Compare(DateTime firstTime, DateTime secondTime)
     {
-        var difference = firstTime - secondTime;
-        // Truncates toward zero, so a 2.9 minute gap counts as 2.
+        var difference = firstTime.AddTicks(-(firstTime.Ticks % TimeSpan.TicksPerMinute))
+                         - secondTime.AddTicks(-(secondTime.Ticks % TimeSpan.TicksPerMinute));
+        // Seconds are dropped from both times, so the gap is a whole number of minutes.
         var minuteDifference = (int) Math.Abs(difference.TotalMinutes);
 
         // Compare by date
