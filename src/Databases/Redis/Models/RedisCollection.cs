@@ -32,11 +32,11 @@ public abstract class RedisCollection
                 RedisJsonSerializerSettings.Newtonsoft);
         }
 
-        // Only matches when the runtime type's generic definition is IEnumerable<> of a DTO type;
+        // Only matches when the runtime type implements IEnumerable<> of a DTO type;
         // other collections fall through to ToString.
-        if (obj.GetType().GenericTypeArguments.Length > 0 &&
-            obj.GetType().GetGenericTypeDefinition() == typeof(IEnumerable<>) &&
-            obj.GetType().GetGenericArguments()[0].IsAssignableTo(typeof(IDto)))
+        if (Array.Exists(obj.GetType().GetInterfaces(), i => i.IsGenericType &&
+            i.GetGenericTypeDefinition() == typeof(IEnumerable<>) &&
+            i.GetGenericArguments()[0].IsAssignableTo(typeof(IDto))))
         {
            return JsonConvert.SerializeObject(obj, 
                RedisJsonSerializerSettings.Newtonsoft);
