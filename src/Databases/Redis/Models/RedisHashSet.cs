@@ -81,9 +81,9 @@ public class RedisHashSet : RedisCollection, CacheDatabase.ICacheHashSet
         Dictionary<string, string> data = [];
         await foreach (var entry in ScanEntriesAsync(cancellationToken: cancellationToken).ConfigureAwait(false))
         {
-            // Add throws on a duplicate key; a hash scan can return the same field twice if the
+            // The indexer keeps the last value seen; a hash scan can return the same field twice if the
             // hash is rehashed while the scan runs.
-            data.Add(entry.Key, entry.Value);
+            data[entry.Key] = entry.Value;
         }
 
         return data;
