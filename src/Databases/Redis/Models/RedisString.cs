@@ -190,9 +190,9 @@ public class RedisString : ICacheString
             // Only write if field does not already exist
             bool set = await _database
                 .HashSetAsync(_key!, _subKey!, value, When.NotExists, flags).ConfigureAwait(false);
-            // Expiry is only renewed when the field was actually written. Under fire-and-forget
-            // the returned flag carries no confirmation.
-            if (set)
+            // Expiry is renewed when the field was written. Under fire-and-forget the returned
+            // flag carries no confirmation, so expiry is renewed regardless.
+            if (set || fireAndForget)
             {
                 RefreshExpire();
             }
