@@ -30,10 +30,13 @@ namespace Weltetor.Wildcat.Shared.QueryBuilders
         {
           var columnDetails = columns[propertyFilter.Property.ToLower()];
           // A value filter runs only when its value fits the column type, with an int also
-          // accepted for an enum column; others are skipped silently.
+          // accepted for an enum column and an int? for a nullable enum column; others are
+          // skipped silently.
           if (
             !filter.UseValue ||
-            (columnDetails.Type.IsEnum && filter.GetValueType() == typeof(int) || columnDetails.IsCorrectType(filter.GetValueType())))
+            (columnDetails.Type.IsEnum && filter.GetValueType() == typeof(int) ||
+             Nullable.GetUnderlyingType(columnDetails.Type)?.IsEnum == true && filter.GetValueType() == typeof(int?) ||
+             columnDetails.IsCorrectType(filter.GetValueType())))
           {
             query.Append(filter.Query(propertyFilter.Property, columns[propertyFilter.Property.ToLower()].ColumnName));
             // Each clause is followed by its own ConditionType unless it is the very last one.

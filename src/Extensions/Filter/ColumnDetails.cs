@@ -76,12 +76,13 @@ public class ColumnDetails<T> : ColumnDetails
                     // convert the result is null.
                     try
                     {
-                        // Enums are stored as int so they match the int filter types built for
-                        // enum columns.
-                        if (typeof(T).IsEnum)
+                        // Enums, nullable ones too, are stored as int so they match the int (int?)
+                        // filter types built for enum columns; an empty token of a nullable enum
+                        // converts to null and is skipped.
+                        if (typeof(T).IsEnum || _underlyingNullableType?.IsEnum == true)
                         {
-                            int id = (int)typeConverter.ConvertFrom(token);
-                            list.Add(id);
+                            if (typeConverter.ConvertFrom(token) is { } id)
+                                list.Add((int)id);
                         }
                         else
                         {

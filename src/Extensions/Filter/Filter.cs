@@ -24,43 +24,44 @@ public abstract class Filter
     public int Index { get; private set; }
     
     /// <summary>
-    /// Enum columns get filters over int, matching the int values produced by conversion. Returns
+    /// Enum columns get filters over int (int? for nullable enums), matching the int values produced by conversion. Returns
     /// null for types with no filter here.
     /// </summary>
     public static Filter Create(FilterTypes type, ConditionTypes conditionType, ColumnDetails column, int index)
     {
         Filter filter = null;
+        var valueType = column.Type.IsEnum ? typeof(int) : Nullable.GetUnderlyingType(column.Type)?.IsEnum == true ? typeof(int?) : column.Type;
         switch (type)
         {
             case FilterTypes.GT:
-                filter = (Filter)Activator.CreateInstance(typeof(GreaterThanFilter<>).MakeGenericType(column.Type.IsEnum ? typeof(int) : column.Type));
+                filter = (Filter)Activator.CreateInstance(typeof(GreaterThanFilter<>).MakeGenericType(valueType));
                 break;
             case FilterTypes.GTE:
-                filter = (Filter)Activator.CreateInstance(typeof(GreaterThanOrEqualFilter<>).MakeGenericType(column.Type.IsEnum ? typeof(int) : column.Type));
+                filter = (Filter)Activator.CreateInstance(typeof(GreaterThanOrEqualFilter<>).MakeGenericType(valueType));
                 break;
             case FilterTypes.HAS:
-                filter = (Filter)Activator.CreateInstance(typeof(HasFilter<>).MakeGenericType(column.Type.IsEnum ? typeof(int) : column.Type));
+                filter = (Filter)Activator.CreateInstance(typeof(HasFilter<>).MakeGenericType(valueType));
                 break;
             case FilterTypes.BW:
-                filter = (Filter)Activator.CreateInstance(typeof(BeginsWithFilter<>).MakeGenericType(column.Type.IsEnum ? typeof(int) : column.Type));
+                filter = (Filter)Activator.CreateInstance(typeof(BeginsWithFilter<>).MakeGenericType(valueType));
                 break;
             case FilterTypes.EW:
-                filter = (Filter)Activator.CreateInstance(typeof(EndsWithFilter<>).MakeGenericType(column.Type.IsEnum ? typeof(int) : column.Type));
+                filter = (Filter)Activator.CreateInstance(typeof(EndsWithFilter<>).MakeGenericType(valueType));
                 break;
             case FilterTypes.IN:
-                filter = (Filter)Activator.CreateInstance(typeof(InFilter<>).MakeGenericType(column.Type.IsEnum ? typeof(int) : column.Type));
+                filter = (Filter)Activator.CreateInstance(typeof(InFilter<>).MakeGenericType(valueType));
                 break;
             case FilterTypes.NOTIN:
-                filter = (Filter)Activator.CreateInstance(typeof(NotInFilter<>).MakeGenericType(column.Type.IsEnum ? typeof(int) : column.Type));
+                filter = (Filter)Activator.CreateInstance(typeof(NotInFilter<>).MakeGenericType(valueType));
                 break;
             case FilterTypes.LT:
-                filter = (Filter)Activator.CreateInstance(typeof(LesserThanFilter<>).MakeGenericType(column.Type.IsEnum ? typeof(int) : column.Type));
+                filter = (Filter)Activator.CreateInstance(typeof(LesserThanFilter<>).MakeGenericType(valueType));
                 break;
             case FilterTypes.LTE:
-                filter = (Filter)Activator.CreateInstance(typeof(LesserThanOrEqualFilter<>).MakeGenericType(column.Type.IsEnum ? typeof(int) : column.Type));
+                filter = (Filter)Activator.CreateInstance(typeof(LesserThanOrEqualFilter<>).MakeGenericType(valueType));
                 break;
             case FilterTypes.AND:
-                filter = (Filter)Activator.CreateInstance(typeof(BitwiseAndFilter<>).MakeGenericType(column.Type.IsEnum ? typeof(int) : column.Type));
+                filter = (Filter)Activator.CreateInstance(typeof(BitwiseAndFilter<>).MakeGenericType(valueType));
                 break;
             case FilterTypes.NULL:
                 filter = new NullFilter();
