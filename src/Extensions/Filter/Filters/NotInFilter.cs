@@ -93,9 +93,9 @@ public class NotInFilter<T> : Shared.Extensions.Filter.Filter
 
     public override void SetIgnoreCase(bool ignoreCase)
     {
-        // This checks the current flag, not the incoming one, so the non-string guard only trips
-        // on a later call.
-        if (IgnoreCase && typeof(T) != typeof(string))
+        // This checks the incoming flag, so turning it on for a non-string type is refused at
+        // once.
+        if (ignoreCase && typeof(T) != typeof(string))
         {
             throw new NotSupportedException("IgnoreCase is not supported for NotInFilter with non-string types.");
         }
