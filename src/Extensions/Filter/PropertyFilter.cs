@@ -97,7 +97,7 @@ public class PropertyFilter
                 {
                     // Condition suffixes are removed before conversion, including any ":or" or
                     // ":and" inside the value itself.
-                    data = tokens[1].Replace(":or", string.Empty).Replace(":and", string.Empty);
+                    data = tokens[1].Replace(":or", string.Empty, StringComparison.OrdinalIgnoreCase).Replace(":and", string.Empty, StringComparison.OrdinalIgnoreCase);
                 }
                 
                 object colValue = column.ConvertToColumnType(filterType, data);
