@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Text;
 using Weltetor.Wildcat.Shared.Enums.Filters;
 
@@ -60,9 +61,9 @@ public class GreaterOrLesserThanMetaFilter : MetaFilter
     public override void SetValue(string value)
     {
         this.Value = value;
-        // Parsed with the current culture, so a decimal separator that the culture does not accept
-        // makes the comparison fall back to text.
-        _canBeCastedToNumber = double.TryParse(Value, out var _);
+        // Parsed with the invariant culture and no group separators, so only text the numeric cast
+        // accepts compares as a number and anything else falls back to text.
+        _canBeCastedToNumber = double.TryParse(Value, NumberStyles.Float, CultureInfo.InvariantCulture, out var _);
     }
 
     private void AddNumberCase(StringBuilder sb, string propertyName, string columnName)
