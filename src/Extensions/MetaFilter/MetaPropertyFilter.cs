@@ -81,7 +81,7 @@ public class MetaPropertyFilter
                 return;
             case MetaFilterTypes.IN:
                 // IN values are comma-separated, and each item goes into the same filter.
-                foreach (var s in finalValue!.Split(","))
+                foreach (var s in finalValue?.Split(",") ?? Array.Empty<string>())
                     filter.SetValue(s);
 
                 return;
