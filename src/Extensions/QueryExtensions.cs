@@ -1,3 +1,4 @@
+using System.Globalization;
 using Weltetor.Wildcat.Shared.Enums.Filters;
 using Weltetor.Wildcat.Shared.Extensions.Filter;
 using Weltetor.Wildcat.Shared.Extensions.MetaFilter;
@@ -23,7 +24,7 @@ public static class QueryExtensions
 
         // Coordinates are inlined into the SQL text. ST_DistanceSphere returns metres, so radius
         // is compared in metres.
-        return $"ST_DistanceSphere(st_makepoint(\"Outlet\".\"Longitude\",  \"Outlet\".\"Latitude\"),st_makepoint({longitude}, {latitude})) <= {radius}";
+        return $"ST_DistanceSphere(st_makepoint(\"Outlet\".\"Longitude\",  \"Outlet\".\"Latitude\"),st_makepoint({longitude.ToString(CultureInfo.InvariantCulture)}, {latitude.ToString(CultureInfo.InvariantCulture)})) <= {radius.ToString(CultureInfo.InvariantCulture)}";
     }
 
     public static string ToOrderQuery(this string order, Dictionary<string, ColumnDetails> columns, string defaultColumn)
