@@ -84,7 +84,7 @@ public static class TypeExtensions
     }
 
     /// <summary>
-    /// Generic arguments are folded in by XOR so that closed generic types get distinct Guids.
+    /// Generic arguments are folded in by XOR, each rotated by its position, so that closed generic types get distinct Guids.
     /// Recursion stops past depth 10.
     /// </summary>
     private static Guid GetTypeGuid(this Type type, int depth)
@@ -93,11 +93,13 @@ public static class TypeExtensions
             return type.GUID;
 
         var guidBytes = type.GUID.ToByteArray();
+        var argumentIndex = 0;
         foreach (var genericArgument in type.GenericTypeArguments)
         {
             var innerGuidBytes = genericArgument.GetTypeGuid(depth + 1).ToByteArray();
             for (var i = 0; i < guidBytes.Length; i++)
-                guidBytes[i] ^= innerGuidBytes[i];
+                guidBytes[i] ^= innerGuidBytes[(i + argumentIndex) % innerGuidBytes.Length];
+            argumentIndex++;
         }
 
         return new Guid(guidBytes);
