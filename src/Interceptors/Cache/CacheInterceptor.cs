@@ -239,7 +239,7 @@ namespace Weltetor.Wildcat.Shared.Interceptors.Cache
                 }
                 else
                 {
-                    result = cachedResult.Select(ci => (TOutput) Activator.CreateInstance(cacheAttribute.OutputType, ci)).ToList();
+                    result = cachedResult.Select(ci => (TOutput) Activator.CreateInstance(typeof(TOutput), ci)).ToList();
                     result.ForEach(oi => _changeTracker.Track(oi));
                 }
 
@@ -259,7 +259,8 @@ namespace Weltetor.Wildcat.Shared.Interceptors.Cache
                 {
                     cachedResultToAdd = result
                         .Select(oi => (ICacheableDto) ((IDtoable<TDto>) oi).CreateDto())
-                        .ToList() as List<TCached>;
+                        .Cast<TCached>()
+                        .ToList();
                 }
                 else
                 {
@@ -405,7 +406,7 @@ namespace Weltetor.Wildcat.Shared.Interceptors.Cache
                 }
                 else
                 {
-                    result = cachedTIssue.Select(ci => (TOutput) Activator.CreateInstance(hashSetCacheAttribute.OutputType, ci)).ToList();
+                    result = cachedTIssue.Select(ci => (TOutput) Activator.CreateInstance(typeof(TOutput), ci)).ToList();
                     result.ForEach(oi => _changeTracker.Track(oi));
                 }
 
@@ -423,7 +424,8 @@ namespace Weltetor.Wildcat.Shared.Interceptors.Cache
                 {
                     cachedResultToAdd = result
                         .Select(oi => (ICacheableDto) ((IDtoable<TDto>) oi).CreateDto())
-                        .ToList() as List<TCached>;
+                        .Cast<TCached>()
+                        .ToList();
                 }
                 else
                 {
