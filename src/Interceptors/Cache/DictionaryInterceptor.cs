@@ -71,7 +71,7 @@ public class DictionaryInterceptor : BaseInterceptor, IInterceptor
 
             // OutputType must be a generic type with at least two type arguments, key then value.
             // Otherwise the index lookups throw.
-            var outputKeyItem = Activator.CreateInstance(cacheAttribute.OutputType.GenericTypeArguments[0], true);
+            var outputKeyItem = cacheAttribute.OutputType.GenericTypeArguments[0] == typeof(string) ? string.Empty : Activator.CreateInstance(cacheAttribute.OutputType.GenericTypeArguments[0], true);
             var outputValueItem = Activator.CreateInstance(cacheAttribute.OutputType.GenericTypeArguments[1], true);
             var cachedItem = Activator.CreateInstance(cacheAttribute.CachedType, true);
 
@@ -162,9 +162,12 @@ public class DictionaryInterceptor : BaseInterceptor, IInterceptor
             {
                 key = await _cacheKeyService.GenerateKeyAsync(cacheAttribute.Key, new object[] { outputItem.Key, invocation.Arguments[1..] }, typeof(TCached), cancellationToken);
             }
-            // Every returned value is cast to ICacheableDto before it is stored, so each value in
-            // the output dictionary must implement it.
-            await AddToCache((ICacheableDto)outputItem.Value, key, cacheAttribute, databaseModelProperties, cancellationToken);
+            // An entity value is stored as its DTO; any other value that is not an ICacheableDto
+            // needs a TCached constructor taking it.
+            var cacheValue = outputItem.Value as ICacheableDto
+                ?? (outputItem.Value as IDtoable<ICacheableDto>)?.CreateDto()
+                ?? (ICacheableDto)Activator.CreateInstance(typeof(TCached), outputItem.Value)!;
+            await AddToCache(cacheValue, key, cacheAttribute, databaseModelProperties, cancellationToken);
         }
 
         LogTimer(invocation, SourceType.Database);
