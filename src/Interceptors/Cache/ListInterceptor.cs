@@ -90,7 +90,7 @@ public class ListInterceptor(
         where TOutput : class
     {
         // If output type is an entity, get the list from the change tracker (Unit Of Work)
-        if (cacheAttribute.OutputType.GetInterfaces().Contains(typeof(IEntity)))
+        if (outputItem is IEntity)
         {
             // A non-null result from the tracker is returned at once, with no key generated and no
             // cache lookup.
@@ -117,7 +117,7 @@ public class ListInterceptor(
             if (outputItem is IEntity)
             {
                 // If ICacheable and IEntity are the SAME, create the instances back as IEntity
-                outputItems = cachedItems.Select(ci => (TOutput)Activator.CreateInstance(cacheAttribute.OutputType, [ci])!).ToList();
+                outputItems = cachedItems.Select(ci => (TOutput)Activator.CreateInstance(typeof(TOutput), [ci])!).ToList();
                 // Make sure to tell the change tracker that these items have been saved
                 outputItems.ForEach(oi => _changeTracker.Track(oi));
             }
@@ -139,7 +139,12 @@ public class ListInterceptor(
             returnValue = await GetListFromDatabase<TOutput>(proceedInfo, invocation);
             // Dynamic dispatch lets the list be bound to AddEntitiesToCache so each entity can be
             // converted to its cacheable record before storing.
-            await AddEntitiesToCache(returnValue as dynamic, cacheKey, cacheAttribute, databaseModelProperties,
+            var dtoableType = typeof(TOutput).GetInterfaces()
+                .First(i => i.IsGenericType && i.GetGenericTypeDefinition() == typeof(IDtoable<>));
+            var dtoableItems =
+                (System.Collections.IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(dtoableType))!;
+            returnValue.ForEach(r => dtoableItems.Add(r));
+            await AddEntitiesToCache(dtoableItems as dynamic, cacheKey, cacheAttribute, databaseModelProperties,
                 cancellationToken);
         }
         else
