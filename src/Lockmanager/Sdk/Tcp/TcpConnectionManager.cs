@@ -190,6 +190,8 @@ public class TcpConnectionManager : IDisposable
             {
                 try
                 {
+                    tcpConnection?.Checkin();
+                    tcpConnection = null;
                     tcpConnection = GetTcpConnection(isUnlockRequest);
                     // Busy-waits in 1 ms steps until a connection frees up; only cancellation at
                     // shutdown stops the wait.
@@ -212,8 +214,9 @@ public class TcpConnectionManager : IDisposable
                     using var ____ = Serilog.Context.LogContext.PushProperty("LockName", request.Data?.ToString());
                     using var _____ = Serilog.Context.LogContext.PushProperty("SessionId", request.SessionId);
                     using var ______ = Serilog.Context.LogContext.PushProperty("LockRequestType", request.RequestType);
-                    // Cancellation at shutdown ends the retry loop. Every other exception,
-                    // including a timeout that is not shutdown, retries without limit.
+                    // Cancellation at shutdown ends the retry loop. Connection errors, including a
+                    // timeout that is not shutdown, retry without limit; any other exception ends
+                    // the loop with a failed response.
                     if (cancellationToken.IsCancellationRequested)
                     {
                         _logger.Warning("TCP LockManager shutting down.");
@@ -228,7 +231,7 @@ public class TcpConnectionManager : IDisposable
                     else
                     {
                         _logger.Error(e, "Lockmanager request failure");
-                        tryAgain = true;
+                        tryAgain = false;
                     }
                 }
             } while (tryAgain);
@@ -638,9 +641,9 @@ public class TcpConnectionManager : IDisposable
         var tcpConnection = new TcpConnection(_lockmanagerSettings, _logger);
         _logger.Information("Connecting LockManager TCP {TcpId}", tcpConnection.Id);
 
-        await tcpConnection.Connect(cancellationToken).ConfigureAwait(false);
         try
         {
+            await tcpConnection.Connect(cancellationToken).ConfigureAwait(false);
             var response = await tcpConnection.DoRequest(TcpRequest.CreateAuthRequest(new ReceiveModelsAuth
             {
                 ApplicationSessionId = ApplicationSessionId,
