@@ -30,8 +30,7 @@ namespace Weltetor.Wildcat.Shared.Lockmanager.Sdk.Tcp
         private readonly TcpConnectionManager _tcpConnectionManager;
         private readonly ConcurrentDictionary<Guid, TcpLock> _tcpLocks;
         /// <summary>
-        /// Not concurrent: registering names from several threads at once relies on callers not
-        /// racing.
+        /// Not concurrent: every access locks on the dictionary itself.
         /// </summary>
         private readonly Dictionary<Guid, (string, string, string)> _lockNames;
         private bool _disposedValue = false;
@@ -72,8 +71,9 @@ namespace Weltetor.Wildcat.Shared.Lockmanager.Sdk.Tcp
         {
             // Names are only registered on first sight, so a later request with a different name
             // or reason for the same id keeps the first one.
-            if (!_lockNames.ContainsKey(lockRequest.LockId))
-                RegisterLockName(lockRequest.LockId, lockRequest.Name, lockRequest.Reason, lockRequest.Caller);
+            lock (_lockNames)
+                if (!_lockNames.ContainsKey(lockRequest.LockId))
+                    RegisterLockName(lockRequest.LockId, lockRequest.Name, lockRequest.Reason, lockRequest.Caller);
 
             if (lockRequest.Timeout != null)
             {
@@ -94,8 +94,9 @@ namespace Weltetor.Wildcat.Shared.Lockmanager.Sdk.Tcp
             if (lockRequest.Timeout != null)
                 return LockAsync(lockRequest, cancellationToken);
 
-            if (!_lockNames.ContainsKey(lockRequest.LockId))
-                RegisterLockName(lockRequest.LockId, lockRequest.Name, lockRequest.Reason, lockRequest.Caller);
+            lock (_lockNames)
+                if (!_lockNames.ContainsKey(lockRequest.LockId))
+                    RegisterLockName(lockRequest.LockId, lockRequest.Name, lockRequest.Reason, lockRequest.Caller);
 
             return TryLockAsync(lockRequest.LockId, lockRequest.Group, cancellationToken);
         }
@@ -217,8 +218,9 @@ namespace Weltetor.Wildcat.Shared.Lockmanager.Sdk.Tcp
             // An empty name removes any registered name for the id.
             if (string.IsNullOrEmpty(name))
             {
-                if (_lockNames.ContainsKey(lockId))
-                    _lockNames.Remove(lockId);
+                lock (_lockNames)
+                    if (_lockNames.ContainsKey(lockId))
+                        _lockNames.Remove(lockId);
                 return;
             }
 
@@ -231,8 +233,9 @@ namespace Weltetor.Wildcat.Shared.Lockmanager.Sdk.Tcp
                 reason = reason[..50];
 
             var lockData = (name: name, reason: reason, caller: caller);
-            if (!_lockNames.TryAdd(lockId, lockData))
-                _lockNames[lockId] = lockData;
+            lock (_lockNames)
+                if (!_lockNames.TryAdd(lockId, lockData))
+                    _lockNames[lockId] = lockData;
         }
 
         /// <exception cref="TaskCanceledException">Thrown if the TcpLockManager is dispoed, typically during shutdown.</exception>
@@ -244,6 +247,9 @@ namespace Weltetor.Wildcat.Shared.Lockmanager.Sdk.Tcp
         {
             if (_disposedValue)
                 throw new TaskCanceledException("TcpLockManager is disposed");
+
+            if (string.IsNullOrEmpty(group))
+                group = _environmentService.ServiceGroupName;
 
             if (!_tcpConnectionManager.GetHasAvailableConnection())
                 return CreateLock(key, group, null);
@@ -418,8 +424,9 @@ namespace Weltetor.Wildcat.Shared.Lockmanager.Sdk.Tcp
 
         private (string name, string reason, string caller) GetName(Guid lockId)
         {
-            if (_lockNames.TryGetValue(lockId, out var names))
-                return names;
+            lock (_lockNames)
+                if (_lockNames.TryGetValue(lockId, out var names))
+                    return names;
             return (null, null, null);
         }
 
