@@ -64,11 +64,13 @@ namespace Weltetor.Wildcat.Shared.MessageQueue.Clients
         public IReadOnlyCollection<ITopic> GetTopics(bool includeOffsets)
         {
             // includeOffsets=true calls consumer.GetOffsets per partition and is too expensive to cache aggressively.
-            // Pass through unchanged so a caller that needs offsets observes fresh values rather than a TTL-stale
+            // Pass through uncached (with the construction-time filter) so a caller that needs offsets observes fresh values rather than a TTL-stale
             // snapshot.
             if (includeOffsets)
             {
-                return _inner.GetTopics(true);
+                return _topicNames == null
+                    ? _inner.GetTopics(true)
+                    : _inner.GetTopics(true, _topicNames);
             }
 
             lock (_gate)
