@@ -38,7 +38,8 @@ public class IntegrationDetailEvent : BaseEvent
     protected override IEnumerable<Version> GetSubVersions()
     {
         // Only the first log's version is reported, so all logs are assumed to share one version.
-        // An empty list throws when the sequence is enumerated, and a null list throws as well.
-        yield return IntegrationLogs.First().GetDtoVersion();
+        // An empty list reports no sub-version, and a null list throws when the sequence is enumerated.
+        if (IntegrationLogs.Count > 0)
+            yield return IntegrationLogs[0].GetDtoVersion();
     }
 }
