@@ -24,16 +24,13 @@ namespace Weltetor.Wildcat.Shared.MessageQueue.Events.MenuTrees
 
         public MenuTreeUpdatedEvent() { }
 
-        /// <summary>
-        /// These properties have no ProtoMember tags even though the class is a ProtoContract.
-        /// </summary>
-        public Guid MenuTreeId { get; set; }
+        [ProtoMember(1)] public Guid MenuTreeId { get; set; }
 
-        public List<MenuTreeItem> AddedItems { get; set; }
+        [ProtoMember(2)] public List<MenuTreeItem> AddedItems { get; set; }
         
-        public List<MenuTreeItem> DeletedItems { get; set; }
+        [ProtoMember(3)] public List<MenuTreeItem> DeletedItems { get; set; }
         
-        public List<MenuTreeItem> UpdatedItems { get; set; }
+        [ProtoMember(4)] public List<MenuTreeItem> UpdatedItems { get; set; }
 
         public override Version GetDtoVersion()
         {
@@ -43,18 +40,18 @@ namespace Weltetor.Wildcat.Shared.MessageQueue.Events.MenuTrees
         protected override IEnumerable<Version> GetSubVersions()
         {
             // Versions come out in the order added, deleted, updated, with one entry for each
-            // item, so empty lists add nothing.
-            foreach (var item in AddedItems)
+            // item, so null or empty lists add nothing.
+            foreach (var item in AddedItems ?? new List<MenuTreeItem>(0))
             {
                 yield return item.GetDtoVersion();
             }
             
-            foreach (var item in DeletedItems)
+            foreach (var item in DeletedItems ?? new List<MenuTreeItem>(0))
             {
                 yield return item.GetDtoVersion();
             }
             
-            foreach (var item in UpdatedItems)
+            foreach (var item in UpdatedItems ?? new List<MenuTreeItem>(0))
             {
                 yield return item.GetDtoVersion();
             }
