@@ -26,7 +26,7 @@ public class ProductPublishedEvent : BaseEvent
 
     [ProtoMember(1)] public Product OldProductData { get; private set; }
 
-    public Product NewProductData { get; private set; }
+    [ProtoMember(2)] public Product NewProductData { get; private set; }
 
     public override Version GetDtoVersion()
     {
