@@ -187,7 +187,7 @@ public class Consumer : Client
                 // A conversion failure is logged and yields null; the offset is not committed
                 // here, so the message is skipped without acknowledgement unless the caller
                 // handles it.
-                var data = new MessagePayload(result.Topic, result.Message.Key, result.Message.Value, result.Message.Headers.ToDictionary(i => i.Key, i => Encoding.UTF8.GetString(i.GetValueBytes())), result.Partition, ConsumerSessionId, result);
+                var data = new MessagePayload(result.Topic, result.Message.Key, result.Message.Value, result.Message.Headers.GroupBy(i => i.Key).ToDictionary(g => g.Key, g => g.Last().GetValueBytes() is { } bytes ? Encoding.UTF8.GetString(bytes) : null!), result.Partition, ConsumerSessionId, result);
                 return data;
             }
             catch (Exception ex)
