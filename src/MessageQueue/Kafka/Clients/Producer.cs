@@ -164,7 +164,15 @@ public class Producer : Client
             await foreach (var messageQueueResult in _channel.Reader.ReadAllAsync(CancellationToken.None).ConfigureAwait(false))
             {
                 using var batchTimeout = new CancellationTokenSource(TimeSpan.FromSeconds(30));
-                await DoBatch(messageQueueResult, batchTimeout.Token).ConfigureAwait(false);
+                try
+                {
+                    await DoBatch(messageQueueResult, batchTimeout.Token).ConfigureAwait(false);
+                }
+                catch (OperationCanceledException)
+                {
+                    // Batch-level cancellation already handled inside DoBatch; keep draining
+                    continue;
+                }
             }
         }
         catch (Exception ex)
