@@ -166,6 +166,12 @@ namespace Weltetor.Wildcat.Shared.MessageQueue.MessageQueueMigrations
             // Checks again after a change until the topic exists with enough partitions.
             if (updateConfig)
             {
+                // Waits for the listing to show the new topic, or the raised partition count, before checking again.
+                while (!admin.GetTopics(false).Any(i => string.Equals(i.Name, messageQueueTopicSettings.Name, StringComparison.OrdinalIgnoreCase)
+                                                   && (createdTopic == null || i.Partitions.Count >= messageQueueTopicSettings.Partitions)))
+                {
+                    await Task.Delay(1000);
+                }
                 await CheckPartitionCount(messageQueueTopicSettings, admin);
             }
         }
