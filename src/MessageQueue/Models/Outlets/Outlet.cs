@@ -520,9 +520,10 @@ public class OutletExpressImage
 }
 
 /// <summary>
-/// Primary-constructor type with no protobuf attributes. The parameterless constructor fills every
+/// Primary-constructor type with protobuf attributes. The parameterless constructor fills every
 /// property with its default, so Description starts as null.
 /// </summary>
+[ProtoContract]
 public class OutletOpeningHours(
     HoursTypes type,
     TOpenHourDefinition openHourDefinition,
@@ -532,23 +533,29 @@ public class OutletOpeningHours(
     bool isDefault)
 {
     /// <summary>Gets or sets the type.</summary>
+    [ProtoMember(1)]
     public HoursTypes Type { get; set; } = type;
 
     /// <summary>
     /// Gets or sets the open hour definition.
     /// </summary>
+    [ProtoMember(2)]
     public TOpenHourDefinition OpenHourDefinition { get; set; } = openHourDefinition;
 
     /// <summary>Gets or sets the order format.</summary>
+    [ProtoMember(3)]
     public OrderFormats OrderFormat { get; set; } = orderFormat;
 
     /// <summary>Gets or sets the description.</summary>
+    [ProtoMember(4)]
     public string Description { get; set; } = description;
 
     /// <summary>Gets or sets the position.</summary>
+    [ProtoMember(5)]
     public SortPosition Position { get; set; } = position;
 
     /// <summary>Gets or sets whether this is the default row.</summary>
+    [ProtoMember(6)]
     public bool IsDefault { get; set; } = isDefault;
 
     /// <summary>Initializes a new instance of the <see
