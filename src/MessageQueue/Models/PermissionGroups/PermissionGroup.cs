@@ -103,6 +103,7 @@ public class PermissionGroup
 /// <summary>
 ///     Represents a sub type used as a relationship between permission groups and permissions.
 /// </summary>
+[ProtoContract]
 public class PermissionGroupPermission
 {
     /// <summary>
@@ -135,10 +136,12 @@ public class PermissionGroupPermission
     /// <summary>
     ///     Gets the unique identifier of this sub object.
     /// </summary>
+    [ProtoMember(1)]
     public Guid Id { get; set; }
 
     /// <summary>
     ///     Gets the unique identifier of the permission this relation is for.
     /// </summary>
+    [ProtoMember(2)]
     public Guid PermissionId { get; set; }
 }
