@@ -6,7 +6,7 @@ using Weltetor.Wildcat.Shared.ValueObjects;
 using ProtoBuf;
 
 /// <summary>
-/// No ProtoMember attributes on the properties, so protobuf-net writes none of them as is.
+/// Each property carries a ProtoMember attribute, so protobuf-net writes all of them.
 /// </summary>
 [ProtoContract]
 public class PricePresetAvailabilityHour
@@ -29,9 +29,14 @@ public class PricePresetAvailabilityHour
     {
     }
 
+    [ProtoMember(1)]
     public Guid Id { get; set; }
+    [ProtoMember(2)]
     public DateTime Created { get; set; }
+    [ProtoMember(3)]
     public DateTime Modified { get; set; }
+    [ProtoMember(4)]
     public DayOfWeekTypes DayOfWeek { get; set; }
+    [ProtoMember(5)]
     public TTimePeriod TimePeriod { get; set; }
 }
