@@ -4,7 +4,7 @@ using System;
 using ProtoBuf;
 
 /// <summary>
-/// Grants a price preset to one outlet. Properties lack ProtoMember attributes.
+/// Grants a price preset to one outlet.
 /// </summary>
 [ProtoContract]
 public class PricePresetShareItem
@@ -25,8 +25,12 @@ public class PricePresetShareItem
     {
     }
 
+    [ProtoMember(1)]
     public Guid Id { get; set; }
+    [ProtoMember(2)]
     public DateTime Created { get; set; }
+    [ProtoMember(3)]
     public DateTime Modified { get; set; }
+    [ProtoMember(4)]
     public Guid OutletId { get; set; }
 }
