@@ -50,8 +50,7 @@ public class CheckoutFee : IMessageQueueDto
     [ProtoMember(6)] public decimal AmountInclTax { get; set; }
     [ProtoMember(7)] public decimal AmountExclTax { get; set; }
     /// <summary>
-    /// The type of this list has no ProtoContract and no ProtoMember numbers, so protobuf-net
-    /// cannot read its fields the way it reads the marked contracts.
+    /// The taxes that make up the difference between the amounts with and without tax.
     /// </summary>
     [ProtoMember(8)] public List<CheckoutFeeTax> Taxes { get; set; }
 
@@ -65,9 +64,9 @@ public class CheckoutFee : IMessageQueueDto
 }
 
 /// <summary>
-/// Plain JSON type with no protobuf attributes and no parameterless constructor, so JSON creates it
-/// only through the marked constructor.
+/// Contract for one tax on a checkout fee. JSON creates it only through the marked constructor.
 /// </summary>
+[ProtoContract]
 public class CheckoutFeeTax
 {
     [JsonConstructor]
@@ -78,7 +77,12 @@ public class CheckoutFeeTax
         TaxValue = taxValue;
     }
 
-    public Guid Id { get; set; }
-    public Guid TaxId { get; set; }
-    public TaxValue TaxValue { get; set; }
+    // ReSharper disable once UnusedMember.Local
+    private CheckoutFeeTax()
+    {
+    }
+
+    [ProtoMember(1)] public Guid Id { get; set; }
+    [ProtoMember(2)] public Guid TaxId { get; set; }
+    [ProtoMember(3)] public TaxValue TaxValue { get; set; }
 }
