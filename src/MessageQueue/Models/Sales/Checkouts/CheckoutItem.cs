@@ -121,13 +121,14 @@ public class CheckoutItem : IMessageQueueDto
 }
 
 /// <summary>
-/// Plain JSON type with no protobuf attributes, for one change made to an item, such as a swapped
+/// JSON and protobuf type for one change made to an item, such as a swapped
 /// ingredient.
 /// </summary>
+[ProtoContract]
 public class CheckoutItemProductModification
 {
     /// <summary>
-    /// Only JSON can build this, through this constructor; there is no parameterless constructor.
+    /// JSON builds this through this constructor; protobuf uses the private parameterless constructor.
     /// </summary>
     [JsonConstructor]
     public CheckoutItemProductModification(
@@ -163,25 +164,30 @@ public class CheckoutItemProductModification
         Position = position;
     }
 
+    // ReSharper disable once UnusedMember.Local
+    private CheckoutItemProductModification()
+    {
+    }
+
     /// <summary>
     /// ItemId, ReplacementId and GroupId may be null while their names are never null strings, so
     /// the names are the fields a reader can always rely on.
     /// </summary>
-    public Guid? ItemId { get; set; }
-    public string ItemName { get; set; }
-    public Guid? ReplacementId { get; set; }
-    public string ReplacementName { get; set; }
-    public Guid? GroupId { get; set; }
-    public string GroupName { get; set; }
-    public decimal Cost { get; set; }
-    public decimal MaterialCost { get; set; }
-    public decimal TotalCost { get; set; }
-    public decimal TotalMaterialCost { get; set; }
-    public Quantity Quantity { get; set; }
+    [ProtoMember(1)] public Guid? ItemId { get; set; }
+    [ProtoMember(2)] public string ItemName { get; set; }
+    [ProtoMember(3)] public Guid? ReplacementId { get; set; }
+    [ProtoMember(4)] public string ReplacementName { get; set; }
+    [ProtoMember(5)] public Guid? GroupId { get; set; }
+    [ProtoMember(6)] public string GroupName { get; set; }
+    [ProtoMember(7)] public decimal Cost { get; set; }
+    [ProtoMember(8)] public decimal MaterialCost { get; set; }
+    [ProtoMember(9)] public decimal TotalCost { get; set; }
+    [ProtoMember(10)] public decimal TotalMaterialCost { get; set; }
+    [ProtoMember(11)] public Quantity Quantity { get; set; }
     /// <summary>
     /// FreeAmount is a Quantity, counted in the same units as Quantity rather than as money.
     /// </summary>
-    public Quantity FreeAmount { get; set; }
-    public string ModificationValue { get; set; }
-    public SortPosition Position { get; set; }
+    [ProtoMember(12)] public Quantity FreeAmount { get; set; }
+    [ProtoMember(13)] public string ModificationValue { get; set; }
+    [ProtoMember(14)] public SortPosition Position { get; set; }
 }
