@@ -69,6 +69,7 @@ public class Tax : IMessageQueueDto
 /// Per-outlet settings for a tax. Every optional value is nullable, so "not set" stays distinct
 /// from an empty string or Guid.Empty.
 /// </summary>
+[ProtoContract]
 public class TaxOutletSettings
 {
   public TaxOutletSettings(Guid id, Guid outletId, Guid? accountId, VoucherTracking? voucherTracking, string? custom1, string? custom2, string? custom3, string? custom4, string? custom5)
@@ -88,13 +89,22 @@ public class TaxOutletSettings
   {
   }
 
+  [ProtoMember(1)]
   public Guid Id { get; set; }
+  [ProtoMember(2)]
   public Guid OutletId { get; set; }
+  [ProtoMember(3)]
   public Guid? AccountId { get; set; }
+  [ProtoMember(4)]
   public VoucherTracking? VoucherTracking { get; set; }
+  [ProtoMember(5)]
   public string? Custom1 { get; set; }
+  [ProtoMember(6)]
   public string? Custom2 { get; set; }
+  [ProtoMember(7)]
   public string? Custom3 { get; set; }
+  [ProtoMember(8)]
   public string? Custom4 { get; set; }
+  [ProtoMember(9)]
   public string? Custom5 { get; set; }
 }
