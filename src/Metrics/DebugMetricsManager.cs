@@ -32,7 +32,7 @@ public class DebugMetricsManager : IMetricsManager
         var metric = GetMetric(name);
         if (metric is IGauge gauge)
         {
-            gauge.Decrease(decrement, label);
+            gauge.Decrease(decrement, label == null ? Array.Empty<string>() : new[] { label });
             return;
         }
 
@@ -153,12 +153,12 @@ public class DebugMetricsManager : IMetricsManager
         // Gauges are checked first, then counters. Histograms cannot be increased and throw.
         if (metric is IGauge gauge)
         {
-            gauge.Increase(increment, label);
+            gauge.Increase(increment, label == null ? Array.Empty<string>() : new[] { label });
             return;
         }
         else if (metric is Weltetor.Wildcat.Shared.Metrics.Counters.ICounter counter)
         {
-            counter.Increase(increment, label);
+            counter.Increase(increment, label == null ? Array.Empty<string>() : new[] { label });
             return;
         }
 
@@ -205,7 +205,7 @@ public class DebugMetricsManager : IMetricsManager
         var metric = GetMetric(name);
         if (metric is IGauge gauge)
         {
-            gauge.Set(value, label);
+            gauge.Set(value, label == null ? Array.Empty<string>() : new[] { label });
             return;
         }
 
