@@ -38,7 +38,7 @@ public sealed class AllocationTrackingMiddleware
         // another thread, that thread's counter differs, so a naive "after - before" is
         // unreliable and may turn negative. Such deltas are logged at debug level instead of
         // being treated as a real measurement.
-        _next(context).GetAwaiter().GetResult();
+        await _next(context);
 
         var allocAfter = GC.GetAllocatedBytesForCurrentThread();
         var threadAfter = Environment.CurrentManagedThreadId;
