@@ -25,8 +25,8 @@ public class AdyenSettlementReportSettings: ISettings
 
     public bool CheckIsConsideredEqual(ISettings settings)
     {
-        // Any two instances are treated as equal, whatever their credentials.
-        return true;
+        // Any two instances of this type are treated as equal, whatever their credentials.
+        return settings is AdyenSettlementReportSettings;
     }
 
     public bool CheckIsOutletLevelIntegration()
