@@ -46,8 +46,7 @@ public class Coupon
         Position = position;
         PaymentMethodCode = paymentMethodCode;
         BenefitType = benefitType;
-        // A missing list in stored JSON becomes an empty list, so the Add and Remove methods can
-        // dereference the fields without a null check.
+        // A missing list in stored JSON becomes an empty list.
         _checkItems = checkItems ?? new List<CouponRedeemedValue>();
         _checkPayments = checkPayments ?? new List<CouponRedeemedValue>();
         _orderItems = orderItems ?? new List<CouponRedeemedValue>();
@@ -79,8 +78,8 @@ public class Coupon
         Position = position;
         PaymentMethodCode = paymentMethodCode;
         BenefitType = benefitType;
-        // Every list starts empty, so the non-null assertions in the mutators hold until
-        // NullEmptyItemAndPaymentLists runs.
+        // Every list starts empty; after NullEmptyItemAndPaymentLists the mutators recreate or
+        // skip a null list.
         _checkItems = new List<CouponRedeemedValue>();
         _checkPayments = new List<CouponRedeemedValue>();
         _orderItems = new List<CouponRedeemedValue>();
@@ -122,7 +121,7 @@ public class Coupon
     /// </summary>
     public void AddCheckItem(Guid id, Money redeemedValue)
     {
-        _checkItems!.Add(new CouponRedeemedValue(id, redeemedValue));
+        (_checkItems ??= new List<CouponRedeemedValue>()).Add(new CouponRedeemedValue(id, redeemedValue));
     }
 
     /// <summary>
@@ -130,45 +129,45 @@ public class Coupon
     /// </summary>
     public void RemovedCheckItem(Guid id)
     {
-        var item = _checkItems!.FirstOrDefault(i => i.Id == id);
+        var item = _checkItems?.FirstOrDefault(i => i.Id == id);
         if (item != null) _checkItems!.Remove(item);
     }
 
     public void ClearCheckItems()
     {
-        _checkItems!.Clear();
+        _checkItems?.Clear();
     }
 
     public void AddCheckPayment(Guid id, Money redeemedValue)
     {
-        _checkPayments!.Add(new CouponRedeemedValue(id, redeemedValue));
+        (_checkPayments ??= new List<CouponRedeemedValue>()).Add(new CouponRedeemedValue(id, redeemedValue));
     }
 
     public void RemoveCheckPayment(Guid id)
     {
-        var item = _checkPayments!.FirstOrDefault(i => i.Id == id);
+        var item = _checkPayments?.FirstOrDefault(i => i.Id == id);
         if (item != null) _checkPayments!.Remove(item);
     }
 
     public void AddOrderItem(Guid id, Money redeemedValue)
     {
-        _orderItems!.Add(new CouponRedeemedValue(id, redeemedValue));
+        (_orderItems ??= new List<CouponRedeemedValue>()).Add(new CouponRedeemedValue(id, redeemedValue));
     }
 
     public void RemoveOrderItem(Guid id)
     {
-        var item = _orderItems!.FirstOrDefault(i => i.Id == id);
+        var item = _orderItems?.FirstOrDefault(i => i.Id == id);
         if (item != null) _orderItems!.Remove(item);
     }
 
     public void AddOrderPayment(Guid id, Money redeemedValue)
     {
-        _orderPayments!.Add(new CouponRedeemedValue(id, redeemedValue));
+        (_orderPayments ??= new List<CouponRedeemedValue>()).Add(new CouponRedeemedValue(id, redeemedValue));
     }
 
     public void RemoveOrderPayment(Guid id)
     {
-        var item = _orderPayments!.FirstOrDefault(i => i.Id == id);
+        var item = _orderPayments?.FirstOrDefault(i => i.Id == id);
         if (item != null) _orderPayments!.Remove(item);
     }
 
