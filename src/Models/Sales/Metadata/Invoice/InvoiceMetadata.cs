@@ -19,7 +19,7 @@ public class InvoiceMetadata : IMetadata
 
     public override int GetHashCode()
     {
-        return base.GetHashCode();
+        return InvoiceOrderType.GetHashCode();
     }
 
     /// <summary>
