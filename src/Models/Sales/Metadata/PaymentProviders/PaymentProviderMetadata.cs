@@ -48,19 +48,19 @@ public class PaymentProviderMetadata : IMetadata
     }
 
     /// <summary>
-    /// The ExternalIdentifier and ExternalRefundIdentifier of the other object are dereferenced. If
-    /// either is null, as after the one-argument or parameterless constructor, Equals throws.
+    /// The ExternalIdentifier and ExternalRefundIdentifier of both objects are compared. A null
+    /// identifier, as after the one-argument or parameterless constructor, equals only null.
     /// </summary>
     public override bool Equals(object? obj)
     {
         return (obj is PaymentProviderMetadata paymentProviderMetadata) &&
-            paymentProviderMetadata.ExternalIdentifier.Equals(ExternalIdentifier) &&
-            paymentProviderMetadata.ExternalRefundIdentifier.Equals(ExternalRefundIdentifier);
+            string.Equals(paymentProviderMetadata.ExternalIdentifier, ExternalIdentifier) &&
+            string.Equals(paymentProviderMetadata.ExternalRefundIdentifier, ExternalRefundIdentifier);
     }
 
     public override int GetHashCode()
     {
-        return base.GetHashCode();
+        return HashCode.Combine(ExternalIdentifier, ExternalRefundIdentifier);
     }
 
     public string GetMetadataType()
