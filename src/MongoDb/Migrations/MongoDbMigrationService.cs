@@ -274,7 +274,7 @@ public class MongoDbMigrationService
         catch (Exception ex)
         {
             // allow app to boot after migrations threw an exception
-            Interlocked.Exchange(ref _migrationStatus, (long)MongoDbMigrationStatus.Started);
+            Interlocked.Exchange(ref _migrationStatus, (long)MongoDbMigrationStatus.CompletelyFinished);
 
             _logger.Fatal(ex, "Mongo db migration task failed");
         }
