@@ -408,37 +408,45 @@ namespace Weltetor.Wildcat.Shared.MongoDb.Migrations
             // The idle flag is cleared before the write, so a waiter cannot see idle in the gap
             // between enqueueing and the worker picking the batch up.
             _isIdle = false;
-            while (!_channel.Writer.TryWrite(archiveModels))
+            // QueueLength counts individual items, not batches. It is added before the write,
+            // so the worker never subtracts a batch that is not yet counted.
+            Interlocked.Add(ref _queueLength, archiveModels.Count);
+            try
             {
-                // forceWait overrides the configured policy. Full-sync pages always use it, so
-                // they are never dropped or rejected.
-                if (forceWait || _mongoDBSettings.SyncerPolicy == SyncerFullPolicy.Wait)
+                while (!_channel.Writer.TryWrite(archiveModels))
                 {
-                    // WaitToWriteAsync returns false only once the channel is completed for
-                    // writing. The loop then tries the write again.
-                    if (await _channel.Writer.WaitToWriteAsync(cancellationToken) == false)
+                    // forceWait overrides the configured policy. Full-sync pages always use it, so
+                    // they are never dropped or rejected.
+                    if (forceWait || _mongoDBSettings.SyncerPolicy == SyncerFullPolicy.Wait)
                     {
-                        _logger.Warning("Excessive waiting in SynchronizeArchiveModelsAsync trying to sync.");
+                        // WaitToWriteAsync returns false only once the channel is completed for
+                        // writing. The loop then tries the write again.
+                        if (await _channel.Writer.WaitToWriteAsync(cancellationToken) == false)
+                        {
+                            _logger.Warning("Excessive waiting in SynchronizeArchiveModelsAsync trying to sync.");
+                        }
                     }
-                }
-                else
-                {
-                    if (_mongoDBSettings.SyncerPolicy == SyncerFullPolicy.Throw)
+                    else
                     {
-                        throw new MongoDbException("MongoDb syncer queue full.");
-                    }
-                    if (OnDropped != null)
-                    {
-                        await OnDropped(_serviceProvider!, archiveModels, cancellationToken);
+                        if (_mongoDBSettings.SyncerPolicy == SyncerFullPolicy.Throw)
+                        {
+                            throw new MongoDbException("MongoDb syncer queue full.");
+                        }
+                        if (OnDropped != null)
+                        {
+                            await OnDropped(_serviceProvider!, archiveModels, cancellationToken);
+                            break;
+                        }
+                        _logger.Warning("MongoDb Sync: Dropping {Count} archive models", archiveModels.Count);
                         break;
                     }
-                    _logger.Warning("MongoDb Sync: Dropping {Count} archive models", archiveModels.Count);
-                    break;
                 }
             }
-            // QueueLength counts individual items, not batches. It is added after the write
-            // returns.
-            Interlocked.Add(ref _queueLength, archiveModels.Count);
+            catch
+            {
+                Interlocked.Add(ref _queueLength, -archiveModels.Count);
+                throw;
+            }
         }
 
         /// <summary>
@@ -550,6 +558,7 @@ namespace Weltetor.Wildcat.Shared.MongoDb.Migrations
                 {
                     _failCount?.Increase();
                     _lastException = ex;
+                    RequeueStranded();
                     continue;
                 }
                 catch (Exception ex)
@@ -557,6 +566,7 @@ namespace Weltetor.Wildcat.Shared.MongoDb.Migrations
                     _failCount?.Increase();
                     _lastException = ex;
                     _logger.Error(ex, "MongoDB syncer task.");
+                    RequeueStranded();
                     continue;
                 }
                 finally
@@ -734,6 +744,14 @@ namespace Weltetor.Wildcat.Shared.MongoDb.Migrations
                     }
                 }
             }
+        }
+        /// <summary>
+        /// Queues an empty batch when none is waiting, so items left in the record queues are committed again.
+        /// </summary>
+        private void RequeueStranded()
+        {
+            if (_channel.Reader.TryPeek(out var _) == false)
+                _channel.Writer.TryWrite(Array.Empty<IMongoDbSyncable>());
         }
         /// <summary>
         /// Gets the maximum commit size.
