@@ -127,8 +127,7 @@ namespace Weltetor.Wildcat.Shared.MongoDb.Models.PurchaseProducts
 
     public PurchaseProductSettings GetSettingsByOutlet(Guid? outletId)
     {
-      // With no outlet, only the general settings row applies; may return null if none exists,
-      // which later code dereferences.
+      // With no outlet, only the general settings row applies; may return null if none exists.
       if (!outletId.HasValue)
         return this.Settings.FirstOrDefault(i => !i.OutletId.HasValue);
       PurchaseProductSettings settingsByOutlet = this.Settings.FirstOrDefault(i => i.OutletId.HasValue && i.OutletId.Value == outletId.Value);
@@ -193,12 +192,12 @@ namespace Weltetor.Wildcat.Shared.MongoDb.Models.PurchaseProducts
           PurchaseProductIngredient productIngredient = modification.IngredientId.HasValue ? this.Ingredients.FirstOrDefault(i => i.Id == modification.IngredientId.Value && !i.IsMandatory) : null;
           if (productIngredient != null)
           {
-            int? maximumIngredients = settingsByOutlet.MaximumIngredientsForDynamicAddons;
+            int? maximumIngredients = settingsByOutlet?.MaximumIngredientsForDynamicAddons;
             // A null or zero limit means no cap, so every removal is refunded when dynamic pricing
             // is on.
             if (!maximumIngredients.HasValue || maximumIngredients.Value == 0)
             {
-              productModification = ProductModification.CreateRemoveIngredientModification(new ProductIngredient(productIngredient.Id, new Name(productIngredient.Name), productIngredient.LocalizedNames), settingsByOutlet.AllowDynamicPricing ? productIngredient.Price.FlipAmount().Amount : Decimal.Zero, Decimal.Zero, productIngredient?.Position?.CopyOf() ?? SortPosition.Zero);
+              productModification = ProductModification.CreateRemoveIngredientModification(new ProductIngredient(productIngredient.Id, new Name(productIngredient.Name), productIngredient.LocalizedNames), settingsByOutlet != null && settingsByOutlet.AllowDynamicPricing ? productIngredient.Price.FlipAmount().Amount : Decimal.Zero, Decimal.Zero, productIngredient?.Position?.CopyOf() ?? SortPosition.Zero);
             }
             else
             {
