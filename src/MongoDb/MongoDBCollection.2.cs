@@ -288,10 +288,10 @@ public class MongoDBCollection<T> : IMongoDBCollection<T> where T : IArchiveMode
 
         long count = 0L;
 
-        // Snapshot of the retry counter before the loop. Each UpdateAsync resets _retries to 0
-        // before retrying, so any retry inside one item pushes it above this snapshot and the
-        // whole batch stops, leaving earlier items to whatever the aborted transaction kept.
-        int current = _retries;
+        // Baseline of the retry counter for the loop. Each UpdateAsync resets _retries to 0
+        // before retrying, so any retry inside one item pushes it above this baseline and the
+        // whole batch stops. Only a call that opened the transaction retries, so no earlier write is lost.
+        int current = 0;
         foreach (T item in data)
         {
             count += await UpdateAsync(item, cancellationToken);
@@ -453,7 +453,7 @@ public class MongoDBCollection<T> : IMongoDBCollection<T> where T : IArchiveMode
 
         // Same retry check as the bulk UpdateAsync: any retry while synchronizing one item ends
         // the batch with an exception.
-        int current = _retries;
+        int current = 0;
         foreach (T item in data)
         {
             count += await SynchronizeAsync(item, cancellationToken);
@@ -477,8 +477,8 @@ public class MongoDBCollection<T> : IMongoDBCollection<T> where T : IArchiveMode
 
     /// <summary>
     /// Runs func inside a session transaction, starting one if none is open. Only a
-    /// MongoCommandException with code 112 while a transaction is open is retried; the transaction
-    /// is aborted first and the whole func runs again. Any other error, or code 112 outside a
+    /// MongoCommandException with code 112 in a transaction started by this call is retried; the transaction
+    /// is aborted first and the whole func runs again. Any other error, or code 112 outside such a
     /// transaction, is rethrown at once.
     /// </summary>
     protected async Task<TResult> RetryLogic<TResult>(Func<Task<TResult>> func, CancellationToken cancellationToken)
@@ -486,6 +486,7 @@ public class MongoDBCollection<T> : IMongoDBCollection<T> where T : IArchiveMode
         // The counter is reset on every call, so callers can only detect retries made during the
         // single call they just awaited, not a running total.
         _retries = 0;
+        bool startedHere = !_clientSessionHandle.IsInTransaction;
         while (true)
         {
             StartTransactionIfNotOpen();
@@ -507,13 +508,14 @@ public class MongoDBCollection<T> : IMongoDBCollection<T> where T : IArchiveMode
                     if (_clientSessionHandle.IsInTransaction)
                     {
                         // The transaction is aborted before retrying, so writes made earlier in
-                        // the same transaction are dropped; the next loop starts a new
-                        // transaction.
+                        // the same transaction are dropped; a transaction that was already open
+                        // when this call began is therefore not retried. The next loop starts a
+                        // new transaction.
                         await _clientSessionHandle.AbortTransactionAsync(cancellationToken);
 
                         // Post-increment: with MaxRetries = 10 the check passes for _retries 0..9,
                         // so func runs up to 11 times in all before the exception is rethrown.
-                        if (_retries++ < MaxRetries)
+                        if (startedHere && _retries++ < MaxRetries)
                         {
                             _retryCount?.Increase(1, _label!);
                             continue;
