@@ -645,11 +645,11 @@ public class MongoDbCollection<T> : IMongoDbCollection<T>
         // Only the call that opened the transaction may commit it or retry. If a caller already
         // holds an open transaction on this session, the write joins that transaction, and any
         // command error goes back to the caller unretried.
+        cancellationToken.ThrowIfCancellationRequested();
         var innerTransaction = StartTransactionIfNotOpen();
         
         while (true)
         {
-            cancellationToken.ThrowIfCancellationRequested();
             try
             {
                 var stopWatch = Stopwatch.StartNew();
@@ -686,9 +686,6 @@ public class MongoDbCollection<T> : IMongoDbCollection<T>
                     // attempt. The operation is then replayed from scratch inside a clean
                     // transaction.
                     await _clientSessionHandle.AbortTransactionAsync(cancellationToken);
-                    // This runs even when the retry limit is hit just below. In that case the
-                    // exception leaves with a new transaction already open on the session.
-                    StartTransactionIfNotOpen(); // Attempt to start a new transaction
                     
                     // With MaxRetries at 3, the operation runs at most four times: the first
                     // attempt plus three retries. The fourth conflict is logged and rethrown. A
@@ -707,15 +704,25 @@ public class MongoDbCollection<T> : IMongoDbCollection<T>
                     // snapshot taken by the bulk loops.
                     await Task.Delay(Math.Min(_retries++ * 100, 1000), cancellationToken);
 
+                    // A new transaction is opened only when another attempt will follow.
+                    StartTransactionIfNotOpen(); // Attempt to start a new transaction
                     continue;
                 }
                 
                 _logger.Error(commandException, "MongoDB command exception occurred in collection {CollectionName}", _mongoDbTypeRegistration.CollectionName);
+                if (_clientSessionHandle.IsInTransaction)
+                {
+                    await _clientSessionHandle.AbortTransactionAsync(CancellationToken.None);
+                }
                 throw;
             }
             catch (Exception exception)
             {
                 _logger.Error(exception, "Error in RetryLogic in collection {CollectionName}", _mongoDbTypeRegistration.CollectionName);
+                if (innerTransaction && _clientSessionHandle.IsInTransaction)
+                {
+                    await _clientSessionHandle.AbortTransactionAsync(CancellationToken.None);
+                }
                 throw;
             }
         }
