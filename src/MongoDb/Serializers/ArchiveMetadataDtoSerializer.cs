@@ -57,7 +57,7 @@ internal class ArchiveMetadataDtoSerializer : SerializerBase<IArchiveMetadata>, 
         {
             context.Writer.WriteName(propertyMap.JsonPropertyName);
 
-            propertyMap.Serializer.Serialize(context, args, propertyMap.Property.GetValue(value));
+            propertyMap.Serializer.Serialize(context, args, value.GetType().GetProperty(propertyMap.Property.Name)!.GetValue(value));
         }
 
         context.Writer.WriteEndDocument();
