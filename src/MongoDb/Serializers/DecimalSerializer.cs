@@ -2,6 +2,7 @@ using MongoDB.Bson;
 using MongoDB.Bson.Serialization;
 using MongoDB.Bson.Serialization.Serializers;
 using System;
+using System.Globalization;
 
 namespace Weltetor.Wildcat.Shared.MongoDb.Serializers;
 
@@ -15,7 +16,7 @@ internal class DecimalSerializer : SerializerBase<decimal>
         var currentBsonType = context.Reader.GetCurrentBsonType();
         
         if (currentBsonType == BsonType.String)
-            return decimal.TryParse(context.Reader.ReadString(), out decimal stringValue) ? stringValue : decimal.Zero;
+            return decimal.TryParse(context.Reader.ReadString(), NumberStyles.Number, CultureInfo.InvariantCulture, out decimal stringValue) ? stringValue : decimal.Zero;
         if (currentBsonType == BsonType.Decimal128)
             return Decimal128.ToDecimal(context.Reader.ReadDecimal128());
         if (currentBsonType == BsonType.Double)
