@@ -26,8 +26,13 @@ public class MetadataSerializer : SerializerBase<IArchiveMetadata>, IMongoDbType
     public override IArchiveMetadata Deserialize(BsonDeserializationContext context,
         BsonDeserializationArgs args)
     {
-        // Anything that is not a document, including a BSON null, yields null without the reader
-        // being advanced past the value.
+        // A BSON null is consumed and yields null; anything else that is not a document yields null
+        // without the reader being advanced past the value.
+        if (context.Reader.CurrentBsonType == BsonType.Null)
+        {
+            context.Reader.ReadNull();
+            return null!;
+        }
         if (context.Reader.CurrentBsonType != BsonType.Document)
             return null!;
 
@@ -125,6 +130,11 @@ public class MetadataSerializer : SerializerBase<IArchiveMetadata>, IMongoDbType
     public override void Serialize(BsonSerializationContext context, BsonSerializationArgs args, IArchiveMetadata value)
     {
         var writer = context.Writer;
+        if (value is null)
+        {
+            writer.WriteNull();
+            return;
+        }
         // The field names written here must match those Deserialize compares against, or the
         // values read back will be left at their defaults.
         var serializer = BsonSerializer.LookupSerializer(typeof(Version));
