@@ -210,8 +210,19 @@ internal class NewtonsoftSerializer<T> : SerializerBase<T>, IMongoDbTypeMap, IBs
         
         if (jToken.Type == JTokenType.Float)
         {
-            // Floats go through decimal, so values outside decimal's range throw during the cast.
-            BsonSerializer.LookupSerializer(typeof(decimal)).Serialize(context, (decimal)jToken);
+            // Floats go through decimal; values outside decimal's range are written as doubles.
+            decimal decimalValue;
+            try
+            {
+                decimalValue = (decimal)jToken;
+            }
+            catch (OverflowException)
+            {
+                BsonSerializer.LookupSerializer(typeof(double)).Serialize(context, (double)jToken);
+                return;
+            }
+
+            BsonSerializer.LookupSerializer(typeof(decimal)).Serialize(context, decimalValue);
             return;
         }
         
