@@ -21,6 +21,7 @@ namespace Weltetor.Wildcat.Shared.QueryBuilders
       }
 
       var query = new StringBuilder();
+      var clauseEnd = 0;
 
       var lastPropertyFilter = propertyFilters.Last();
       foreach (var propertyFilter in propertyFilters)
@@ -39,6 +40,7 @@ namespace Weltetor.Wildcat.Shared.QueryBuilders
              columnDetails.IsCorrectType(filter.GetValueType())))
           {
             query.Append(filter.Query(propertyFilter.Property, columns[propertyFilter.Property.ToLower()].ColumnName));
+            clauseEnd = query.Length;
             // Each clause is followed by its own ConditionType unless it is the very last one.
             if (propertyFilter != lastPropertyFilter || filter != lastFilter)
             {
@@ -47,6 +49,8 @@ namespace Weltetor.Wildcat.Shared.QueryBuilders
           }
         }
       }
+
+      query.Length = clauseEnd;
 
       if (query.Length == 0)
       {
