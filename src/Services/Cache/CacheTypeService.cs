@@ -35,7 +35,7 @@ public class CacheTypeService : ICacheTypeService {
         // Yields one (entity, request type) pair per entity named on each attribute; Distinct
         // removes repeats from attributes naming the same entity.
         result = (from type in GetAttributedTypes<AttachedCacheEntityAttribute>()
-            select new { RequestType = type, Attributes = type.GetCustomAttributes(typeof(AttachedCacheEntityAttribute), false) as AttachedCacheEntityAttribute[] }
+            select new { RequestType = type, Attributes = type.GetCustomAttributes(typeof(AttachedCacheEntityAttribute), true) as AttachedCacheEntityAttribute[] }
             into t
             from entity in t.Attributes!.SelectMany(a => a.AttachedEntities)
             select (Entity: entity, t.RequestType))
@@ -61,7 +61,7 @@ public class CacheTypeService : ICacheTypeService {
         result = _typeService.GetImplementingTypes(typeof(ICacheableKeyRequest))
             .Where(t => !t.IsInterface && !t.IsAbstract)
             .SelectMany(type =>
-                (type.GetCustomAttributes(typeof(AttachedCacheKeyEntityAttribute), false) as
+                (type.GetCustomAttributes(typeof(AttachedCacheKeyEntityAttribute), true) as
                         AttachedCacheKeyEntityAttribute[])!
                 .Select(attr => new
                 {
