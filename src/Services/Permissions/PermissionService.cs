@@ -172,9 +172,9 @@ namespace Weltetor.Wildcat.Shared.Services.Permissions
                         return null;
                     }
 
-                    // A token with a stored result is wrapped as-is and skips the disabled, tenant
-                    // and outlet checks that follow.
-                    if (apiPermission.PermissionCheckResult != null)
+                    // A token with a stored result that is not disabled is wrapped as-is and skips
+                    // the tenant and outlet checks that follow.
+                    if (apiPermission.PermissionCheckResult != null && !apiPermission.IsDisabled)
                     {
                         return new PermissionCheckResult(apiPermission.PermissionCheckResult, null, null, providerUser);
                     }
