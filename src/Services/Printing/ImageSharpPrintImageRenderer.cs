@@ -75,7 +75,7 @@ internal sealed class ImageSharpPrintImageRenderer : IPrintImageRenderer {
         using (EmbeddedPrintImages embeddedImages = EmbeddedPrintImages.Load(print, width - LeftSpacing - RightSpacing, _logger)) {
             // A first pass with no image only measures, giving the height the canvas needs before
             // anything is drawn.
-            int height = HandleImage(print, width, null, embeddedImages);
+            int height = Math.Max(1, HandleImage(print, width, null, embeddedImages));
             Image<Rgba32> image = new(width, height, Rgba32.ParseHex("#ffffff"));
             try {
                 // The second pass must walk the outputs exactly like the first, or drawing runs
