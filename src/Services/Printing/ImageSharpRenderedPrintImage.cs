@@ -50,25 +50,24 @@ internal sealed class ImageSharpRenderedPrintImage : RenderedPrintImage {
     public override async Task<List<Tuple<int, MemoryStream>>> ToPngStripsAsync(int maxHeight, bool rotateImage, bool useCompression, CancellationToken cancellationToken) {
         List<Tuple<int, MemoryStream>> images = new List<Tuple<int, MemoryStream>>();
 
-        if (rotateImage) {
-            // Rotation changes the held image itself, so later calls see it already rotated.
-            _image.Mutate(x => x.RotateFlip(RotateMode.Rotate180, FlipMode.None));
-        }
+        // Rotation works on a copy, so the held image stays unrotated for later calls.
+        using Image<Rgba32>? rotated = rotateImage ? _image.Clone(x => x.RotateFlip(RotateMode.Rotate180, FlipMode.None)) : null;
+        Image<Rgba32> image = rotated ?? _image;
 
         // No height restrictions
-        if (_image.Height <= maxHeight) {
+        if (image.Height <= maxHeight) {
             MemoryStream ms = new MemoryStream();
 
-            await ImageSharpPrintImageRenderer.SaveAsPngAsync(_image, ms, useCompression, cancellationToken);
+            await ImageSharpPrintImageRenderer.SaveAsPngAsync(image, ms, useCompression, cancellationToken);
 
-            images.Add(new Tuple<int, MemoryStream>(_image.Height, ms));
+            images.Add(new Tuple<int, MemoryStream>(image.Height, ms));
 
             return images;
         }
 
         // Strips are cut top to bottom from the possibly rotated image.
-        foreach ((int y, int height) in PrintImageStrips.Split(_image.Height, maxHeight)) {
-            using (Image<Rgba32> clone = _image.Clone(i => i.Crop(new Rectangle(0, y, _image.Width, height)))) {
+        foreach ((int y, int height) in PrintImageStrips.Split(image.Height, maxHeight)) {
+            using (Image<Rgba32> clone = image.Clone(i => i.Crop(new Rectangle(0, y, image.Width, height)))) {
                 MemoryStream ms = new MemoryStream();
 
                 await ImageSharpPrintImageRenderer.SaveAsPngAsync(clone, ms, useCompression, cancellationToken);
