@@ -62,10 +62,10 @@ public class Geofence : ValueObject<Geofence>
             ContractResolver = new CamelCasePropertyNamesContractResolver()
         };
 
-        // GeoJSON stores each point as [longitude, latitude], so the last element becomes latitude
-        // and the first longitude; all rings are flattened into one list.
-        return new Geofence(JsonConvert.DeserializeObject<GPolygon>(geoJson, settings).Coordinates.SelectMany(
-            i => i.Select(l => new Location(l.Last(), l.First()))));
+        // GeoJSON stores each point as [longitude, latitude], so the second element becomes latitude
+        // and the first longitude; only the outer ring is kept.
+        return new Geofence(JsonConvert.DeserializeObject<GPolygon>(geoJson, settings).Coordinates.Take(1).SelectMany(
+            i => i.Select(l => new Location(l.ElementAt(1), l.First()))));
     }
 
     public bool IsUndefined()
