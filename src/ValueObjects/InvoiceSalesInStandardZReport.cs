@@ -30,8 +30,8 @@ public class InvoiceSalesInStandardZReport : ValueObject<InvoiceSalesInStandardZ
     }
 
     /// <summary>
-    /// Serializers restore the stored timestamp through this constructor rather than stamping a new
-    /// one.
+    /// Protobuf restores the stored timestamp through this constructor; JSON uses the marked one and
+    /// then sets DisabledTimestamp.
     /// </summary>
     private InvoiceSalesInStandardZReport() {}
 
@@ -39,13 +39,15 @@ public class InvoiceSalesInStandardZReport : ValueObject<InvoiceSalesInStandardZ
     public bool Enabled { get; private set; }
 
     [ProtoMember(2)]
+    [Newtonsoft.Json.JsonProperty]
+    [System.Text.Json.Serialization.JsonInclude]
     public DateTime? DisabledTimestamp { get; private set; }
 
     public override InvoiceSalesInStandardZReport CopyOf()
     {
-        // The copy is built through the constructor, so a disabled copy gets a new timestamp and
-        // is not equal to its source.
-        return new InvoiceSalesInStandardZReport(Enabled);
+        // The copy is built through the constructor and then keeps the source's timestamp, so it
+        // is equal to its source.
+        return new InvoiceSalesInStandardZReport(Enabled) { DisabledTimestamp = DisabledTimestamp };
     }
 
     protected override IEnumerable<object> GetEqualityComponents()
