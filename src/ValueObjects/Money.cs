@@ -101,6 +101,14 @@ namespace Weltetor.Wildcat.Shared.ValueObjects
         }
 
         /// <summary>
+        /// Copies the stored fields as they are, so operators can align currencies without touching the operands.
+        /// </summary>
+        private static Money DetachedCopy(Money money)
+        {
+            return money is null ? null : new Money { _amount = money._amount, CurrencyCode = money.CurrencyCode };
+        }
+
+        /// <summary>
         /// Default tolerance for callers of Equals(object, decimal); EqualsCore and the operators
         /// compare amounts exactly.
         /// </summary>
@@ -163,6 +171,8 @@ namespace Weltetor.Wildcat.Shared.ValueObjects
         /// </summary>
         public static Money operator +(Money a, Money b)
         {
+            a = DetachedCopy(a);
+            b = DetachedCopy(b);
             // One null operand counts as zero, so the other one is returned as a copy. Both null
             // cannot be resolved and throws.
             if (b == null && a == null)
@@ -237,6 +247,8 @@ namespace Weltetor.Wildcat.Shared.ValueObjects
         /// </summary>
         public static Money operator -(Money a, Money b)
         {
+            a = DetachedCopy(a);
+            b = DetachedCopy(b);
             if (b == null && a == null)
             {
                 throw new ArgumentNullException("Both values a and b cannot be null");
@@ -304,6 +316,8 @@ namespace Weltetor.Wildcat.Shared.ValueObjects
         /// </summary>
         public static bool operator <(Money a, Money b)
         {
+            a = DetachedCopy(a);
+            b = DetachedCopy(b);
             if (b == null && a == null)
             {
                 throw new ArgumentNullException("Both values a and b cannot be null");
@@ -334,8 +348,8 @@ namespace Weltetor.Wildcat.Shared.ValueObjects
                 b.CurrencyCode = a.CurrencyCode;
             }
 
-            // Comparing a zero amount with another currency takes on that currency, so the
-            // comparison itself writes to the operand.
+            // Comparing a zero amount with another currency takes on that currency, on a local
+            // copy used for this comparison only.
             if (a.CurrencyCode != b.CurrencyCode)
             {
                 //If amount is zero the currency does not matter.
@@ -362,6 +376,8 @@ namespace Weltetor.Wildcat.Shared.ValueObjects
         /// </summary>
         public static bool operator <=(Money a, Money b)
         {
+            a = DetachedCopy(a);
+            b = DetachedCopy(b);
             if (b == null && a == null)
             {
                 throw new ArgumentNullException("Both values a and b cannot be null");
@@ -418,6 +434,8 @@ namespace Weltetor.Wildcat.Shared.ValueObjects
         /// </summary>
         public static bool operator >(Money a, Money b)
         {
+            a = DetachedCopy(a);
+            b = DetachedCopy(b);
             if (b == null && a == null)
             {
                 throw new ArgumentNullException("Both values a and b cannot be null");
@@ -474,6 +492,8 @@ namespace Weltetor.Wildcat.Shared.ValueObjects
         /// </summary>
         public static bool operator >=(Money a, Money b)
         {
+            a = DetachedCopy(a);
+            b = DetachedCopy(b);
             if (b == null && a == null)
             {
                 throw new ArgumentNullException("Both values a and b cannot be null");
