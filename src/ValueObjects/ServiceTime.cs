@@ -42,7 +42,7 @@ namespace Weltetor.Wildcat.Shared.ValueObjects
 
         /// <summary>
         /// Times are compared only to the minute, so times within the same minute are equal.
-        /// GetEqualityComponents still yields the exact time.
+        /// GetEqualityComponents yields the time truncated to the minute to match.
         /// </summary>
         public override bool Equals(object? obj)
         {
@@ -67,7 +67,7 @@ namespace Weltetor.Wildcat.Shared.ValueObjects
         protected override IEnumerable<object> GetEqualityComponents()
         {
             yield return Kind;
-            yield return Time;
+            yield return Time.AddTicks(-(Time.Ticks % TimeSpan.TicksPerMinute));
         }
 
         private int CompareTimeWithMinutePrecision(DateTime firstTime, DateTime secondTime)
