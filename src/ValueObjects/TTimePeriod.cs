@@ -48,12 +48,12 @@ public class TTimePeriod : ValueObject<TTimePeriod>
 
     /// <summary>
     /// Wraps past midnight. From 22:00 for 4h covers 22:00 to 02:00, because TimeOnly.Add wraps and
-    /// IsBetween handles a wrapped range.
+    /// IsBetween handles a wrapped range. A window of a day or longer contains every time.
     /// </summary>
     public bool Contains(DateTime dateTime, string timeZoneId)
     {
         var time = TimeOnly.FromDateTime(dateTime.ConvertFromUtc(timeZoneId));
-        return time.IsBetween(From, From.Add(Duration));
+        return Duration >= TimeSpan.FromDays(1) || time.IsBetween(From, From.Add(Duration));
     }
 
     /// <summary>
