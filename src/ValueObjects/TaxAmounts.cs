@@ -53,7 +53,7 @@ public class TaxAmounts : ValueObject<TaxAmounts>, IReadOnlyCollection<TaxValue>
                 "At least one valid tax is needed!");
 
         return amountInclTax -
-               TaxValues.Sum(i => i.GetTaxAmount(amountInclTax));
+               TaxValues.Sum(i => i?.GetTaxAmount(amountInclTax) ?? 0m);
     }
 
     /// <summary>
@@ -84,7 +84,7 @@ public class TaxAmounts : ValueObject<TaxAmounts>, IReadOnlyCollection<TaxValue>
                 "At least one valid tax is needed!");
 
         return new Money(amountInclTax.Amount -
-                         TaxValues.Sum(i => i.GetTaxAmount(amountInclTax).Amount),
+                         TaxValues.Sum(i => i?.GetTaxAmount(amountInclTax).Amount ?? 0m),
             new CurrencyCode(amountInclTax.CurrencyCode));
     }
 
@@ -107,7 +107,7 @@ public class TaxAmounts : ValueObject<TaxAmounts>, IReadOnlyCollection<TaxValue>
     {
         var taxValues = new TaxValue[TaxValues.Count];
         var i = 0;
-        foreach (var taxValue in TaxValues) taxValues[i++] = taxValue.CopyOf();
+        foreach (var taxValue in TaxValues) taxValues[i++] = taxValue?.CopyOf();
 
         return new TaxAmounts(taxValues);
     }
