@@ -50,7 +50,7 @@ public class HangfireBackgroundJobRunner : HangfireJobRunnerBase
 
     public override object Perform(PerformContext context)
     {
-        context.CancellationToken.ShutdownToken.Register(() =>
+        using var shutdownRegistration = context.CancellationToken.ShutdownToken.Register(() =>
         {
             _logger.Warning(
                 "Hangfire job cancellation token cancelled for job {BackgroundJobId} executing in server {ServerId}",
