@@ -66,9 +66,11 @@ public abstract class RestClient : IRestClient
             _ => throw new ArgumentOutOfRangeException()
         };
 
-        _restClient.BaseUrl = new Uri(host);
+        // The host is joined to the path on each request, so concurrent calls for different tenant
+        // types do not share a base URL.
+        var baseUri = new Uri(host.EndsWith("/") ? host : host + "/");
 
-        var restRequest = new RestRequest(path, request.Method, DataFormat.Json);
+        var restRequest = new RestRequest(new Uri(baseUri, path.StartsWith("/") ? path.Substring(1) : path).AbsoluteUri, request.Method, DataFormat.Json);
 
         // Only POST and PUT send the request object as a JSON body. Its Type and Method are left
         // out by their JsonIgnore attributes.
