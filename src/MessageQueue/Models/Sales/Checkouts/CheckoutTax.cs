@@ -3,11 +3,13 @@ namespace Weltetor.Wildcat.Shared.MessageQueue.Models.Sales.Checkouts
     using System;
     using Weltetor.Wildcat.Shared.ValueObjects;
     using Newtonsoft.Json;
+    using ProtoBuf;
 
     
     /// <summary>
-    /// Carries no proto attributes, so only the JSON path describes it.
+    /// Contract for one tax on a checkout item or add-on. JSON creates it only through the marked constructor.
     /// </summary>
+    [ProtoContract]
     public class CheckoutTax
     {
         [JsonConstructor]
@@ -18,8 +20,13 @@ namespace Weltetor.Wildcat.Shared.MessageQueue.Models.Sales.Checkouts
             TaxValue = taxValue;
         }
 
-        public Guid Id { get; set; }
-        public Guid TaxId { get; set; }
-        public TaxValue TaxValue { get; set; }
+        // ReSharper disable once UnusedMember.Local
+        private CheckoutTax()
+        {
+        }
+
+        [ProtoMember(1)] public Guid Id { get; set; }
+        [ProtoMember(2)] public Guid TaxId { get; set; }
+        [ProtoMember(3)] public TaxValue TaxValue { get; set; }
     }
 }
