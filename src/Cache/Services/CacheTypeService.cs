@@ -32,7 +32,7 @@ public class CacheTypeService : ICacheTypeService
         attributedTypesTuple = GetAttributedTypes<AttachedCacheEntityAttribute>()
             .Select(type => new
             {
-                Type = type, Attributes = type.GetCustomAttributes(typeof(AttachedCacheEntityAttribute), false)
+                Type = type, Attributes = type.GetCustomAttributes(typeof(AttachedCacheEntityAttribute), true)
                     as AttachedCacheEntityAttribute[]
             })
             .SelectMany(t => t.Attributes!.SelectMany(a => a.AttachedEntities), (type, entity) => (entity, type.Type))
@@ -58,7 +58,7 @@ public class CacheTypeService : ICacheTypeService
         // attached-entity lookup, which scans all loaded types.
         attributedTypesTuple = _typeService.GetImplementingTypes(typeof(ICacheableKeyRequest))
             .Where(t => !t.IsInterface && !t.IsAbstract)
-            .SelectMany(type => type.GetCustomAttributes(typeof(AttachedCacheKeyEntityAttribute), false) as AttachedCacheKeyEntityAttribute[],
+            .SelectMany(type => type.GetCustomAttributes(typeof(AttachedCacheKeyEntityAttribute), true) as AttachedCacheKeyEntityAttribute[],
                 (type, attr) => new { Type = type, Attribute = attr })
             .SelectMany(obj => obj.Attribute.AttachedEntities, (obj, entity) => (entity, obj.Type))
             .Distinct().ToArray();
@@ -73,8 +73,8 @@ public class CacheTypeService : ICacheTypeService
 
     private IEnumerable<Type> GetAttributedTypes<T>() where T : Attribute
     {
-        // Inherited attributes count here, while the attribute read afterwards uses inherit false,
-        // so a type marked only through a base class yields no pairs.
+        // Inherited attributes count here and in the attribute read afterwards, so a request type
+        // marked only through a base class is invalidated too.
         return EnumrateAllTypes().Where(type => type.IsDefined(typeof(T), true));
     }
 
