@@ -46,7 +46,7 @@ internal sealed class SkiaSharpPrintImageRenderer : IPrintImageRenderer
 
 		// The first pass only measures, with a null canvas, so the bitmap can be sized to the
 		// total height; the second pass draws with identical layout.
-		var height = HandleImage(print, width, null, images);
+		var height = Math.Max(1, HandleImage(print, width, null, images));
 		var bitmap = new SKBitmap(new SKImageInfo(width, height, SKColorType.Rgba8888, SKAlphaType.Unpremul));
 		try
 		{
