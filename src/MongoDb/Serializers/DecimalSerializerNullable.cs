@@ -1,6 +1,7 @@
 using MongoDB.Bson;
 using MongoDB.Bson.Serialization;
 using MongoDB.Bson.Serialization.Serializers;
+using System.Globalization;
 
 namespace Weltetor.Wildcat.Shared.MongoDb.Serializers;
 
@@ -17,8 +18,8 @@ internal class DecimalSerializerNullable : SerializerBase<decimal?>
 		{
 			string? text = context.Reader.ReadString();
 			decimal value;
-			// Parses with the current culture; unparseable text yields null instead of throwing.
-			if (decimal.TryParse(text, out value))
+			// Parses with the invariant culture; unparseable text yields null instead of throwing.
+			if (decimal.TryParse(text, NumberStyles.Number, CultureInfo.InvariantCulture, out value))
 			{
 				return value;
 			}
