@@ -396,17 +396,17 @@ namespace Weltetor.Wildcat.Shared.Interceptors.Cache
             var dtoKey = hashSetCacheAttribute.DtoKey;
 
             var cacheHashSet = await _cacheDatabase.HashSetAsync(key, hashSetCacheAttribute.Ttl, cancellationToken);
-            var cachedTIssue = (await cacheHashSet.GetDtoListAsync<TCached>(dtoKey, cachedItem.GetDtoVersion(DatabaseType.Redis), cancellationToken))?.ToList();
+            var cachedResult = (await cacheHashSet.GetDtoListAsync<TCached>(dtoKey, cachedItem.GetDtoVersion(DatabaseType.Redis), cancellationToken))?.ToList();
             // A missing or empty cached list is treated as a miss.
-            if (cachedTIssue is not null && cachedTIssue.Count() > 0)
+            if (cachedResult is not null && cachedResult.Count() > 0)
             {
                 if (hashSetCacheAttribute.CachedType == hashSetCacheAttribute.OutputType)
                 {
-                    result = cachedTIssue as List<TOutput>;
+                    result = cachedResult as List<TOutput>;
                 }
                 else
                 {
-                    result = cachedTIssue.Select(ci => (TOutput) Activator.CreateInstance(typeof(TOutput), ci)).ToList();
+                    result = cachedResult.Select(ci => (TOutput) Activator.CreateInstance(typeof(TOutput), ci)).ToList();
                     result.ForEach(oi => _changeTracker.Track(oi));
                 }
 
