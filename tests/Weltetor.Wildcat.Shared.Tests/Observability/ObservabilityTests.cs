@@ -30,8 +30,8 @@ public class ObservabilityTests
         await using var factory = new SampleServiceFactory();
         var client = factory.CreateClient();
         var metrics = factory.Services.GetRequiredService<IMetricsManager>();
-        metrics.InitializeCounter("issue5_test_orders_total", "Orders counted by the metrics test", "outlet");
-        metrics.Increase("issue5_test_orders_total", 3, "north");
+        metrics.InitializeCounter("observability_test_orders_total", "Orders counted by the metrics test", "outlet");
+        metrics.Increase("observability_test_orders_total", 3, "north");
 
         var lookup = $"/lookup/{Guid.NewGuid()}";
         var warmup = new HttpRequestMessage(HttpMethod.Get, lookup);
@@ -42,7 +42,7 @@ public class ObservabilityTests
         (await client.SendAsync(Marked(lookup))).EnsureSuccessStatusCode();
         var text = await client.GetStringAsync("/metrics");
 
-        Assert.Contains("issue5_test_orders_total{outlet=\"north\"} 3", text);
+        Assert.Contains("observability_test_orders_total{outlet=\"north\"} 3", text);
         Assert.Equal(before + 1, LookupCount(text));
 
         static HttpRequestMessage Marked(string path)
@@ -167,7 +167,7 @@ public class ObservabilityTests
         foreach (var (exception, status, body) in cases)
         {
             ObservabilityTestController.Next = exception;
-            var response = await client.GetAsync("/issue5/throw");
+            var response = await client.GetAsync("/observability-test/throw");
 
             Assert.Equal((exception.GetType().Name, status, body), (exception.GetType().Name, (int)response.StatusCode, await response.Content.ReadAsStringAsync()));
             Assert.Equal("application/json", response.Content.Headers.ContentType?.MediaType);
@@ -213,7 +213,7 @@ public class ObservabilityTests
         var client = factory.CreateClient();
 
         var notFound = await client.GetAsync($"/lookup/{Guid.Empty}");
-        var cached = await client.GetAsync("/issue5/cache");
+        var cached = await client.GetAsync("/observability-test/cache");
 
         Assert.Equal(HttpStatusCode.OK, notFound.StatusCode);
         Assert.Equal("{\"success\":false,\"message\":\"Order not found\"}", await notFound.Content.ReadAsStringAsync());
@@ -290,7 +290,7 @@ public class GatedWarmupStep(WarmupGate gate) : IWarmupStep
 }
 
 [ApiController]
-[Route("issue5")]
+[Route("observability-test")]
 public class ObservabilityTestController : ControllerBase
 {
     public static Exception? Next;
