@@ -182,8 +182,8 @@ public class Check : IAuditLogDto
     public List<CheckItem> Items { get; set; }
 
     /// <summary>
-    /// Get-only, so protobuf and JSON cannot set it by property and it is only filled through the
-    /// public constructor; a private-constructor deserialize leaves it at its default.
+    /// Get-only; protobuf-net fills it through the property's backing field and Json.NET through the
+    /// public constructor.
     /// </summary>
     [ProtoMember(30)]
     public Incremental Incremental { get; }
