@@ -224,8 +224,8 @@ public class CustomerGuestGroupModel
     }
 
     /// <summary>
-    /// These properties have no setter, so deserialisation through the private constructor has no
-    /// property setter to assign these values through.
+    /// These properties have no setter; protobuf-net fills them through their backing fields when it
+    /// deserializes through the private constructor.
     /// </summary>
     [ProtoMember(1)]
     public Guid TenantId { get; }

@@ -16,8 +16,8 @@ namespace Weltetor.Wildcat.Shared.Communication.Voucher.V1.VoucherBases.V0.Comma
         private CreateSettlementReportVoucherCommandResponse() {}
 
         /// <summary>
-        /// Get-only, as in CreateVoucherCommandResponse; the deserializer cannot assign it through
-        /// a setter.
+        /// Get-only, as in CreateVoucherCommandResponse; protobuf-net fills it through its backing
+        /// field.
         /// </summary>
         [ProtoMember(1)]
         public VoucherSlimModel Voucher { get; }

@@ -16,7 +16,7 @@ namespace Weltetor.Wildcat.Shared.Communication.Voucher.V1.VoucherBases.V0.Comma
         private CreateVoucherCommandResponse() {}
 
         /// <summary>
-        /// Get-only property; the constructor sets it, but protobuf-net has no setter to fill it on
+        /// Get-only property; the constructor sets it, and protobuf-net fills its backing field on
         /// deserialization.
         /// </summary>
         [ProtoMember(1)]
