@@ -128,6 +128,22 @@ public class MongoDbServerJobsTests(MongoDbStandInFixture fixture)
     }
 
     [Fact]
+    public async Task Collection_AFailedWriteOutsideATransactionLeavesNoTransactionOpen()
+    {
+        var existing = new SampleNote(Guid.NewGuid(), "existing", DateTime.UtcNow);
+        await InsertCommittedAsync(existing);
+        var later = new SampleNote(Guid.NewGuid(), "later", DateTime.UtcNow);
+        var (scope, notes, connection) = Scope();
+        using (scope)
+        {
+            connection.AbortTransaction();
+            await Assert.ThrowsAnyAsync<MongoServerException>(() => notes.SetPropertyAsync(i => i.Id == existing.Id, "_id", ObjectId.GenerateNewId(), None));
+            await notes.InsertAsync(later, None);
+            Assert.Equal("later", (await ReadAsync(later.Id))?.Text);
+        }
+    }
+
+    [Fact]
     public async Task ViewsAndJson_ReadWhatTheSyncerArchived()
     {
         var id = await (await fixture.Client.PostAsync("/mongo/notes?text=through%20the%20view", null)).Content.ReadFromJsonAsync<Guid>();
