@@ -24,6 +24,10 @@ public class CacheJobTests(CacheSampleFactory factory) : IClassFixture<CacheSamp
         Assert.Equal("v", await db.GetString("job1:string").GetValueAsync());
         Assert.InRange((await db.GetExpireTimeAsync("job1:string"))!.Value, TimeSpan.FromSeconds(50), TimeSpan.FromMinutes(1));
 
+        await db.GetHashSet("job1:fields", TimeSpan.FromMinutes(1)).GetString("f").SetValueAsync("v", replaceIfExists: false);
+        Assert.Equal("v", await db.GetHashSet("job1:fields").GetString("f").GetValueAsync());
+        Assert.InRange((await db.GetExpireTimeAsync("job1:fields"))!.Value, TimeSpan.FromSeconds(50), TimeSpan.FromMinutes(1));
+
         await db.GetList("job1:list", null).PushAsync("a");
         Assert.Equal("a", await db.GetList("job1:list", null).PopAsync());
 
@@ -39,8 +43,8 @@ public class CacheJobTests(CacheSampleFactory factory) : IClassFixture<CacheSamp
         Assert.Equal(items[0], await db.GetDtoAsync<SampleItemDto>("job1:dto", new Version(1, 0)));
         Assert.Null(await db.GetDtoAsync<SampleItemDto>("job1:dto", new Version(2, 0)));
 
-        Assert.Equal(4, await db.GetCountByPatternAsync("job1:*", CancellationToken.None));
-        Assert.Equal(4, await db.DeleteByPattern("job1:*", false, CancellationToken.None));
+        Assert.Equal(5, await db.GetCountByPatternAsync("job1:*", CancellationToken.None));
+        Assert.Equal(5, await db.DeleteByPattern("job1:*", false, CancellationToken.None));
     }
 
     [Fact]
