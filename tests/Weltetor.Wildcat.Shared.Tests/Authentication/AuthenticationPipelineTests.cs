@@ -121,6 +121,9 @@ public class AuthenticationPipelineTests : IClassFixture<SampleServiceFactory>
         await provider.DisableUserAsync(user.ProviderUserId, true);
         var updated = await provider.GetUserByEmailAsync(email);
         Assert.Equal(("Ann Berg", true, true, "password"), (updated.DisplayName.ToString(), updated.EmailVerified, updated.Disabled, updated.ProviderInfos.Single().ProviderId));
+        await provider.UpdateUserAsync(user.ProviderUserId, email, new PersonalName("Ann", "Lee"));
+        var renamed = await provider.GetUserByEmailAsync(email);
+        Assert.Equal(("Ann Lee", true), (renamed.DisplayName.ToString(), renamed.EmailVerified));
 
         Assert.Contains("mode=resetPassword", await provider.PasswordReset(email));
         Assert.Contains("mode=verifyEmail", await provider.GenerateEmailVerificationLink(email));
