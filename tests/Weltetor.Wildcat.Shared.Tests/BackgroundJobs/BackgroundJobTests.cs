@@ -1,8 +1,12 @@
 using System.Net;
 using System.Net.Http.Headers;
 using System.Text;
+using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json.Linq;
+using SampleService;
 using Serilog.Events;
+using Weltetor.Wildcat.Shared.BackgroundWorkers;
+using Weltetor.Wildcat.Shared.BackgroundWorkers.Models.BackgroundJobs;
 using Xunit;
 
 namespace Weltetor.Wildcat.Shared.Tests.BackgroundJobs;
@@ -106,6 +110,19 @@ public class BackgroundJobTests(BackgroundJobsFixture fixture)
     }
 
     [Fact]
+    public async Task Batch_TakesADelegateDeclaringTheBatchInfoInterface()
+    {
+        var worker = fixture.Services.GetRequiredService<IBackgroundWorker>();
+        var item = (Func<int, IBatchBackgroundJobInfo, Task<SampleJobResult>>)BatchItem;
+
+        var (batchId, jobIds) = worker.EnqueueBatch([1, 2], item, "batch", new SampleBatchJobInfo());
+        var next = worker.ContinueBatchWith(batchId, BackgroundJobBatchContinuationOptions.OnlyOnSucceededState, [3], item, "next", new SampleBatchJobInfo()).jobIds;
+        var items = await Task.WhenAll(jobIds.Concat(next).Select(id => fixture.Result(id)));
+
+        Assert.Equal(["item 1", "item 2", "item 3"], items.Select(i => i.Value<string>("Note")));
+    }
+
+    [Fact]
     public async Task Dashboard_AnswersOnlyTheDashboardUser()
     {
         Assert.Equal(HttpStatusCode.Unauthorized, await Dashboard(null));
@@ -133,6 +150,9 @@ public class BackgroundJobTests(BackgroundJobsFixture fixture)
         Assert.Equal(before + 1, await AwaitingGauge());
         Assert.Equal(HttpStatusCode.OK, await Dashboard("Dashboard-User:dashboard-jobs-password", "/hangfire/jobs/awaiting"));
     }
+
+    public static Task<SampleJobResult> BatchItem(int item, IBatchBackgroundJobInfo info) =>
+        Task.FromResult(new SampleJobResult("item " + item, null, Guid.Empty, DateTime.UtcNow, DateTime.UtcNow));
 
     private async Task<int> AwaitingGauge() =>
         int.Parse((await fixture.Client.GetStringAsync("/metrics")).Split('\n').Single(l => l.StartsWith("hangfire_current_awaiting ")).Split(' ')[1]);
