@@ -117,6 +117,14 @@ public class ImagePrintTests(HttpStandInFixture fixture)
         Assert.Equal(textOnly.Height, skipped.Height);
     }
 
+    [Fact]
+    public async Task An_empty_print_still_renders_an_image()
+    {
+        using var image = await RenderAsync(300, _ => { });
+
+        Assert.Equal((300, 1), (image.Width, image.Height));
+    }
+
     private static async Task<SKBitmap> RenderAsync(int width, Action<Print> build)
     {
         var print = new Print("Test");
