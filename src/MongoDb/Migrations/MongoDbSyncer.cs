@@ -197,11 +197,11 @@ namespace Weltetor.Wildcat.Shared.MongoDb.Migrations
             // The generic overload is found by reflection so that each registered runtime type can
             // be passed as T.
             var method = GetType().GetMethods().FirstOrDefault(i => i.Name == nameof(SynchronizeAllAsync) && i.IsGenericMethod)!;
-            foreach (var im in _records.Values.Select(i => i.Type))
+            foreach (var registration in _records.Values.Select(i => i.Type))
             {
                 try
                 {
-                    await (ValueTask)method.MakeGenericMethod(im.Type).Invoke(this, [cancellationToken])!;
+                    await (ValueTask)method.MakeGenericMethod(registration.Type).Invoke(this, [cancellationToken])!;
                 }
                 catch (Exception ex)
                 {
@@ -209,10 +209,10 @@ namespace Weltetor.Wildcat.Shared.MongoDb.Migrations
                     // the failing type and continues with the next one.
                     if (ex is ObjectDisposedException || ex is TaskCanceledException)
                     {
-                        _logger.Error(ex, "SynchronizeAllAsync was cancelled {DtoName}", im.Type.Name);
+                        _logger.Error(ex, "SynchronizeAllAsync was cancelled {DtoName}", registration.Type.Name);
                         return;
                     }
-                    _logger.Error(ex, "Error trying to mongodb fullsync {DtoName}", im.Type.Name);
+                    _logger.Error(ex, "Error trying to mongodb fullsync {DtoName}", registration.Type.Name);
                 }
             }
         }
@@ -467,36 +467,36 @@ namespace Weltetor.Wildcat.Shared.MongoDb.Migrations
                 // Some syncable archive models are lazy loaded, move these to their appropriate lists.
                 try
                 {
-                    foreach (var value in archiveModels.GroupBy(i => i.GetType(), i => i))
+                    foreach (var typeGroup in archiveModels.GroupBy(i => i.GetType(), i => i))
                     {
-                        foreach (var v in value)
+                        foreach (var model in typeGroup)
                         {
-                            if (v is ILazyLoadedArchivable lazyLoadedArchivable)
+                            if (model is ILazyLoadedArchivable lazyLoadedArchivable)
                             {
                                 try
                                 {
                                     // Lazy items whose loaded type has no record are skipped
                                     // without a log entry. A service scope is created at most once
                                     // per batch and disposed in the finally block.
-                                    if (_records.TryGetValue(lazyLoadedArchivable.GetLazyLoadedType(), out var qq))
+                                    if (_records.TryGetValue(lazyLoadedArchivable.GetLazyLoadedType(), out var lazyRecord))
                                     {
                                         serviceScope ??= _serviceProvider!.CreateScope();
-                                        var value2 = await lazyLoadedArchivable.GetLazyLoadedAsync(serviceScope, cancellationToken);
-                                        if (value2 != null)
+                                        var loadedModels = await lazyLoadedArchivable.GetLazyLoadedAsync(serviceScope, cancellationToken);
+                                        if (loadedModels != null)
                                         {
-                                            foreach (var ql in value2)
+                                            foreach (var loadedModel in loadedModels)
                                             {
-                                                if (ql != null)
+                                                if (loadedModel != null)
                                                 {
                                                     // Lazy loads may only produce archive models or
                                                     // deletes. Anything else is logged and dropped.
-                                                    if (ql is IArchiveModel or MongoDbSyncDelete)
+                                                    if (loadedModel is IArchiveModel or MongoDbSyncDelete)
                                                     {
-                                                        qq.Data.Enqueue(ql);
+                                                        lazyRecord.Data.Enqueue(loadedModel);
                                                     }
                                                     else
                                                     {
-                                                        _logger.Error("Unexpected lazy loaded model type: {ModelType}", ql.GetType().Name);
+                                                        _logger.Error("Unexpected lazy loaded model type: {ModelType}", loadedModel.GetType().Name);
                                                     }
                                                 }
                                             }
@@ -506,29 +506,29 @@ namespace Weltetor.Wildcat.Shared.MongoDb.Migrations
                                 }
                                 catch (Exception ex)
                                 {
-                                    _logger.Error(ex, "Error trying to lazyload {DtoName}", v.GetType().Name);
+                                    _logger.Error(ex, "Error trying to lazyload {DtoName}", model.GetType().Name);
                                     continue;
                                 }
                             }
-                            else if (v is IArchiveModel)
+                            else if (model is IArchiveModel)
                             {
                                 // Archive models are routed by their runtime type, which must
                                 // match a registered type exactly.
-                                if (_records.TryGetValue(value.Key, out var record))
+                                if (_records.TryGetValue(typeGroup.Key, out var record))
                                 {
-                                    record.Data.Enqueue(v);
+                                    record.Data.Enqueue(model);
                                 }
                                 continue;
                             }
-                            else if (v is MongoDbSyncDelete mongoDbSyncDelete)
+                            else if (model is MongoDbSyncDelete mongoDbSyncDelete)
                             {
                                 if (_records.TryGetValue(mongoDbSyncDelete.Type, out var record))
                                 {
-                                    record.Data.Enqueue(v);
+                                    record.Data.Enqueue(model);
                                 }
                                 continue;
                             }
-                            _logger.Warning("MongoDB Syncer: {DtoName} is not an IArchiveModel", v.GetType().Name);
+                            _logger.Warning("MongoDB Syncer: {DtoName} is not an IArchiveModel", model.GetType().Name);
                         }
                     }
                     await Commit(cancellationToken).ConfigureAwait(false);
@@ -656,10 +656,10 @@ namespace Weltetor.Wildcat.Shared.MongoDb.Migrations
             {
                 if (i.Type.IsAssignableTo(typeof(IArchiveModel)))
                 {
-                    var sss = GetType().GetMethod(nameof(SyncModels), BindingFlags.NonPublic | BindingFlags.Instance)!;
+                    var syncModelsMethod = GetType().GetMethod(nameof(SyncModels), BindingFlags.NonPublic | BindingFlags.Instance)!;
                     // Each record binds SyncModels<T> for its type and owns a queue that only the
                     // worker task touches.
-                    _records.TryAdd(i.Type, new ArchiveSyncerRecord(i, sss.MakeGenericMethod(i.Type), new Queue<IMongoDbSyncable>()));
+                    _records.TryAdd(i.Type, new ArchiveSyncerRecord(i, syncModelsMethod.MakeGenericMethod(i.Type), new Queue<IMongoDbSyncable>()));
                 }
             }
         }
