@@ -617,11 +617,11 @@ namespace Weltetor.Wildcat.Shared.ValueObjects
 
         public Money CashRound()
         {
-            var money = new CurrencyCode(CurrencyCode);
+            var currency = new CurrencyCode(CurrencyCode);
             // The number of decimals comes from the currency, so cash rounding differs per
             // currency.
-            var amount = Math.Round(Amount, money.GetCashRoundingDecimals(), MidpointRounding.ToEven);
-            return new Money(amount, money);
+            var amount = Math.Round(Amount, currency.GetCashRoundingDecimals(), MidpointRounding.ToEven);
+            return new Money(amount, currency);
         }
 
         public Money Abs()

@@ -587,7 +587,7 @@ public class TcpConnectionManager : IDisposable
         List<TcpConnection>? deadConnections = null;
         count = 0;
         long ping = 0;
-        bool reserver = false;
+        bool hasReservedConnection = false;
         foreach (var connection in _connections.Values)
         {
             if (!connection.IsConnected || connection.HasTimedOut())
@@ -597,7 +597,7 @@ public class TcpConnectionManager : IDisposable
             }
             else if (connection.ReservedForUnlock)
             {
-                reserver = true;
+                hasReservedConnection = true;
             }
 
             ping += connection.Ping;
@@ -607,7 +607,7 @@ public class TcpConnectionManager : IDisposable
         // When there is more than one connection, none is reserved yet and pressure is above zero,
         // one connection is set aside for unlock traffic, so releasing locks does not wait behind
         // queued lock requests.
-        if (count > 1 && !reserver && Interlocked.Read(ref _connectionPressure) > 0)
+        if (count > 1 && !hasReservedConnection && Interlocked.Read(ref _connectionPressure) > 0)
         {
             _connections.Values.LastOrDefault()?.ReserveForUnlock();
         }

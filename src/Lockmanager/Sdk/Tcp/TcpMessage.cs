@@ -78,11 +78,11 @@ namespace Weltetor.Wildcat.Shared.Lockmanager.Sdk.Tcp
             // buffer.
             Command = (TcpCommand)BitConverter.ToInt32(raw, 4);
 
-            var idbytes = new ReadOnlySpan<byte>(raw, 8, 16);
-            Id = new Guid(idbytes);
+            var idBytes = new ReadOnlySpan<byte>(raw, 8, 16);
+            Id = new Guid(idBytes);
 
-            var ixlbytes = new ReadOnlySpan<byte>(raw, 24, 16);
-            XCorrelationId = new Guid(ixlbytes);
+            var correlationIdBytes = new ReadOnlySpan<byte>(raw, 24, 16);
+            XCorrelationId = new Guid(correlationIdBytes);
 
             if (raw.Length > HeaderLength)
             {
