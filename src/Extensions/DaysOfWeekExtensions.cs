@@ -131,12 +131,12 @@ public static class DaysOfWeekExtensions
         value &= DayOfWeekTypes.All;
         // The loop runs past the 64 bits of a ulong; once the flag shifts out it is zero and adds
         // nothing.
-        var bitsInUlong = 128;
+        var bitsToScan = 128;
         var count = 0;
         ulong flag = 1;
         var input = Convert.ToUInt64(value);
 
-        for (var i = 0; i < bitsInUlong; i++)
+        for (var i = 0; i < bitsToScan; i++)
         {
             if ((flag & input) != 0)
             {

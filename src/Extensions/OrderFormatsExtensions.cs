@@ -38,12 +38,12 @@ public static class OrderFormatsExtensions
         // Ignore Any flags that are not System, not needed
         value &= OrderFormats.SystemAll;
         // As with days, the loop runs past 64 bits; shifted-out flags are zero and add nothing.
-        var bitsInUlong = 192;
+        var bitsToScan = 192;
         var count = 0;
         ulong flag = 1;
         var input = Convert.ToUInt64(value);
 
-        for (var i = 0; i < bitsInUlong; i++)
+        for (var i = 0; i < bitsToScan; i++)
         {
             if ((flag & input) != 0)
             {
