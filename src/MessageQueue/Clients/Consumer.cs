@@ -30,19 +30,19 @@ public class Consumer : IConsumer, IDisposable, IPartitionRevocationSource
 
   public Consumer(ILogger logger, KafkaClientSettings kafkaClientSettings, bool storeOffsets)
   {
-    this._consumer = new Kafka.Clients.Consumer((IKafkaClientSettings) kafkaClientSettings, logger, storeOffsets);
+    this._consumer = new Kafka.Clients.Consumer(kafkaClientSettings, logger, storeOffsets);
     this._kafkaClientSettings = kafkaClientSettings;
     // Revoked topics arrive with the prefix; it is stripped only when the topic actually starts
     // with it, e.g. prefix "dev-" turns "dev-orders" into "orders".
-    this._consumer.PartitionRevoked += (Action<string, int>) ((topic, partition) =>
+    this._consumer.PartitionRevoked += (topic, partition) =>
     {
       string topicPrefix = this._kafkaClientSettings.TopicPrefix;
-      string topic1 = !string.IsNullOrEmpty(topicPrefix) && topic.StartsWith(topicPrefix, StringComparison.Ordinal) ? topic.Substring(topicPrefix.Length) : topic;
+      string unprefixedTopic = !string.IsNullOrEmpty(topicPrefix) && topic.StartsWith(topicPrefix, StringComparison.Ordinal) ? topic.Substring(topicPrefix.Length) : topic;
       Action<string, int> partitionRevoked = this.PartitionRevoked;
       if (partitionRevoked == null)
         return;
-      partitionRevoked(topic1, partition);
-    });
+      partitionRevoked(unprefixedTopic, partition);
+    };
   }
 
   public event Action<string, int> PartitionRevoked;
@@ -62,32 +62,28 @@ public class Consumer : IConsumer, IDisposable, IPartitionRevocationSource
       // them again after a restart.
       if (messagePayload?.Metadata != null && !this._consumer.StoresOffsets)
       {
-        Kafka.Clients.Consumer consumer = this._consumer;
-        MessagePayloadMeta metadata = messagePayload.Metadata;
-        consumer.Commit(metadata);
+        this._consumer.Commit(messagePayload.Metadata);
       }
-      return (IEnvelope) null;
+      return null;
     }
-    string topicPrefix = this._kafkaClientSettings.TopicPrefix;
-    MessagePayload payload = messagePayload;
-    return (IEnvelope) new Envelope(topicPrefix, payload);
+    return new Envelope(this._kafkaClientSettings.TopicPrefix, messagePayload);
   }
 
   public void SetSubscription(IEnumerable<string> topics)
   {
-    this._consumer.Subscribe(topics.Select<string, string>((Func<string, string>) (i =>
+    this._consumer.Subscribe(topics.Select(i =>
     {
       string subscription = i;
       if (!string.IsNullOrEmpty(this._kafkaClientSettings.TopicPrefix))
         subscription = this._kafkaClientSettings.TopicPrefix + subscription;
       return subscription;
-    })).ToList<string>());
+    }).ToList());
   }
 
   public void Dispose()
   {
     this.Dispose(true);
-    GC.SuppressFinalize((object) this);
+    GC.SuppressFinalize(this);
   }
 
   /// <summary>
@@ -96,35 +92,24 @@ public class Consumer : IConsumer, IDisposable, IPartitionRevocationSource
   /// </summary>
   public void SetAssign(IReadOnlyCollection<AssignPartition> partitions)
   {
-    List<ITopicPartitionOffset> list = partitions.Select<AssignPartition, Kafka.Dtos.TopicPartitionOffset>((Func<AssignPartition, Kafka.Dtos.TopicPartitionOffset>) (i =>
+    List<ITopicPartitionOffset> list = partitions.Select(i =>
     {
       string topic = i.Topic;
       if (!string.IsNullOrEmpty(this._kafkaClientSettings.TopicPrefix))
         topic = this._kafkaClientSettings.TopicPrefix + topic;
-      TimeSpan timeSpan;
       if (i.AssignType == AssignPositionType.None)
         return new Kafka.Dtos.TopicPartitionOffset(topic, i.Partition, i.Position, SpecialOffset.None);
       if (i.AssignType == AssignPositionType.Beginning)
       {
-        Kafka.Clients.Consumer consumer = this._consumer;
-        string topic1 = topic;
-        int partition = i.Partition;
         // The offset lookup waits 20 seconds when no timeout is configured.
-        TimeSpan? timeout = this._kafkaClientSettings.Timeout;
-        timeSpan = timeout ?? TimeSpan.FromSeconds(20.0);
-        return new Kafka.Dtos.TopicPartitionOffset(topic, i.Partition, consumer.GetOffsets(topic1, partition, timeSpan).Low, SpecialOffset.None);
+        return new Kafka.Dtos.TopicPartitionOffset(topic, i.Partition, this._consumer.GetOffsets(topic, i.Partition, this._kafkaClientSettings.Timeout ?? TimeSpan.FromSeconds(20.0)).Low, SpecialOffset.None);
       }
       if (i.AssignType != AssignPositionType.End)
         return new Kafka.Dtos.TopicPartitionOffset(topic, i.Partition, 0L, SpecialOffset.Stored);
-      Kafka.Clients.Consumer consumer1 = this._consumer;
-      string topic2 = topic;
-      int partition1 = i.Partition;
-      TimeSpan? timeout1 = this._kafkaClientSettings.Timeout;
-      timeSpan = timeout1 ?? TimeSpan.FromSeconds(20.0);
-      (long start, long end) = consumer1.GetOffsets(topic2, partition1, timeSpan);
+      (long start, long end) = this._consumer.GetOffsets(topic, i.Partition, this._kafkaClientSettings.Timeout ?? TimeSpan.FromSeconds(20.0));
       return new Kafka.Dtos.TopicPartitionOffset(topic, i.Partition, end, SpecialOffset.None);
-    })).Cast<ITopicPartitionOffset>().ToList<ITopicPartitionOffset>();
-    this._consumer.SetAssignment((IReadOnlyCollection<ITopicPartitionOffset>) list);
+    }).Cast<ITopicPartitionOffset>().ToList();
+    this._consumer.SetAssignment(list);
   }
 
   public void Commit(IEnvelope envelope)
@@ -138,17 +123,17 @@ public class Consumer : IConsumer, IDisposable, IPartitionRevocationSource
     // Only messages from a currently subscribed or assigned topic are committed; after a
     // revocation or resubscription, stale envelopes are dropped silently.
     IEnumerable<string> subscribedTopics = this._consumer.SubscribedTopics;
-    bool flag;
+    bool isCurrentTopic;
     if (subscribedTopics == null)
     {
-      flag = false;
+      isCurrentTopic = false;
     }
     else
     {
-      flag = subscribedTopics.Any<string>((Func<string, bool>) (i => i == metadata.Topic));
+      isCurrentTopic = subscribedTopics.Any(i => i == metadata.Topic);
     }
-    flag = flag || this._consumer.GetCurrentAssignment().Any<IAssignedTopic>((Func<IAssignedTopic, bool>) (i => i.Name == metadata.Topic));
-    if (!flag)
+    isCurrentTopic = isCurrentTopic || this._consumer.GetCurrentAssignment().Any(i => i.Name == metadata.Topic);
+    if (!isCurrentTopic)
       return;
     this._consumer.Commit(metadata, this._kafkaClientSettings.IsOrderedTopic(envelope.Topic));
   }
