@@ -48,7 +48,7 @@ public static class StringExtensions
     /// </summary>
     public static string ToSHA256String(this string value)
     {
-        var Sb = new StringBuilder();
+        var builder = new StringBuilder();
 
         using (var hash = SHA256.Create())
         {
@@ -57,10 +57,10 @@ public static class StringExtensions
 
             // Produces 64 lowercase hex characters, two per byte of the 32-byte digest.
             foreach (var b in result)
-                Sb.Append(b.ToString("x2"));
+                builder.Append(b.ToString("x2"));
         }
 
-        return Sb.ToString();
+        return builder.ToString();
     }
 
     /// <summary>

@@ -48,7 +48,7 @@ public class Producer : IProducer, IDisposable
     // An empty or null batch returns null before the enabled check, so it never throws even when
     // Kafka is disabled.
     if (envelopeBatch == null || !envelopeBatch.Any)
-      return (IMessageQueueResult) null;
+      return null;
     if (!this._settings.GetIsEnabled())
       throw new InvalidOperationException("Kafka is disabled.");
     try
@@ -62,7 +62,7 @@ public class Producer : IProducer, IDisposable
       if (exception is TaskCanceledException || exception is OperationCanceledException)
       {
         this._logger?.Warning(exception, "Producer was cancelled");
-        return (IMessageQueueResult) null;
+        return null;
       }
       this._logger?.Fatal(exception, "Producer threw exception");
       throw;
@@ -72,7 +72,7 @@ public class Producer : IProducer, IDisposable
   public void Dispose()
   {
     this.Dispose(true);
-    GC.SuppressFinalize((object) this);
+    GC.SuppressFinalize(this);
   }
 
   protected virtual void Dispose(bool disposing)

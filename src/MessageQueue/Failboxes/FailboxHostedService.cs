@@ -156,7 +156,7 @@ public class FailboxHostedService : IHostedService, IDisposable
                             // A child scope per envelope gives each message its own consumer and
                             // correlation id provider. The failbox service and language service
                             // come from the outer scope and are shared across the batch.
-                            using (var serviceScope1 = serviceScope.ServiceProvider.CreateScope())
+                            using (var envelopeScope = serviceScope.ServiceProvider.CreateScope())
                             using (LogContext.PushProperty("XCorrelationId", correlationId))
                             using (LogContext.PushProperty("FailboxId", envelope.Id))
                             using (LogContext.PushProperty("FailboxTries", envelope.Tries))
@@ -166,7 +166,7 @@ public class FailboxHostedService : IHostedService, IDisposable
                                 // The culture is set before handling, so the consumer runs under
                                 // the language of the original message.
                                 threadLanguageService.SetThreadLanguage(envelope.Culture);
-                                serviceScope1.ServiceProvider
+                                envelopeScope.ServiceProvider
                                     .GetService<IXCorrelationIdProvider>()!
                                     .SetCorrelationId(correlationId);
 
@@ -178,7 +178,7 @@ public class FailboxHostedService : IHostedService, IDisposable
                                 else
                                 {
                                     var stopwatch = Stopwatch.StartNew();
-                                    var messageQueueConsumerService = serviceScope1.ServiceProvider.GetService<IMessageQueueConsumerService>()!;
+                                    var messageQueueConsumerService = envelopeScope.ServiceProvider.GetService<IMessageQueueConsumerService>()!;
 
                                     try
                                     {

@@ -133,8 +133,8 @@ public class MemoryLockManager : ILockManager
             return;
 
         // remove, and add back if still held
-        if ( locks.TryRemove( memoryLock.LockId, out var tmp ) && tmp.Successful )
-            locks.TryAdd( memoryLock.LockId, tmp );
+        if ( locks.TryRemove( memoryLock.LockId, out var removedLock ) && removedLock.Successful )
+            locks.TryAdd( memoryLock.LockId, removedLock );
     }
 
     /// <summary>

@@ -107,9 +107,9 @@ public class Failbox : Entity, IAggregateRoot, IEnvelope
 
         // Tries below 13 are treated as 13, so the shortest delay is 13*14/3 = 60 seconds; 20
         // tries gives 20*21/3 = 140 seconds.
-        var exponents = Math.Clamp(Tries, 13, 200);
+        var clampedTries = Math.Clamp(Tries, 13, 200);
         // Delays are capped at one hour (3600 s), which is reached from about 104 tries.
-        var addSeconds = Math.Clamp(exponents * (exponents + 1) / 3, 1, 60 * 60);
+        var addSeconds = Math.Clamp(clampedTries * (clampedTries + 1) / 3, 1, 60 * 60);
 
         NextRetryTime = DateTime.UtcNow.AddSeconds(addSeconds);
     }

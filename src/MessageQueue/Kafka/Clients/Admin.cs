@@ -159,13 +159,13 @@ namespace Weltetor.Wildcat.Shared.MessageQueue.Kafka.Clients
             List<TopicDescription>? res;
             try
             {
-                DescribeTopicsResult tsr = _adminClient
+                DescribeTopicsResult describeResult = _adminClient
                     .DescribeTopicsAsync(TopicCollection.OfTopicNames(topics),
                         new DescribeTopicsOptions { RequestTimeout = OperationTimeout })
                     .GetAwaiter()
                     .GetResult();
 
-                res = tsr.TopicDescriptions;
+                res = describeResult.TopicDescriptions;
             }
             catch (DescribeTopicsException e)
             {
