@@ -20,7 +20,7 @@ public class MongoDbPermissionTests(MongoDbStandInFixture fixture)
 {
     private const string SampleAccessToken = "3f2b8c1d-6e4a-4b7f-9c0d-2a1e5f8b7c63";
     private static readonly Guid SampleTokenTenant = new("7e1d2c3b-4a59-4f68-8e7d-6c5b4a392817");
-    private readonly Guid _p = Guid.NewGuid(), _t = Guid.NewGuid(), _outlet = Guid.NewGuid(), _group = Guid.NewGuid(), _manager = Guid.NewGuid();
+    private readonly Guid _permissionId = Guid.NewGuid(), _tenantId = Guid.NewGuid(), _outlet = Guid.NewGuid(), _group = Guid.NewGuid(), _manager = Guid.NewGuid();
     private readonly Guid _apiTenantUser = Guid.NewGuid(), _apiOutlet = Guid.NewGuid(), _apiLogin = Guid.NewGuid();
     private readonly string _pin = Random.Shared.Next(100000, 999999).ToString();
 
@@ -50,7 +50,7 @@ public class MongoDbPermissionTests(MongoDbStandInFixture fixture)
         await database.GetCollection<BsonDocument>("IdentityUser").InsertOneAsync(Document(("Id", id.ToString()),
             ("Authentications", new BsonArray { new BsonDocument { { "Provider", 0 }, { "ProviderUserId", providerUserId } } }),
             ("Name", new BsonDocument { { "FirstName", name }, { "LastName", "Tester" } }), ("Email", new BsonDocument("Email", user.Email))));
-        await database.GetCollection<BsonDocument>("TenantUser").InsertOneAsync(TenantUser(Guid.NewGuid(), _t, id, pin, group, _outlet));
+        await database.GetCollection<BsonDocument>("TenantUser").InsertOneAsync(TenantUser(Guid.NewGuid(), _tenantId, id, pin, group, _outlet));
         return (string)(await (await fixture.Client.PostAsJsonAsync("/auth/sign-in", user)).Content.ReadFromJsonAsync<JsonObject>())!["idToken"]!;
     }
 
@@ -58,9 +58,9 @@ public class MongoDbPermissionTests(MongoDbStandInFixture fixture)
     {
         var database = fixture.Services.GetRequiredService<IMongoClient>().GetDatabase("sample");
         await database.GetCollection<BsonDocument>("Outlet").InsertManyAsync([
-            Document(("Id", _outlet.ToString()), ("TenantId", _t.ToString())), Document(("Id", _apiOutlet.ToString()), ("TenantId", SampleTokenTenant.ToString()))]);
+            Document(("Id", _outlet.ToString()), ("TenantId", _tenantId.ToString())), Document(("Id", _apiOutlet.ToString()), ("TenantId", SampleTokenTenant.ToString()))]);
         await database.GetCollection<BsonDocument>("PermissionGroup").InsertOneAsync(new BsonDocument
-            { { "Id", _group.ToString() }, { "Name", "Managers" }, { "Permissions", new BsonArray { _p.ToString() } }, { "Type", 0 }, { "TenantId", _t.ToString() } });
+            { { "Id", _group.ToString() }, { "Name", "Managers" }, { "Permissions", new BsonArray { _permissionId.ToString() } }, { "Type", 0 }, { "TenantId", _tenantId.ToString() } });
         await database.GetCollection<BsonDocument>("TenantUser").InsertOneAsync(TenantUser(_apiTenantUser, SampleTokenTenant, _apiLogin, null, _group, _apiOutlet));
         await database.GetCollection<BsonDocument>("ApiToken").DeleteManyAsync(new BsonDocument("AccessToken", SampleAccessToken));
         await database.GetCollection<BsonDocument>("ApiToken").InsertOneAsync(new BsonDocument
@@ -76,7 +76,7 @@ public class MongoDbPermissionTests(MongoDbStandInFixture fixture)
 
     private async Task<HttpResponseMessage> CheckAsync(string query, (string Name, string Value) header)
     {
-        var request = new HttpRequestMessage(HttpMethod.Get, $"/mongo/permissions?permissionId={_p}&{query}");
+        var request = new HttpRequestMessage(HttpMethod.Get, $"/mongo/permissions?permissionId={_permissionId}&{query}");
         request.Headers.Add(header.Name, header.Value);
         return await fixture.Client.SendAsync(request);
     }
@@ -93,7 +93,7 @@ public class MongoDbPermissionTests(MongoDbStandInFixture fixture)
     {
         var (manager, cashier) = await SeedAsync();
 
-        Assert.Equal(_manager, (Guid)(await GrantedAsync($"tenantId={_t}", ("Authorization", $"Bearer {manager}")))["identityUserId"]!);
+        Assert.Equal(_manager, (Guid)(await GrantedAsync($"tenantId={_tenantId}", ("Authorization", $"Bearer {manager}")))["identityUserId"]!);
         Assert.Equal(_outlet, (Guid)(await GrantedAsync($"outletId={_outlet}", ("Authorization", $"Bearer {manager}")))["outletId"]!);
         Assert.Equal(_manager, (Guid)(await GrantedAsync($"outletId={_outlet}&pin={_pin}", ("Authorization", $"Bearer {cashier}")))["identityUserId"]!);
 
@@ -107,7 +107,7 @@ public class MongoDbPermissionTests(MongoDbStandInFixture fixture)
     {
         var (_, cashier) = await SeedAsync();
 
-        foreach (var query in new[] { $"tenantId={_t}", $"outletId={_outlet}", $"outletId={_outlet}&pin=0", $"tenantId={Guid.NewGuid()}" })
+        foreach (var query in new[] { $"tenantId={_tenantId}", $"outletId={_outlet}", $"outletId={_outlet}&pin=0", $"tenantId={Guid.NewGuid()}" })
         {
             var response = await CheckAsync(query, ("Authorization", $"Bearer {cashier}"));
             Assert.Equal(HttpStatusCode.BadRequest, response.StatusCode);

@@ -30,7 +30,7 @@ public class RedisCacheKeyService : ICacheKeyService
     {
         // Master key prefix is applied before the collection name, so a key with both ends up as
         // "Collection:MK:{guid}:key".
-        string cacheKey = GenerateKeyAsync(keyTemplate, arguments);
+        string cacheKey = GenerateKey(keyTemplate, arguments);
         DatabaseModelPropertiesAttribute? databaseModelProperties =  type.GetDatabaseAttributeByType(DatabaseType.Redis);
         if (databaseModelProperties != null)
         {
@@ -80,7 +80,7 @@ public class RedisCacheKeyService : ICacheKeyService
     }
 
     //Supports both argument objects and auto formatting
-    private string GenerateKeyAsync(string keyTemplate, object[] arguments)
+    private string GenerateKey(string keyTemplate, object[] arguments)
     {
         arguments = (object[]) arguments.Clone();
         for (int wIndex = 0; wIndex < arguments.Length; wIndex++)
