@@ -60,10 +60,10 @@ public static class MongoDbExtensions
     /// </summary>
     public static bool GetIsJsonIgnored(this PropertyInfo item)
     {
-        var newtonSoftJsonIgnoreSerialisationAttribute = item.GetCustomAttribute<Newtonsoft.Json.JsonIgnoreAttribute>();
+        var newtonsoftJsonIgnoreAttribute = item.GetCustomAttribute<Newtonsoft.Json.JsonIgnoreAttribute>();
         var jsonIgnoreAttribute = item.GetCustomAttribute<System.Text.Json.Serialization.JsonIgnoreAttribute>();
 
-        return newtonSoftJsonIgnoreSerialisationAttribute != null || jsonIgnoreAttribute != null;
+        return newtonsoftJsonIgnoreAttribute != null || jsonIgnoreAttribute != null;
     }
 
     /// <summary>

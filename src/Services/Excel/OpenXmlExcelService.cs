@@ -107,7 +107,7 @@ public class OpenXmlExcelService : IExcelService, IDisposable
         return stream;
     }
 
-    #region IDispoable
+    #region IDisposable
     /// <summary>
     /// The streams belong to the callers, so the service holds nothing to release.
     /// </summary>

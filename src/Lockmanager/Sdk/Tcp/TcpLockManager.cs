@@ -41,7 +41,7 @@ namespace Weltetor.Wildcat.Shared.Lockmanager.Sdk.Tcp
 
         #endregion Properties
 
-        #region IDisposeable
+        #region IDisposable
 
         public TcpLockManager(TcpConnectionManager tcpConnectionManager,
             IXCorrelationIdProvider iXCorrelationIdProvider,

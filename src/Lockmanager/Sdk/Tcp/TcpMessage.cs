@@ -110,7 +110,7 @@ namespace Weltetor.Wildcat.Shared.Lockmanager.Sdk.Tcp
 
         #endregion Properties
 
-        #region IDispose
+        #region Property info
 
         public static void SetPropertyInfoData()
         {
@@ -125,7 +125,7 @@ namespace Weltetor.Wildcat.Shared.Lockmanager.Sdk.Tcp
             }
         }
 
-        #endregion IDispose
+        #endregion Property info
 
         #region Methods
 
@@ -176,7 +176,7 @@ namespace Weltetor.Wildcat.Shared.Lockmanager.Sdk.Tcp
 
         #endregion Methods
 
-        #region IDisposeable
+        #region IDisposable
 
         protected virtual void Dispose(bool disposing)
         {
@@ -187,7 +187,7 @@ namespace Weltetor.Wildcat.Shared.Lockmanager.Sdk.Tcp
             _message.Dispose();
         }
 
-        #endregion IDisposeable
+        #endregion IDisposable
 
         private T ProtoUnwrap<T>(MessageData messageData)
         {
