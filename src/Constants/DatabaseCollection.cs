@@ -16,15 +16,14 @@ public static class DatabaseCollection
   public const string Outlet = nameof(Outlet);
 
   /// <summary>
-  /// This value is in seconds: 86400 is 24 hours, the same as TimeConstants.Secs24Hours. The
-  /// entries below, 3600, are one hour, the same as Secs60Mins.
+  /// These values are in seconds: 24 hours for API tokens, one hour for the entries below.
   /// </summary>
-  public const long TimeToLiveApiToken = 86400;
-  public const long TimeToLiveTenantUser = 3600;
-  public const long TimeToLiveAdminUser = 3600;
-  public const long TimeToLiveIdentityUser = 3600;
-  public const long TimeToLiveCompanyMember = 3600;
-  public const long TimeToLiveCompany = 3600;
-  public const long TimeToLiveCustomer = 3600;
-  public const long TimeToLiveOutlet = 3600;
+  public const long TimeToLiveApiToken = TimeConstants.Secs24Hours;
+  public const long TimeToLiveTenantUser = TimeConstants.Secs60Mins;
+  public const long TimeToLiveAdminUser = TimeConstants.Secs60Mins;
+  public const long TimeToLiveIdentityUser = TimeConstants.Secs60Mins;
+  public const long TimeToLiveCompanyMember = TimeConstants.Secs60Mins;
+  public const long TimeToLiveCompany = TimeConstants.Secs60Mins;
+  public const long TimeToLiveCustomer = TimeConstants.Secs60Mins;
+  public const long TimeToLiveOutlet = TimeConstants.Secs60Mins;
 }
