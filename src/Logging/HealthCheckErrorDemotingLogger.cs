@@ -18,7 +18,7 @@ public sealed class HealthCheckErrorDemotingLogger<T> : ILogger<T>, ILogger
   {
     if (factory == null)
       throw new ArgumentNullException(nameof (factory));
-    this._logger = (ILogger) new Microsoft.Extensions.Logging.Logger<T>(factory);
+    this._logger = new Microsoft.Extensions.Logging.Logger<T>(factory);
     this._demote = typeof (T).FullName != null && typeof (T).FullName.StartsWith(HealthChecksCategoryPrefix, StringComparison.Ordinal);
   }
 

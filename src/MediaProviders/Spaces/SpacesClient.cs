@@ -54,14 +54,14 @@ public class SpacesClient : IMediaClient, IDisposable
   {
     if (stream == null)
     {
-      this._logger.Error("Stream is null for file {FilePath}", (object) filePath);
+      this._logger.Error("Stream is null for file {FilePath}", filePath);
       throw new ArgumentNullException(nameof (stream), "Stream cannot be null");
     }
     Stopwatch sw = Stopwatch.StartNew();
-    this._logger.Information("Uploading file {FilePath} to Spaces", (object) filePath);
-    await this.MultiPartUploadInternalAsync(filePath, contentType, stream, (string) null, cancellationToken);
+    this._logger.Information("Uploading file {FilePath} to Spaces", filePath);
+    await this.MultiPartUploadInternalAsync(filePath, contentType, stream, null, cancellationToken);
     sw.Stop();
-    this._logger.Information("File {FilePath} uploaded successfully to Spaces in {ElapsedMilliseconds} ms.", (object) filePath, (object) sw.ElapsedMilliseconds);
+    this._logger.Information("File {FilePath} uploaded successfully to Spaces in {ElapsedMilliseconds} ms.", filePath, sw.ElapsedMilliseconds);
   }
 
   public async Task MultiPartUploadAsync(
@@ -72,14 +72,14 @@ public class SpacesClient : IMediaClient, IDisposable
   {
     if (string.IsNullOrWhiteSpace(fileSystemFilePath) || !File.Exists(fileSystemFilePath))
     {
-      this._logger.Error("File system file path is null, empty, or does not exist for file {FilePath}", (object) filePath);
+      this._logger.Error("File system file path is null, empty, or does not exist for file {FilePath}", filePath);
       throw new ArgumentException("File system file path cannot be null, empty, or non-existent", nameof (fileSystemFilePath));
     }
     Stopwatch sw = Stopwatch.StartNew();
-    this._logger.Information("Uploading file {FilePath} to Spaces from file system", (object) filePath);
-    await this.MultiPartUploadInternalAsync(filePath, contentType, (Stream) null, fileSystemFilePath, cancellationToken);
+    this._logger.Information("Uploading file {FilePath} to Spaces from file system", filePath);
+    await this.MultiPartUploadInternalAsync(filePath, contentType, null, fileSystemFilePath, cancellationToken);
     sw.Stop();
-    this._logger.Information("File {FilePath} uploaded successfully to Spaces from file system in {ElapsedMilliseconds} ms.", (object) filePath, (object) sw.ElapsedMilliseconds);
+    this._logger.Information("File {FilePath} uploaded successfully to Spaces from file system in {ElapsedMilliseconds} ms.", filePath, sw.ElapsedMilliseconds);
   }
 
   /// <summary>
@@ -98,22 +98,22 @@ public class SpacesClient : IMediaClient, IDisposable
       Key = filePath
     })).ToList<KeyVersion>();
     Stopwatch sw = Stopwatch.StartNew();
-    this._logger.Information("Deleting files from Spaces: {FilePaths}", (object) string.Join(", ", (IEnumerable<string>) filePaths));
+    this._logger.Information("Deleting files from Spaces: {FilePaths}", string.Join(", ", filePaths));
     DeleteObjectsRequest request = new DeleteObjectsRequest()
     {
       BucketName = this._options.BucketName,
       Objects = list,
-      Quiet = new bool?(false)
+      Quiet = false
     };
     DeleteObjectsResponse response = await this._spacesClient.DeleteObjectsAsync(request, cancellationToken);
     sw.Stop();
     if (response.DeleteErrors?.Count > 0)
     {
-      this._logger.Error("Failed to delete files from Spaces: {FilePaths}. Status code: {StatusCode}", (object) string.Join(", ", response.DeleteErrors.Select<DeleteError, string>((Func<DeleteError, string>) (e => e.Key))), (object) response.HttpStatusCode);
-      throw new Exception(string.Format("Failed to delete files from Spaces. Status code: {0}", (object) response.HttpStatusCode));
+      this._logger.Error("Failed to delete files from Spaces: {FilePaths}. Status code: {StatusCode}", string.Join(", ", response.DeleteErrors.Select(e => e.Key)), response.HttpStatusCode);
+      throw new Exception(string.Format("Failed to delete files from Spaces. Status code: {0}", response.HttpStatusCode));
     }
     // Quiet is false, so the response lists deleted objects and this count reflects them.
-    this._logger.Information("{Count} files deleted successfully from Spaces in {ElapsedMilliseconds} ms.", (object) (response.DeletedObjects?.Count ?? 0), (object) sw.ElapsedMilliseconds);
+    this._logger.Information("{Count} files deleted successfully from Spaces in {ElapsedMilliseconds} ms.", (response.DeletedObjects?.Count ?? 0), sw.ElapsedMilliseconds);
   }
 
   /// <summary>
@@ -156,7 +156,7 @@ public class SpacesClient : IMediaClient, IDisposable
         }
       }
     };
-    this._logger.Information("Configuring lifecycle policy '{LifecycleName}' using {CredentialSet} credentials", (object) lifecycleName, this._hasAdminCredentials ? (object) "admin" : (object) "default");
+    this._logger.Information("Configuring lifecycle policy '{LifecycleName}' using {CredentialSet} credentials", lifecycleName, this._hasAdminCredentials ? "admin" : "default");
     try
     {
       // Any status other than 200 is treated as failure, and S3 errors are logged with their code
@@ -164,28 +164,28 @@ public class SpacesClient : IMediaClient, IDisposable
       PutLifecycleConfigurationResponse response = await this._adminSpacesClient.PutLifecycleConfigurationAsync(request, cancellationToken);
       if (response.HttpStatusCode != HttpStatusCode.OK)
       {
-        this._logger.Error("Failed to configure lifecycle policy '{LifecycleName}'. Status code: {StatusCode}", (object) lifecycleName, (object) response.HttpStatusCode);
-        throw new Exception(string.Format("Failed to configure lifecycle policy. Status code: {0}", (object) response.HttpStatusCode));
+        this._logger.Error("Failed to configure lifecycle policy '{LifecycleName}'. Status code: {StatusCode}", lifecycleName, response.HttpStatusCode);
+        throw new Exception(string.Format("Failed to configure lifecycle policy. Status code: {0}", response.HttpStatusCode));
       }
     }
     catch (AmazonS3Exception ex)
     {
-      this._logger.Error((Exception) ex, "Amazon S3 Exception with ErrorCode {ErrorCode} and RequestId {RequestId}", (object) ex.ErrorCode, (object) ex.RequestId);
+      this._logger.Error(ex, "Amazon S3 Exception with ErrorCode {ErrorCode} and RequestId {RequestId}", ex.ErrorCode, ex.RequestId);
       throw;
     }
     this._logger.Information("Lifecycle policy '{LifecycleName}' configured with enabled={Enabled}, expireInDays={ExpireInDays}, prefix='{Prefix}'", new object[]
     {
-      (object) lifecycleName,
-      (object) enabled,
-      (object) expireInDays,
-      (object) prefix
+      lifecycleName,
+      enabled,
+      expireInDays,
+      prefix
     });
   }
 
   public void Dispose()
   {
     this.Dispose(true);
-    GC.SuppressFinalize((object) this);
+    GC.SuppressFinalize(this);
   }
 
   /// <summary>
@@ -222,10 +222,10 @@ public class SpacesClient : IMediaClient, IDisposable
     }
     if (string.IsNullOrWhiteSpace(contentType))
     {
-      this._logger.Error("Content type is null or empty for file {FilePath}", (object) filePath);
+      this._logger.Error("Content type is null or empty for file {FilePath}", filePath);
       throw new ArgumentException("Content type cannot be null or empty", nameof (contentType));
     }
-    TransferUtility fileTransferUtility = new TransferUtility((IAmazonS3) this._spacesClient);
+    TransferUtility fileTransferUtility = new TransferUtility(this._spacesClient);
     TransferUtilityUploadRequest request = new TransferUtilityUploadRequest();
     request.BucketName = this._options.BucketName;
     request.Key = filePath;
@@ -234,13 +234,12 @@ public class SpacesClient : IMediaClient, IDisposable
     request.CannedACL = S3CannedACL.PublicRead;
     // The caller keeps ownership of the stream; it stays open after upload.
     request.AutoCloseStream = false;
-    TransferUtilityUploadRequest uploadRequest = request;
     if (!string.IsNullOrWhiteSpace(this._options.CacheControl))
-      uploadRequest.Headers.CacheControl = this._options.CacheControl;
+      request.Headers.CacheControl = this._options.CacheControl;
     if (fileSystemFilePath != null)
-      uploadRequest.FilePath = fileSystemFilePath;
+      request.FilePath = fileSystemFilePath;
     else
-      uploadRequest.InputStream = stream;
-    await fileTransferUtility.UploadAsync(uploadRequest, cancellationToken);
+      request.InputStream = stream;
+    await fileTransferUtility.UploadAsync(request, cancellationToken);
   }
 }

@@ -132,7 +132,7 @@ namespace Weltetor.Wildcat.Shared.MongoDb.Models.PurchaseProducts
         return this.Settings.FirstOrDefault(i => !i.OutletId.HasValue);
       PurchaseProductSettings settingsByOutlet = this.Settings.FirstOrDefault(i => i.OutletId.HasValue && i.OutletId.Value == outletId.Value);
       // Falls back to the general row when the outlet has no own settings.
-      if ((object) settingsByOutlet == null)
+      if (settingsByOutlet == null)
         settingsByOutlet = this.Settings.FirstOrDefault(i => !i.OutletId.HasValue);
       return settingsByOutlet;
     }
