@@ -82,8 +82,7 @@ namespace Weltetor.Wildcat.Shared.Communication
         {
             try
             {
-                var result = await call();
-                return result;
+                return await call();
             }
             catch (RpcException rpcEx)
             {

@@ -40,9 +40,7 @@ public static class DaysOfWeekExtensions
 
         // The extra modulo covers a negative sum that is an exact multiple of 7: -7 % 7 is 0, so
         // newIndex becomes 7 and would be out of range without it.
-        var newDayOfWeek = daysArray[newIndex % daysArray.Count];
-
-        return newDayOfWeek;
+        return daysArray[newIndex % daysArray.Count];
     }
 
 

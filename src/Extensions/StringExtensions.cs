@@ -38,9 +38,7 @@ public static class StringExtensions
     public static string StripNonASCII(this string str)
     {
         //str is the string you want to strip special characters from
-        var strWithoutSpec = Regex.Replace(str, @"[^\u0020-\u007E]", string.Empty);
-
-        return strWithoutSpec;
+        return Regex.Replace(str, @"[^\u0020-\u007E]", string.Empty);
     }
 
     /// <summary>

@@ -257,9 +257,7 @@ namespace Weltetor.Wildcat.Shared.ValueObjects
             // A null minuend counts as zero, so the result is the negated b.
             if (a == null)
             {
-                var minusResult = new Money(b.Amount * decimal.MinusOne, new CurrencyCode(b.CurrencyCode));
-
-                return minusResult;
+                return new Money(b.Amount * decimal.MinusOne, new CurrencyCode(b.CurrencyCode));
             }
 
             if (b == null)

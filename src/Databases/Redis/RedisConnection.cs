@@ -20,8 +20,7 @@ public sealed class RedisConnection : RedisControlEntity, IRedisConnection
             throw new ArgumentNullException(nameof(configurationOptions));
         }
 
-        var logger1 = logger ?? Serilog.Log.Logger;
-        _logger = logger1.ForContext<RedisConnection>();
+        _logger = (logger ?? Serilog.Log.Logger).ForContext<RedisConnection>();
 
         _configurationOptions = configurationOptions;
         

@@ -19,8 +19,7 @@ internal class ArchiveMetadataConverter : JsonConverter<IArchiveMetadata>
         using (JsonDocument doc = JsonDocument.ParseValue(ref reader))
         {
             JsonElement rootElement = doc.RootElement;
-            var metadata = JsonSerializer.Deserialize<MongoDbArchiveMetadata>(rootElement.GetRawText(), options);
-            return metadata;
+            return JsonSerializer.Deserialize<MongoDbArchiveMetadata>(rootElement.GetRawText(), options);
         }
     }
 

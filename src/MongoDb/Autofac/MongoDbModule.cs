@@ -108,14 +108,12 @@ public class MongoDbModule<T> : global::Autofac.Module where T : IMongoDbModels
     private object ResolveView<TView>(IMongoDbConnection mongoDBConnection) where TView : Dtos.IDto
     {
         // A null view is turned into an exception here so the container never hands out null.
-        IMongoDBView<TView> view = mongoDBConnection.GetView<TView>() ?? throw new NullReferenceException($"Cannot resolve view for {typeof(TView).Name}");
-        return view;
+        return mongoDBConnection.GetView<TView>() ?? throw new NullReferenceException($"Cannot resolve view for {typeof(TView).Name}");
     }
 
     private object ResolveCollection<TCollection>(IMongoDbConnection mongoDBConnection) where TCollection : IArchiveModel
     {
-        IMongoDbCollection<TCollection> collection = mongoDBConnection.GetCollection<TCollection>() ?? throw new NullReferenceException($"Cannot resolve collection for {typeof(TCollection).Name}");
-        return collection;
+        return mongoDBConnection.GetCollection<TCollection>() ?? throw new NullReferenceException($"Cannot resolve collection for {typeof(TCollection).Name}");
     }
 
     private void AddMetrics(ContainerBuilder builder)

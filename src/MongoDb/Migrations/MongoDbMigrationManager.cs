@@ -126,8 +126,7 @@ public sealed class MongoDbMigrationManager
 
   public async Task<IReadOnlyCollection<string>> GetAllCollectionNamesAsync(CancellationToken cancellationToken)
   {
-    var names = await (await Database.ListCollectionNamesAsync(cancellationToken: cancellationToken))?.ToListAsync(cancellationToken);
-    return names;
+    return await (await Database.ListCollectionNamesAsync(cancellationToken: cancellationToken))?.ToListAsync(cancellationToken);
   }
 
   /// <summary>

@@ -59,8 +59,7 @@ namespace Weltetor.Wildcat.Shared.MessageQueue.Models.Accounts
         /// </summary>
         public Version GetDtoVersion()
         {
-            var version = new Version(1, 0);
-            return version;
+            return new Version(1, 0);
         }
     }
 }

@@ -61,8 +61,7 @@ namespace Weltetor.Wildcat.Shared.MessageQueue.Models.AdyenIntegrations
         /// </summary>
         public Version GetDtoVersion()
         {
-            var version = new Version(2, 0);
-            return version;
+            return new Version(2, 0);
         }
     }
 }

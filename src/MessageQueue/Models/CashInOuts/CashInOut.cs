@@ -90,8 +90,7 @@ namespace Weltetor.Wildcat.Shared.MessageQueue.Models.CashInOuts
         /// </summary>
         public Version GetDtoVersion()
         {
-            var version = new Version(1, 0);
-            return version;
+            return new Version(1, 0);
         }
     }
 }

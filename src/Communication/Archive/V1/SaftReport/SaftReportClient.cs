@@ -33,9 +33,7 @@ public class SaftReportClient : BaseClient,
         // The base class handles errors. The timeout and cancellation travel in the call context.
         return await this.ExecuteWithErrorHandlingAsync(async () => 
         {
-            var saftEvents = await archiveService.GetSaftEvents(query, GetCallContext(correlationIdProvider, _timeout, cancellationToken));
-
-            return saftEvents;
+            return await archiveService.GetSaftEvents(query, GetCallContext(correlationIdProvider, _timeout, cancellationToken));
         });
     }
 }
