@@ -141,7 +141,7 @@ public class MessageQueueJobsTests
         c.RegisterType<TestFailures>().SingleInstance();
         c.RegisterType<RecordingConsumerService>().As<IMessageQueueConsumerService>().InstancePerLifetimeScope();
         c.RegisterType<RecordingBackgroundWorkerQueue>().AsSelf().As<IBackgroundWorkerQueue>().SingleInstance();
-        // Without a cache and a background worker (their issues are not joined here) the job
+        // Without a cache and a background worker (neither is registered in this test) the job
         // service treats every type as foreground, which is what the failbox retry needs.
         c.Register(ctx => new MessageQueueBackgroundJobService(null!, ctx.Resolve<IServiceProvider>(),
             ctx.Resolve<IOptions<KafkaClientSettings>>(), null!, ctx.Resolve<IMessageQueueConsumerService>(), ctx.Resolve<ILogger>())).InstancePerLifetimeScope();
