@@ -2,6 +2,8 @@ using Newtonsoft.Json;
 using ProtoBuf;
 using Weltetor.Wildcat.Shared.Enums;
 using Weltetor.Wildcat.Shared.Exceptions;
+using Weltetor.Wildcat.Shared.MessageQueue.Models.Outlets;
+using Weltetor.Wildcat.Shared.MessageQueue.Models.Sales.Checkouts;
 using Weltetor.Wildcat.Shared.ValueObjects;
 using Xunit;
 
@@ -42,6 +44,36 @@ public class ValueObjectTests
         Assert.Equal(new Password("hemligt"), ProtoRoundTrip(new Password("hemligt")));
         Assert.Equal(LanguageCode.Norwegian, LanguageCode.Create(CountryCode.NO, LanguageCode.English));
         Assert.Equal(LanguageCode.English, LanguageCode.Create(new CountryCode("fi"), LanguageCode.English));
+    }
+
+    [Fact]
+    public void Checkout_and_outlet_messages_survive_protobuf()
+    {
+        var modification = new CheckoutItemProductModification(Guid.NewGuid(), "Cheddar", null, "", null, "", 5m, 1m, 5m, 1m,
+            Quantity.One, Quantity.Zero, "extra", SortPosition.One);
+        var item = new CheckoutItem(Guid.NewGuid(), DateTime.UtcNow, DateTime.UtcNow, null, null!, true, Quantity.Two, Quantity.One, null!,
+            null!, null!, null!, 250m, 200m, 0m, 0m, 0m, null!, null, null, new List<CheckoutItemProductModification> { modification },
+            new List<CheckoutItemSubAddOnProduct>(), new List<CheckoutTax> { new(Guid.NewGuid(), Guid.NewGuid(), new TaxValue(25m)) });
+        var fee = new CheckoutFee(Guid.NewGuid(), DateTime.UtcNow, DateTime.UtcNow, Guid.NewGuid(), "Delivery", 50m, 40m,
+            new List<CheckoutFeeTax> { new(Guid.NewGuid(), Guid.NewGuid(), new TaxValue(25m)) });
+        var checkout = new Checkout(Guid.NewGuid(), Guid.NewGuid(), DateTime.UtcNow, DateTime.UtcNow, default, null!, null, null,
+            300m, 60m, 250m, 200m, 0m, 0m, 50m, 40m, null!, null!, default, default, null, Guid.NewGuid(), null!, null, null, null,
+            null, null, null, null, null, new List<CheckoutItem> { item }, new List<CheckoutFee> { fee }, new List<CheckoutPayment>(),
+            new List<CheckoutTicket>(), new List<CheckoutMetadata>(), null!, new List<CheckoutAttendee>(), 300m);
+        var outlet = new Outlet
+        {
+            Id = Guid.NewGuid(),
+            OpeningHours = new List<OutletOpeningHours> { new() { Type = HoursTypes.Exception, Description = "Midsommar", Position = SortPosition.One } },
+        };
+
+        var read = ProtoRoundTrip(checkout);
+        var readItem = read.Items.Single();
+        Assert.Equal(new TaxValue(25m), readItem.Taxes.Single().TaxValue);
+        var readModification = readItem.Modifications.Single();
+        Assert.Equal(("Cheddar", 5m, SortPosition.One), (readModification.ItemName, readModification.Cost, readModification.Position));
+        Assert.Equal(new TaxValue(25m), read.Fees!.Single().Taxes.Single().TaxValue);
+        var readHours = ProtoRoundTrip(outlet).OpeningHours.Single();
+        Assert.Equal((HoursTypes.Exception, "Midsommar", SortPosition.One), (readHours.Type, readHours.Description, readHours.Position));
     }
 
     [Fact]
