@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Text.Json.Nodes;
 using System.Text.Json.Serialization;
 using Microsoft.AspNetCore.Mvc.Testing;
@@ -98,6 +99,23 @@ public class MongoDbSerializationTests(SampleServiceFactory factory) : IClassFix
     }
 
     [Fact]
+    public async Task DecimalStringsAreReadTheSameUnderAnyCulture()
+    {
+        await RegisterAsync<RuleModel>();
+        var culture = CultureInfo.CurrentCulture;
+        try
+        {
+            CultureInfo.CurrentCulture = CultureInfo.GetCultureInfo("de-DE");
+            var read = BsonSerializer.Deserialize<RuleModel>(new BsonDocument { { "Id", Guid.NewGuid().ToString() }, { "Name", "a" }, { "Price", "12.5" }, { "Discount", "12.5" } });
+            Assert.Equal((12.5m, (decimal?)12.5m), (read.Price, read.Discount));
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
+    }
+
+    [Fact]
     public async Task NestedClassesAreWrittenUnderTheNamesTheSchemaGives()
     {
         var serializer = await RegisterAsync<RuleModel>();
@@ -147,6 +165,8 @@ public class RuleModel : IArchiveModel
     public int Count { get; }
     public DateTime? Seen { get; }
     public string? Note { get; set; }
+    public decimal Price { get; set; }
+    public decimal? Discount { get; set; }
     public IReadOnlyList<RuleChild>? Children { get; set; }
     public IArchiveMetadata ArchiveMetadata { get; set; }
 }
