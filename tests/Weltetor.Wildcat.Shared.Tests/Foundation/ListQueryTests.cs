@@ -21,6 +21,7 @@ public class ListQueryTests : IAsyncLifetime
         ["name"] = new ColumnDetails<string>("\"Outlet\".\"Name\"", ignoreCase: true),
         ["total"] = new ColumnDetails<decimal>("\"Outlet\".\"Total\"") { NotNull = true },
         ["state"] = new ColumnDetails<OpeningHoursStates>("\"Outlet\".\"State\""),
+        ["optionalstate"] = new ColumnDetails<OpeningHoursStates?>("\"Outlet\".\"State\""),
         ["salesourceid"] = new ColumnDetails<Guid?>("\"Outlet\".\"SaleSourceId\""),
     };
 
@@ -91,6 +92,16 @@ public class ListQueryTests : IAsyncLifetime
         Assert.Equal("TRUE", Filters(("total", new[] { "gt:abc", "nonsense:1" })).ToFilterQuery(Columns));
         Assert.Equal("\"Outlet\".\"Total\" DESC, \"Outlet\".\"Name\" DESC NULLS LAST",
             "total:desc,unknown:asc".ToOrderQuery(Columns, "\"Outlet\".\"Name\""));
+    }
+
+    [Fact]
+    public async Task Nullable_enum_column_filters_by_its_int_values()
+    {
+        var greater = Filters(("optionalstate", new[] { "gt:0" }));
+        Assert.Equal(new[] { "Solna" }, await Names(greater.ToFilterQuery(Columns), "\"Name\"", Parameters(greater)));
+
+        var any = Filters(("optionalstate", new[] { "in:0,1" }));
+        Assert.Equal(new[] { "Göteborg", "Solna", "Södermalm" }, await Names(any.ToFilterQuery(Columns), "\"Name\"", Parameters(any)));
     }
 
     [Fact]
