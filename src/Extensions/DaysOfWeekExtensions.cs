@@ -40,9 +40,7 @@ public static class DaysOfWeekExtensions
 
         // The extra modulo covers a negative sum that is an exact multiple of 7: -7 % 7 is 0, so
         // newIndex becomes 7 and would be out of range without it.
-        var newDayOfWeek = daysArray[newIndex % daysArray.Count];
-
-        return newDayOfWeek;
+        return daysArray[newIndex % daysArray.Count];
     }
 
 
@@ -131,12 +129,12 @@ public static class DaysOfWeekExtensions
         value &= DayOfWeekTypes.All;
         // The loop runs past the 64 bits of a ulong; once the flag shifts out it is zero and adds
         // nothing.
-        var bitsInUlong = 128;
+        var bitsToScan = 128;
         var count = 0;
         ulong flag = 1;
         var input = Convert.ToUInt64(value);
 
-        for (var i = 0; i < bitsInUlong; i++)
+        for (var i = 0; i < bitsToScan; i++)
         {
             if ((flag & input) != 0)
             {

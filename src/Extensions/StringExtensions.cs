@@ -38,9 +38,7 @@ public static class StringExtensions
     public static string StripNonASCII(this string str)
     {
         //str is the string you want to strip special characters from
-        var strWithoutSpec = Regex.Replace(str, @"[^\u0020-\u007E]", string.Empty);
-
-        return strWithoutSpec;
+        return Regex.Replace(str, @"[^\u0020-\u007E]", string.Empty);
     }
 
     /// <summary>
@@ -48,7 +46,7 @@ public static class StringExtensions
     /// </summary>
     public static string ToSHA256String(this string value)
     {
-        var Sb = new StringBuilder();
+        var builder = new StringBuilder();
 
         using (var hash = SHA256.Create())
         {
@@ -57,10 +55,10 @@ public static class StringExtensions
 
             // Produces 64 lowercase hex characters, two per byte of the 32-byte digest.
             foreach (var b in result)
-                Sb.Append(b.ToString("x2"));
+                builder.Append(b.ToString("x2"));
         }
 
-        return Sb.ToString();
+        return builder.ToString();
     }
 
     /// <summary>

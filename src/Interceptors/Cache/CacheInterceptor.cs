@@ -239,7 +239,7 @@ namespace Weltetor.Wildcat.Shared.Interceptors.Cache
                 }
                 else
                 {
-                    result = cachedResult.Select(ci => (TOutput) Activator.CreateInstance(cacheAttribute.OutputType, ci)).ToList();
+                    result = cachedResult.Select(ci => (TOutput) Activator.CreateInstance(typeof(TOutput), ci)).ToList();
                     result.ForEach(oi => _changeTracker.Track(oi));
                 }
 
@@ -259,7 +259,8 @@ namespace Weltetor.Wildcat.Shared.Interceptors.Cache
                 {
                     cachedResultToAdd = result
                         .Select(oi => (ICacheableDto) ((IDtoable<TDto>) oi).CreateDto())
-                        .ToList() as List<TCached>;
+                        .Cast<TCached>()
+                        .ToList();
                 }
                 else
                 {
@@ -395,17 +396,17 @@ namespace Weltetor.Wildcat.Shared.Interceptors.Cache
             var dtoKey = hashSetCacheAttribute.DtoKey;
 
             var cacheHashSet = await _cacheDatabase.HashSetAsync(key, hashSetCacheAttribute.Ttl, cancellationToken);
-            var cachedTIssue = (await cacheHashSet.GetDtoListAsync<TCached>(dtoKey, cachedItem.GetDtoVersion(DatabaseType.Redis), cancellationToken))?.ToList();
+            var cachedResult = (await cacheHashSet.GetDtoListAsync<TCached>(dtoKey, cachedItem.GetDtoVersion(DatabaseType.Redis), cancellationToken))?.ToList();
             // A missing or empty cached list is treated as a miss.
-            if (cachedTIssue is not null && cachedTIssue.Count() > 0)
+            if (cachedResult is not null && cachedResult.Count() > 0)
             {
                 if (hashSetCacheAttribute.CachedType == hashSetCacheAttribute.OutputType)
                 {
-                    result = cachedTIssue as List<TOutput>;
+                    result = cachedResult as List<TOutput>;
                 }
                 else
                 {
-                    result = cachedTIssue.Select(ci => (TOutput) Activator.CreateInstance(hashSetCacheAttribute.OutputType, ci)).ToList();
+                    result = cachedResult.Select(ci => (TOutput) Activator.CreateInstance(typeof(TOutput), ci)).ToList();
                     result.ForEach(oi => _changeTracker.Track(oi));
                 }
 
@@ -423,7 +424,8 @@ namespace Weltetor.Wildcat.Shared.Interceptors.Cache
                 {
                     cachedResultToAdd = result
                         .Select(oi => (ICacheableDto) ((IDtoable<TDto>) oi).CreateDto())
-                        .ToList() as List<TCached>;
+                        .Cast<TCached>()
+                        .ToList();
                 }
                 else
                 {

@@ -197,11 +197,11 @@ namespace Weltetor.Wildcat.Shared.MongoDb.Migrations
             // The generic overload is found by reflection so that each registered runtime type can
             // be passed as T.
             var method = GetType().GetMethods().FirstOrDefault(i => i.Name == nameof(SynchronizeAllAsync) && i.IsGenericMethod)!;
-            foreach (var im in _records.Values.Select(i => i.Type))
+            foreach (var registration in _records.Values.Select(i => i.Type))
             {
                 try
                 {
-                    await (ValueTask)method.MakeGenericMethod(im.Type).Invoke(this, [cancellationToken])!;
+                    await (ValueTask)method.MakeGenericMethod(registration.Type).Invoke(this, [cancellationToken])!;
                 }
                 catch (Exception ex)
                 {
@@ -209,10 +209,10 @@ namespace Weltetor.Wildcat.Shared.MongoDb.Migrations
                     // the failing type and continues with the next one.
                     if (ex is ObjectDisposedException || ex is TaskCanceledException)
                     {
-                        _logger.Error(ex, "SynchronizeAllAsync was cancelled {DtoName}", im.Type.Name);
+                        _logger.Error(ex, "SynchronizeAllAsync was cancelled {DtoName}", registration.Type.Name);
                         return;
                     }
-                    _logger.Error(ex, "Error trying to mongodb fullsync {DtoName}", im.Type.Name);
+                    _logger.Error(ex, "Error trying to mongodb fullsync {DtoName}", registration.Type.Name);
                 }
             }
         }
@@ -408,37 +408,45 @@ namespace Weltetor.Wildcat.Shared.MongoDb.Migrations
             // The idle flag is cleared before the write, so a waiter cannot see idle in the gap
             // between enqueueing and the worker picking the batch up.
             _isIdle = false;
-            while (!_channel.Writer.TryWrite(archiveModels))
+            // QueueLength counts individual items, not batches. It is added before the write,
+            // so the worker never subtracts a batch that is not yet counted.
+            Interlocked.Add(ref _queueLength, archiveModels.Count);
+            try
             {
-                // forceWait overrides the configured policy. Full-sync pages always use it, so
-                // they are never dropped or rejected.
-                if (forceWait || _mongoDBSettings.SyncerPolicy == SyncerFullPolicy.Wait)
+                while (!_channel.Writer.TryWrite(archiveModels))
                 {
-                    // WaitToWriteAsync returns false only once the channel is completed for
-                    // writing. The loop then tries the write again.
-                    if (await _channel.Writer.WaitToWriteAsync(cancellationToken) == false)
+                    // forceWait overrides the configured policy. Full-sync pages always use it, so
+                    // they are never dropped or rejected.
+                    if (forceWait || _mongoDBSettings.SyncerPolicy == SyncerFullPolicy.Wait)
                     {
-                        _logger.Warning("Excessive waiting in SynchronizeArchiveModelsAsync trying to sync.");
+                        // WaitToWriteAsync returns false only once the channel is completed for
+                        // writing. The loop then tries the write again.
+                        if (await _channel.Writer.WaitToWriteAsync(cancellationToken) == false)
+                        {
+                            _logger.Warning("Excessive waiting in SynchronizeArchiveModelsAsync trying to sync.");
+                        }
                     }
-                }
-                else
-                {
-                    if (_mongoDBSettings.SyncerPolicy == SyncerFullPolicy.Throw)
+                    else
                     {
-                        throw new MongoDbException("MongoDb syncer queue full.");
-                    }
-                    if (OnDropped != null)
-                    {
-                        await OnDropped(_serviceProvider!, archiveModels, cancellationToken);
+                        if (_mongoDBSettings.SyncerPolicy == SyncerFullPolicy.Throw)
+                        {
+                            throw new MongoDbException("MongoDb syncer queue full.");
+                        }
+                        if (OnDropped != null)
+                        {
+                            await OnDropped(_serviceProvider!, archiveModels, cancellationToken);
+                            break;
+                        }
+                        _logger.Warning("MongoDb Sync: Dropping {Count} archive models", archiveModels.Count);
                         break;
                     }
-                    _logger.Warning("MongoDb Sync: Dropping {Count} archive models", archiveModels.Count);
-                    break;
                 }
             }
-            // QueueLength counts individual items, not batches. It is added after the write
-            // returns.
-            Interlocked.Add(ref _queueLength, archiveModels.Count);
+            catch
+            {
+                Interlocked.Add(ref _queueLength, -archiveModels.Count);
+                throw;
+            }
         }
 
         /// <summary>
@@ -459,36 +467,36 @@ namespace Weltetor.Wildcat.Shared.MongoDb.Migrations
                 // Some syncable archive models are lazy loaded, move these to their appropriate lists.
                 try
                 {
-                    foreach (var value in archiveModels.GroupBy(i => i.GetType(), i => i))
+                    foreach (var typeGroup in archiveModels.GroupBy(i => i.GetType(), i => i))
                     {
-                        foreach (var v in value)
+                        foreach (var model in typeGroup)
                         {
-                            if (v is ILazyLoadedArchivable lazyLoadedArchivable)
+                            if (model is ILazyLoadedArchivable lazyLoadedArchivable)
                             {
                                 try
                                 {
                                     // Lazy items whose loaded type has no record are skipped
                                     // without a log entry. A service scope is created at most once
                                     // per batch and disposed in the finally block.
-                                    if (_records.TryGetValue(lazyLoadedArchivable.GetLazyLoadedType(), out var qq))
+                                    if (_records.TryGetValue(lazyLoadedArchivable.GetLazyLoadedType(), out var lazyRecord))
                                     {
                                         serviceScope ??= _serviceProvider!.CreateScope();
-                                        var value2 = await lazyLoadedArchivable.GetLazyLoadedAsync(serviceScope, cancellationToken);
-                                        if (value2 != null)
+                                        var loadedModels = await lazyLoadedArchivable.GetLazyLoadedAsync(serviceScope, cancellationToken);
+                                        if (loadedModels != null)
                                         {
-                                            foreach (var ql in value2)
+                                            foreach (var loadedModel in loadedModels)
                                             {
-                                                if (ql != null)
+                                                if (loadedModel != null)
                                                 {
                                                     // Lazy loads may only produce archive models or
                                                     // deletes. Anything else is logged and dropped.
-                                                    if (ql is IArchiveModel or MongoDbSyncDelete)
+                                                    if (loadedModel is IArchiveModel or MongoDbSyncDelete)
                                                     {
-                                                        qq.Data.Enqueue(ql);
+                                                        lazyRecord.Data.Enqueue(loadedModel);
                                                     }
                                                     else
                                                     {
-                                                        _logger.Error("Unexpected lazy loaded model type: {ModelType}", ql.GetType().Name);
+                                                        _logger.Error("Unexpected lazy loaded model type: {ModelType}", loadedModel.GetType().Name);
                                                     }
                                                 }
                                             }
@@ -498,29 +506,29 @@ namespace Weltetor.Wildcat.Shared.MongoDb.Migrations
                                 }
                                 catch (Exception ex)
                                 {
-                                    _logger.Error(ex, "Error trying to lazyload {DtoName}", v.GetType().Name);
+                                    _logger.Error(ex, "Error trying to lazyload {DtoName}", model.GetType().Name);
                                     continue;
                                 }
                             }
-                            else if (v is IArchiveModel)
+                            else if (model is IArchiveModel)
                             {
                                 // Archive models are routed by their runtime type, which must
                                 // match a registered type exactly.
-                                if (_records.TryGetValue(value.Key, out var record))
+                                if (_records.TryGetValue(typeGroup.Key, out var record))
                                 {
-                                    record.Data.Enqueue(v);
+                                    record.Data.Enqueue(model);
                                 }
                                 continue;
                             }
-                            else if (v is MongoDbSyncDelete mongoDbSyncDelete)
+                            else if (model is MongoDbSyncDelete mongoDbSyncDelete)
                             {
                                 if (_records.TryGetValue(mongoDbSyncDelete.Type, out var record))
                                 {
-                                    record.Data.Enqueue(v);
+                                    record.Data.Enqueue(model);
                                 }
                                 continue;
                             }
-                            _logger.Warning("MongoDB Syncer: {DtoName} is not an IArchiveModel", v.GetType().Name);
+                            _logger.Warning("MongoDB Syncer: {DtoName} is not an IArchiveModel", model.GetType().Name);
                         }
                     }
                     await Commit(cancellationToken).ConfigureAwait(false);
@@ -550,6 +558,7 @@ namespace Weltetor.Wildcat.Shared.MongoDb.Migrations
                 {
                     _failCount?.Increase();
                     _lastException = ex;
+                    RequeueStranded();
                     continue;
                 }
                 catch (Exception ex)
@@ -557,6 +566,7 @@ namespace Weltetor.Wildcat.Shared.MongoDb.Migrations
                     _failCount?.Increase();
                     _lastException = ex;
                     _logger.Error(ex, "MongoDB syncer task.");
+                    RequeueStranded();
                     continue;
                 }
                 finally
@@ -646,10 +656,10 @@ namespace Weltetor.Wildcat.Shared.MongoDb.Migrations
             {
                 if (i.Type.IsAssignableTo(typeof(IArchiveModel)))
                 {
-                    var sss = GetType().GetMethod(nameof(SyncModels), BindingFlags.NonPublic | BindingFlags.Instance)!;
+                    var syncModelsMethod = GetType().GetMethod(nameof(SyncModels), BindingFlags.NonPublic | BindingFlags.Instance)!;
                     // Each record binds SyncModels<T> for its type and owns a queue that only the
                     // worker task touches.
-                    _records.TryAdd(i.Type, new ArchiveSyncerRecord(i, sss.MakeGenericMethod(i.Type), new Queue<IMongoDbSyncable>()));
+                    _records.TryAdd(i.Type, new ArchiveSyncerRecord(i, syncModelsMethod.MakeGenericMethod(i.Type), new Queue<IMongoDbSyncable>()));
                 }
             }
         }
@@ -734,6 +744,14 @@ namespace Weltetor.Wildcat.Shared.MongoDb.Migrations
                     }
                 }
             }
+        }
+        /// <summary>
+        /// Queues an empty batch when none is waiting, so items left in the record queues are committed again.
+        /// </summary>
+        private void RequeueStranded()
+        {
+            if (_channel.Reader.TryPeek(out var _) == false)
+                _channel.Writer.TryWrite(Array.Empty<IMongoDbSyncable>());
         }
         /// <summary>
         /// Gets the maximum commit size.

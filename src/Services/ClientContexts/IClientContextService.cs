@@ -1,14 +1,14 @@
 using Weltetor.Wildcat.Shared.Models.ClientContexts;
-using System.Threading;
-using System.Threading.Tasks;
 
 namespace Weltetor.Wildcat.Shared.Services.ClientContexts;
 
-public interface IClientContextService<TClientContext>
-    where TClientContext : IClientContext
+/// <summary>
+/// Contract for resolving the current caller's client context asynchronously.
+/// </summary>
+public interface IClientContextService
 {
     /// <summary>
-    /// May yield null when no context is available.
+    /// Callers pass a token so the lookup can be cancelled.
     /// </summary>
-    public Task<TClientContext?> GetClientContextAsync(CancellationToken cancellationToken);
+    Task<IClientContext> GetClientContextAsync(CancellationToken cancellationToken);
 }

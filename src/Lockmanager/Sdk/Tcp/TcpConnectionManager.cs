@@ -190,6 +190,8 @@ public class TcpConnectionManager : IDisposable
             {
                 try
                 {
+                    tcpConnection?.Checkin();
+                    tcpConnection = null;
                     tcpConnection = GetTcpConnection(isUnlockRequest);
                     // Busy-waits in 1 ms steps until a connection frees up; only cancellation at
                     // shutdown stops the wait.
@@ -212,8 +214,9 @@ public class TcpConnectionManager : IDisposable
                     using var ____ = Serilog.Context.LogContext.PushProperty("LockName", request.Data?.ToString());
                     using var _____ = Serilog.Context.LogContext.PushProperty("SessionId", request.SessionId);
                     using var ______ = Serilog.Context.LogContext.PushProperty("LockRequestType", request.RequestType);
-                    // Cancellation at shutdown ends the retry loop. Every other exception,
-                    // including a timeout that is not shutdown, retries without limit.
+                    // Cancellation at shutdown ends the retry loop. Connection errors, including a
+                    // timeout that is not shutdown, retry without limit; any other exception ends
+                    // the loop with a failed response.
                     if (cancellationToken.IsCancellationRequested)
                     {
                         _logger.Warning("TCP LockManager shutting down.");
@@ -228,7 +231,7 @@ public class TcpConnectionManager : IDisposable
                     else
                     {
                         _logger.Error(e, "Lockmanager request failure");
-                        tryAgain = true;
+                        tryAgain = false;
                     }
                 }
             } while (tryAgain);
@@ -584,7 +587,7 @@ public class TcpConnectionManager : IDisposable
         List<TcpConnection>? deadConnections = null;
         count = 0;
         long ping = 0;
-        bool reserver = false;
+        bool hasReservedConnection = false;
         foreach (var connection in _connections.Values)
         {
             if (!connection.IsConnected || connection.HasTimedOut())
@@ -594,7 +597,7 @@ public class TcpConnectionManager : IDisposable
             }
             else if (connection.ReservedForUnlock)
             {
-                reserver = true;
+                hasReservedConnection = true;
             }
 
             ping += connection.Ping;
@@ -604,7 +607,7 @@ public class TcpConnectionManager : IDisposable
         // When there is more than one connection, none is reserved yet and pressure is above zero,
         // one connection is set aside for unlock traffic, so releasing locks does not wait behind
         // queued lock requests.
-        if (count > 1 && !reserver && Interlocked.Read(ref _connectionPressure) > 0)
+        if (count > 1 && !hasReservedConnection && Interlocked.Read(ref _connectionPressure) > 0)
         {
             _connections.Values.LastOrDefault()?.ReserveForUnlock();
         }
@@ -638,9 +641,9 @@ public class TcpConnectionManager : IDisposable
         var tcpConnection = new TcpConnection(_lockmanagerSettings, _logger);
         _logger.Information("Connecting LockManager TCP {TcpId}", tcpConnection.Id);
 
-        await tcpConnection.Connect(cancellationToken).ConfigureAwait(false);
         try
         {
+            await tcpConnection.Connect(cancellationToken).ConfigureAwait(false);
             var response = await tcpConnection.DoRequest(TcpRequest.CreateAuthRequest(new ReceiveModelsAuth
             {
                 ApplicationSessionId = ApplicationSessionId,
