@@ -142,19 +142,7 @@ public abstract class BaseInterceptor
         using var cacheCts = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken);
         using var fallbackCts = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken);
         // Marks fallback failures so the handler below does not count them against the cache.
-        var fallbackThrew = false;
-        Func<CancellationToken, Task<T>> guardedFallback = async token =>
-        {
-            try
-            {
-                return await fallbackOperation(token);
-            }
-            catch
-            {
-                fallbackThrew = true;
-                throw;
-            }
-        };
+        var fallback = new GuardedFallback<T>(fallbackOperation);
         try
         {
             // Fire cache request immediately (non-blocking)
@@ -174,11 +162,11 @@ public abstract class BaseInterceptor
                 var cacheResult = await cacheTask;
                 // No fallback is running yet, so HandleCacheResult starts one only on a miss or
                 // when onCacheHit throws.
-                return await HandleCacheResult<T>(cacheResult, guardedFallback, fallbackCts, invocation, hadHedgeDelay: false, fallbackTask: null, onCacheHit: onCacheHit);
+                return await HandleCacheResult<T>(cacheResult, fallback.Run, fallbackCts, invocation, hadHedgeDelay: false, fallbackTask: null, onCacheHit: onCacheHit);
             }
 
             // Case 2: Cache was slow - race cache, fallback and hard timeout
-            Task<T> fallbackTask = guardedFallback(fallbackCts.Token);
+            Task<T> fallbackTask = fallback.Run(fallbackCts.Token);
 
             // Both delays were started before the first wait, so maxCacheMilliseconds counts from
             // when the cache call began, not from when the fallback started. Example: hedge 5 and
@@ -238,7 +226,7 @@ public abstract class BaseInterceptor
                     fallbackCts.Cancel();  // Cancel the pending fallback task
                     // The retry gets the caller's token rather than fallbackCts, because
                     // fallbackCts has just been cancelled and would abort the new call at once.
-                    return await guardedFallback(cancellationToken);
+                    return await fallback.Run(cancellationToken);
                 }
             }
 
@@ -248,7 +236,7 @@ public abstract class BaseInterceptor
                 var cacheResult = await cacheTask;
                 // The fallback is already in flight here; HandleCacheResult awaits it on a miss or
                 // callback failure and cancels it on a clean hit.
-                return await HandleCacheResult<T>(cacheResult, guardedFallback, fallbackCts, invocation, hadHedgeDelay: true, fallbackTask: fallbackTask, onCacheHit: onCacheHit);
+                return await HandleCacheResult<T>(cacheResult, fallback.Run, fallbackCts, invocation, hadHedgeDelay: true, fallbackTask: fallbackTask, onCacheHit: onCacheHit);
             }
 
             // Case 2b: Fallback won the race - cancel the abandoned cache task
@@ -304,7 +292,7 @@ public abstract class BaseInterceptor
             // propagates to the caller.
             return await fallbackOperation(cancellationToken);
         }
-        catch (Exception exception) when (!fallbackThrew)
+        catch (Exception exception) when (!fallback.Threw)
         {
             double elapsedMs = CacheTelemetry.Elapsed();
             _circuitBreaker.RecordCacheOperation("error", elapsedMs);
@@ -368,19 +356,7 @@ public abstract class BaseInterceptor
 
         using var cacheCts = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken);
         // Marks fallback failures so the handler below does not count them against the cache.
-        var fallbackThrew = false;
-        Func<CancellationToken, Task<T>> guardedFallback = async token =>
-        {
-            try
-            {
-                return await fallbackOperation(token);
-            }
-            catch
-            {
-                fallbackThrew = true;
-                throw;
-            }
-        };
+        var fallback = new GuardedFallback<T>(fallbackOperation);
         try
         {
             // Race cache operation against a hard limit like 50ms.
@@ -429,7 +405,7 @@ public abstract class BaseInterceptor
                         );
                     }
 
-                    return await guardedFallback(cancellationToken);
+                    return await fallback.Run(cancellationToken);
                 }
 
                 // Apply the caller's cache-hit fix-up. When it throws we fall back to a fresh
@@ -446,7 +422,7 @@ public abstract class BaseInterceptor
                         );
                     }
 
-                    return await guardedFallback(cancellationToken);
+                    return await fallback.Run(cancellationToken);
                 }
 
                 return cacheResult;
@@ -485,7 +461,7 @@ public abstract class BaseInterceptor
                 circuitInfo
             );
 
-            return await guardedFallback(cancellationToken);
+            return await fallback.Run(cancellationToken);
         }
         catch (OperationCanceledException exception)
         {
@@ -504,7 +480,7 @@ public abstract class BaseInterceptor
             // count against Redis health.
             return await fallbackOperation(cancellationToken);
         }
-        catch (Exception exception) when (!fallbackThrew)
+        catch (Exception exception) when (!fallback.Threw)
         {
             double elapsedMs = CacheTelemetry.Elapsed();
             _circuitBreaker.RecordCacheOperation("error", elapsedMs);
@@ -1017,6 +993,28 @@ public abstract class BaseInterceptor
         {
             Logger.Warning(exception, "{Interceptor}: {Namespace}.{Method} onCacheHit callback threw; running the fallback", GetType().Name, invocation.TargetType.FullName, invocation.Method.Name);
             return false;
+        }
+    }
+
+    /// <summary>
+    /// Runs the fallback and remembers whether it threw, so a database failure is not counted
+    /// against the cache.
+    /// </summary>
+    private sealed class GuardedFallback<T>(Func<CancellationToken, Task<T>> fallbackOperation)
+    {
+        public bool Threw { get; private set; }
+
+        public async Task<T> Run(CancellationToken cancellationToken)
+        {
+            try
+            {
+                return await fallbackOperation(cancellationToken);
+            }
+            catch
+            {
+                Threw = true;
+                throw;
+            }
         }
     }
 }
