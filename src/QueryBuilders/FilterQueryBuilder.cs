@@ -35,8 +35,7 @@ namespace Weltetor.Wildcat.Shared.QueryBuilders
           // skipped silently.
           if (
             !filter.UseValue ||
-            (columnDetails.Type.IsEnum && filter.GetValueType() == typeof(int) ||
-             Nullable.GetUnderlyingType(columnDetails.Type)?.IsEnum == true && filter.GetValueType() == typeof(int?) ||
+            (filter.GetValueType() == Filter.ValueTypeFor(columnDetails.Type) ||
              columnDetails.IsCorrectType(filter.GetValueType())))
           {
             query.Append(filter.Query(propertyFilter.Property, columns[propertyFilter.Property.ToLower()].ColumnName));

@@ -27,10 +27,17 @@ public abstract class Filter
     /// Enum columns get filters over int (int? for nullable enums), matching the int values produced by conversion. Returns
     /// null for types with no filter here.
     /// </summary>
+    /// <summary>
+    /// The type a filter on a column of this type holds: int for an enum, int? for a nullable enum,
+    /// else the column type.
+    /// </summary>
+    internal static Type ValueTypeFor(Type columnType) =>
+        columnType.IsEnum ? typeof(int) : Nullable.GetUnderlyingType(columnType)?.IsEnum == true ? typeof(int?) : columnType;
+
     public static Filter Create(FilterTypes type, ConditionTypes conditionType, ColumnDetails column, int index)
     {
         Filter filter = null;
-        var valueType = column.Type.IsEnum ? typeof(int) : Nullable.GetUnderlyingType(column.Type)?.IsEnum == true ? typeof(int?) : column.Type;
+        var valueType = ValueTypeFor(column.Type);
         switch (type)
         {
             case FilterTypes.GT:
