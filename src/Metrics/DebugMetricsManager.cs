@@ -27,12 +27,17 @@ public class DebugMetricsManager : IMetricsManager
     #region Public Methods
 
     [Obsolete]
+    /// <summary>
+    /// The single-label overloads pass no label when it is null.
+    /// </summary>
+    private static string[] Labels(string label) => label == null ? Array.Empty<string>() : new[] { label };
+
     public void Decrease(string name, double decrement = 1, string label = null)
     {
         var metric = GetMetric(name);
         if (metric is IGauge gauge)
         {
-            gauge.Decrease(decrement, label == null ? Array.Empty<string>() : new[] { label });
+            gauge.Decrease(decrement, Labels(label));
             return;
         }
 
@@ -153,12 +158,12 @@ public class DebugMetricsManager : IMetricsManager
         // Gauges are checked first, then counters. Histograms cannot be increased and throw.
         if (metric is IGauge gauge)
         {
-            gauge.Increase(increment, label == null ? Array.Empty<string>() : new[] { label });
+            gauge.Increase(increment, Labels(label));
             return;
         }
         else if (metric is Weltetor.Wildcat.Shared.Metrics.Counters.ICounter counter)
         {
-            counter.Increase(increment, label == null ? Array.Empty<string>() : new[] { label });
+            counter.Increase(increment, Labels(label));
             return;
         }
 
@@ -205,7 +210,7 @@ public class DebugMetricsManager : IMetricsManager
         var metric = GetMetric(name);
         if (metric is IGauge gauge)
         {
-            gauge.Set(value, label == null ? Array.Empty<string>() : new[] { label });
+            gauge.Set(value, Labels(label));
             return;
         }
 
