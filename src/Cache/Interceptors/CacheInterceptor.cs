@@ -254,7 +254,7 @@ public class CacheInterceptor : IInterceptor
             }
             else
             {
-                outputList = cachedValues.Select(ci => (TOutput)Activator.CreateInstance(cacheAttribute.OutputType.GenericTypeArguments[0], ci!)!)
+                outputList = cachedValues.Select(ci => (TOutput)Activator.CreateInstance(typeof(TOutput), ci!)!)
                     .ToList();
 
                 outputList.ForEach(oi => _changeTracker.Track(oi!));
@@ -427,7 +427,7 @@ public class CacheInterceptor : IInterceptor
             }
             else
             {
-                outputList = list.Select(ci => (TOutput)Activator.CreateInstance(hashSetCacheAttribute.OutputType.GenericTypeArguments[0], ci!)!).ToList();
+                outputList = list.Select(ci => (TOutput)Activator.CreateInstance(typeof(TOutput), ci!)!).ToList();
                 outputList.ForEach(oi => _changeTracker.Track(oi!));
             }
 
