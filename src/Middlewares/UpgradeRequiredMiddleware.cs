@@ -54,7 +54,7 @@ public class UpgradeRequiredMiddleware
             item.IncreaseCalls();
             item.AddAddress(context.Connection.RemoteIpAddress!.ToString());
         }
-        else
+        else if (_versionItems.Count < 1000) // Only track the first 1000 client versions
         {
             _versionItems.TryAdd(key, versionItem);
         }
