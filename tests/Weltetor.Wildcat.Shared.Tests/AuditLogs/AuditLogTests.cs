@@ -2,8 +2,10 @@ using System.Reflection;
 using Autofac;
 using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using ProtoBuf.Meta;
 using Weltetor.Wildcat.Shared.AuditLogs;
+using Weltetor.Wildcat.Shared.AuditLogs.Events.Checks;
 using Weltetor.Wildcat.Shared.MessageQueue;
 using Weltetor.Wildcat.Shared.Tests.MessageQueue;
 using Xunit;
@@ -36,6 +38,12 @@ public class AuditLogTests
             var utc = new JsonSerializerSettings { DateTimeZoneHandling = DateTimeZoneHandling.Utc };
             Assert.Equal(json, JsonConvert.SerializeObject(RuntimeTypeModel.Default.DeepClone((object)item), utc));
         }
+
+        // A ticketed check keeps its sales location through the envelope's JSON.
+        var split = (CheckSplitAuditLogEvent)events[0];
+        var ticketed = new CheckTicketedAuditLogEvent(split.CheckId, split.ClientId, split.OutletId, split.TenantUserId, Guid.NewGuid(),
+            split.SalesLocation, split.Items, split.AuditLogMetadata, split.SourceModified, split.Timestamp, split.Incremental);
+        Assert.Equal(split.SalesLocation, JToken.FromObject(ticketed).ToObject<CheckTicketedAuditLogEvent>()!.SalesLocation);
     }
 
     [Fact]

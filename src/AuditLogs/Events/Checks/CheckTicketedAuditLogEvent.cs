@@ -58,11 +58,6 @@ public class CheckTicketedAuditLogEvent : ICheckAuditLogEvent
 	[ProtoMember(5)]
 	public Guid TenantUserId { get; private set; }
 
-	/// <summary>
-	/// SalesLocation is left out of JSON but still carried in protobuf. A JSON round trip therefore
-	/// has no sales location, whatever the constructor was given.
-	/// </summary>
-	[JsonIgnore]
 	[ProtoMember(6)]
 	public SalesLocationInfoWithName SalesLocation { get; private set; }
 
