@@ -1,6 +1,7 @@
 using Hangfire;
 using Hangfire.Common;
 using Hangfire.Storage.Monitoring;
+using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Diagnostics.HealthChecks;
 using Newtonsoft.Json;
 using Weltetor.Wildcat.Shared.BackgroundWorkers;
@@ -104,6 +105,17 @@ public class BackgroundJobRuleTests
             LegacyNamespaceTypeResolver.Resolve("Weltetor.Wildcat.Domain.Abstractions.Models.BackgroundJobSettings, Weltetor.Wildcat.Domain.Abstractions"));
     }
 
+    [Fact]
+    public void JobScope_LeavesSingletonsUndisposed()
+    {
+        using var provider = new ServiceCollection().AddSingleton<Tracked>().BuildServiceProvider();
+        var scope = new HangfireJobActivatorScope(provider.CreateScope());
+        var tracked = (Tracked)scope.Resolve(typeof(Tracked));
+        scope.DisposeScope();
+
+        Assert.False(tracked.Disposed);
+    }
+
     public static void Run(IBackgroundJobInfo info)
     {
     }
@@ -111,6 +123,12 @@ public class BackgroundJobRuleTests
     public static Task BatchItem(int item, BatchInfo info) => Task.CompletedTask;
 
     private static List<object> Filters(IJobFilterProvider provider, Job job) => provider.GetFilters(job).Select(f => f.Instance).ToList();
+
+    private sealed class Tracked : IDisposable
+    {
+        public bool Disposed { get; private set; }
+        public void Dispose() => Disposed = true;
+    }
 
     private sealed class Clock : TimeProvider
     {
