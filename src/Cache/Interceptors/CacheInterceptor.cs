@@ -79,17 +79,20 @@ public class CacheInterceptor : IInterceptor
                )
                 {
                     var outputItem = Activator.CreateInstance(cacheAttribute.OutputType.GenericTypeArguments[0], true);
-                    // Only an instance of the element type is passed, so the dynamic call binds
-                    // TOutput to the element type and the method returns List<TOutput>.
-                    invocation.ReturnValue = InterceptListWithCacheAsync(invocation, cacheAttribute, (dynamic)outputItem!, ct);
+                    var cachedItem = Activator.CreateInstance(cacheAttribute.CachedType.GenericTypeArguments[0], true);
+                    var dtoableItem = IsDtoableOutputType(cacheAttribute.OutputType) ? outputItem : new EmptyEntity();
+                    // Instances of the element types are passed, so the dynamic call binds TCached,
+                    // TOutput and TDto to them and the method returns List<TOutput>.
+                    invocation.ReturnValue = InterceptListWithCacheAsync(invocation, cacheAttribute, (dynamic)cachedItem!, (dynamic)outputItem!, (dynamic)dtoableItem!, ct);
                 }
                 else
                 {
                     var outputItem = Activator.CreateInstance(cacheAttribute.OutputType, true);
                     var cachedItem = Activator.CreateInstance(cacheAttribute.CachedType, true);
-                    // The dynamic dispatch infers TCached and TOutput from the runtime types of
+                    var dtoableItem = IsDtoableOutputType(cacheAttribute.OutputType) ? outputItem : new EmptyEntity();
+                    // The dynamic dispatch infers TCached, TOutput and TDto from the runtime types of
                     // these throwaway instances. The instances are not otherwise used as values.
-                    invocation.ReturnValue = InterceptWithCacheAsync(invocation, cacheAttribute, (dynamic)cachedItem!, (dynamic)outputItem!, ct);
+                    invocation.ReturnValue = InterceptWithCacheAsync(invocation, cacheAttribute, (dynamic)cachedItem!, (dynamic)outputItem!, (dynamic)dtoableItem!, ct);
                 }
             }
 
@@ -103,19 +106,21 @@ public class CacheInterceptor : IInterceptor
                 {
                     var outputItem = Activator.CreateInstance(hashSetCacheAttribute.OutputType.GenericTypeArguments[0], true);
                     var cachedItem = Activator.CreateInstance(hashSetCacheAttribute.CachedType.GenericTypeArguments[0], true);
-                    invocation.ReturnValue = InterceptListWithHashSetCacheAsync(invocation, hashSetCacheAttribute, (dynamic)cachedItem!, (dynamic)outputItem!, ct);
+                    var dtoableItem = IsDtoableOutputType(hashSetCacheAttribute.OutputType) ? outputItem : new EmptyEntity();
+                    invocation.ReturnValue = InterceptListWithHashSetCacheAsync(invocation, hashSetCacheAttribute, (dynamic)cachedItem!, (dynamic)outputItem!, (dynamic)dtoableItem!, ct);
                 }
                 else
                 {
                     var outputItem = Activator.CreateInstance(hashSetCacheAttribute.OutputType, true);
                     var cachedItem = Activator.CreateInstance(hashSetCacheAttribute.CachedType, true);
+                    var dtoableItem = outputItem;
 
                     if (!IsDtoableOutputType(hashSetCacheAttribute.OutputType))
                     {
-                        _ = new EmptyEntity();
+                        dtoableItem = new EmptyEntity();
                     }
 
-                    invocation.ReturnValue = InterceptWithHashSetCacheAsync(invocation, hashSetCacheAttribute, (dynamic)cachedItem!, (dynamic)outputItem!, ct);
+                    invocation.ReturnValue = InterceptWithHashSetCacheAsync(invocation, hashSetCacheAttribute, (dynamic)cachedItem!, (dynamic)outputItem!, (dynamic)dtoableItem!, ct);
                 }
             }
         }
@@ -131,7 +136,7 @@ public class CacheInterceptor : IInterceptor
         }
     }
 
-    private async Task<TOutput> InterceptWithCacheAsync<TCached, TOutput, TDto>(IInvocation invocation, CacheableMethodAttribute cacheAttribute, TCached cachedItem, TOutput outputItem, CancellationToken cancellationToken)
+    private async Task<TOutput> InterceptWithCacheAsync<TCached, TOutput, TDto>(IInvocation invocation, CacheableMethodAttribute cacheAttribute, TCached cachedItem, TOutput outputItem, IDtoable<TDto> dtoableItem, CancellationToken cancellationToken)
         where TOutput : class
         where TCached : ICacheableDto
         where TDto : Dto<TDto>, ICacheableDto
@@ -213,7 +218,7 @@ public class CacheInterceptor : IInterceptor
     }
 
     private async Task<List<TOutput>> InterceptListWithCacheAsync<TCached, TOutput, TDto>(IInvocation invocation, CacheableMethodAttribute cacheAttribute 
-       , TOutput outputItem, CancellationToken cancellationToken)
+       , TCached cachedItem, TOutput outputItem, IDtoable<TDto> dtoableItem, CancellationToken cancellationToken)
        where TOutput : class
        where TCached : ICacheableDto
        where TDto : Dto<TDto>, ICacheableDto
@@ -232,8 +237,8 @@ public class CacheInterceptor : IInterceptor
         // Proceed the invocation to fetch from database if it doesn't exist in cache
         var proceedInfo = invocation.CaptureProceedInfo();
 
-        var key = await _cacheKeyService.GenerateKeyAsync(cacheAttribute.Key, invocation.Arguments, cacheAttribute.CachedType, cancellationToken);
-        var list = _cacheDatabase.GetList(key, cacheAttribute.CachedType.GetDatabaseAttributeByType(DatabaseType.Redis).GetTimeToLive());
+        var key = await _cacheKeyService.GenerateKeyAsync(cacheAttribute.Key, invocation.Arguments, typeof(TCached), cancellationToken);
+        var list = _cacheDatabase.GetList(key, typeof(TCached).GetDatabaseAttributeByType(DatabaseType.Redis).GetTimeToLive());
 
         var listCount = await list.GetLengthAsync();
 
@@ -297,7 +302,7 @@ public class CacheInterceptor : IInterceptor
     }
 
     private async Task<TOutput> InterceptWithHashSetCacheAsync<TCached, TOutput, TDto>(IInvocation invocation, HashSetCacheMethodAttribute hashSetCacheAttribute, TCached cachedItem, TOutput outputItem
-        , CancellationToken cancellationToken)
+        , IDtoable<TDto> dtoableItem, CancellationToken cancellationToken)
         where TOutput : class
         where TCached : ICacheableDto
         where TDto : Dto<TDto>, ICacheableDto
@@ -388,7 +393,7 @@ public class CacheInterceptor : IInterceptor
     }
 
     private async Task<List<TOutput>> InterceptListWithHashSetCacheAsync<TCached, TOutput, TDto>(IInvocation invocation, HashSetCacheMethodAttribute hashSetCacheAttribute, TCached cachedItem, TOutput outputItem
-        , CancellationToken cancellationToken)
+        , IDtoable<TDto> dtoableItem, CancellationToken cancellationToken)
         where TOutput : class
         where TCached : ICacheableDto
         where TDto : Dto<TDto>, ICacheableDto

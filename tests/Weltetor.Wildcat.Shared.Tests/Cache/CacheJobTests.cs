@@ -1,8 +1,13 @@
 using System.Net.Http.Json;
 using System.Text.Json;
+using Castle.DynamicProxy;
+using Microsoft.Extensions.DependencyInjection;
 using SampleService.Cache;
+using Weltetor.Wildcat.Shared.Cache.Interceptors;
+using Weltetor.Wildcat.Shared.Cache.Services;
 using Weltetor.Wildcat.Shared.Cache.Services.CacheDatabase;
 using Weltetor.Wildcat.Shared.Databases.Redis;
+using Weltetor.Wildcat.Shared.Models;
 using Xunit;
 
 namespace Weltetor.Wildcat.Shared.Tests.Cache;
@@ -125,6 +130,28 @@ public class CacheJobTests(CacheSampleFactory factory) : IClassFixture<CacheSamp
         Assert.Equal("lingon-renamed", renamed.GetProperty("item").GetProperty("name").GetString());
         Assert.Equal(reads + 1, renamed.GetProperty("databaseReads").GetInt32());
         Assert.Equal(reads + 1, (await GetAsync($"/cache/items/{other}/dto")).GetProperty("databaseReads").GetInt32());
+    }
+
+    [Fact]
+    public async Task ObsoleteCacheInterceptor_AnswersRepeatReadsFromTheCache()
+    {
+        var id = await CreateItemAsync("obsolete");
+        using var scope = factory.Services.CreateScope();
+        var services = scope.ServiceProvider;
+        var store = services.GetRequiredService<SampleItemStore>();
+#pragma warning disable CS0618 // the interceptor is marked obsolete
+        var interceptor = new CacheInterceptor(services.GetRequiredService<ICacheDatabase>(), services.GetRequiredService<ICacheKeyService>(),
+            services.GetRequiredService<IContextChangeTracker>(), Serilog.Core.Logger.None);
+#pragma warning restore CS0618
+        var repository = new ProxyGenerator().CreateInterfaceProxyWithTarget<ISampleItemRepository>(services.GetRequiredService<SampleItemRepository>(), interceptor);
+
+        foreach (var read in new Func<Task<object?>>[] { async () => await repository.GetAllAsync(), async () => await repository.GetDtoAsync(id) })
+        {
+            var first = JsonSerializer.Serialize(await read());
+            var reads = store.Reads;
+            Assert.Equal(first, JsonSerializer.Serialize(await read()));
+            Assert.Equal(reads, store.Reads);
+        }
     }
 
     private async Task<Guid> CreateItemAsync(string name)
