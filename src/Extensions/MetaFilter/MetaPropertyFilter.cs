@@ -42,9 +42,9 @@ public class MetaPropertyFilter
             return;
 
         var conditionType = MetaConditionTypes.AND;
-        // OR applies only when the whole remainder is literally "or". A value followed by ":or"
-        // still gets AND.
-        if (splittedValue.Length > 1 && splittedValue[1].ToLower() == "or")
+        // OR applies when the remainder is "or" (a filter without a value, such as "null:or") or
+        // ends in ":or" (such as "lt:5:or"); otherwise the condition is AND.
+        if (splittedValue.Length > 1 && (splittedValue[1].ToLower() == "or" || splittedValue[1].ToLower().EndsWith(":or")))
             conditionType = MetaConditionTypes.OR;
 
         var filter = MetaFilters.FirstOrDefault(ft => ft.Type == type);

@@ -88,6 +88,9 @@ public class ListQueryTests : IAsyncLifetime
     {
         var filters = Filters(("total", new[] { "lt:50:or" }), ("salesourceid", new[] { "in:orderapp" }));
         Assert.Equal(new[] { "Göteborg", "Södermalm" }, await Names(filters.ToFilterQuery(Columns), "\"Name\"", Parameters(filters)));
+        var meta = new[] { MetaPropertyFilter.Create("table", new[] { "in:12:or" }), MetaPropertyFilter.Create("tags", new[] { "in:vip" }) };
+        var metaParameters = meta.SelectMany(p => p.MetaFilters.Select(f => (f.ParameterName(p.Property), f.GetValue()!)));
+        Assert.Equal(new[] { "Solna", "Södermalm" }, await Names(meta.ToMetaFilterQuery("\"Meta\""), "\"Name\"", metaParameters));
 
         Assert.Equal("TRUE", Filters(("total", new[] { "gt:abc", "nonsense:1" })).ToFilterQuery(Columns));
         Assert.Equal("\"Outlet\".\"Total\" DESC, \"Outlet\".\"Name\" DESC NULLS LAST",
