@@ -2,6 +2,7 @@ using Newtonsoft.Json;
 using ProtoBuf;
 using Weltetor.Wildcat.Shared.Enums;
 using Weltetor.Wildcat.Shared.Exceptions;
+using Weltetor.Wildcat.Shared.MessageQueue.Events.Outlets.Clients;
 using Weltetor.Wildcat.Shared.MessageQueue.Models.Outlets;
 using Weltetor.Wildcat.Shared.MessageQueue.Models.Sales.Checkouts;
 using Weltetor.Wildcat.Shared.ValueObjects;
@@ -74,6 +75,9 @@ public class ValueObjectTests
         Assert.Equal(new TaxValue(25m), read.Fees!.Single().Taxes.Single().TaxValue);
         var readHours = ProtoRoundTrip(outlet).OpeningHours.Single();
         Assert.Equal((HoursTypes.Exception, "Midsommar", SortPosition.One), (readHours.Type, readHours.Description, readHours.Position));
+        var cashBox = new CashBoxCloseEvent(outlet.Id, Guid.NewGuid(), "Till 1", DateTime.UtcNow, Guid.NewGuid(), DateTime.UtcNow);
+        var readCashBox = ProtoRoundTrip(cashBox);
+        Assert.Equal((cashBox.OutletId, cashBox.PosId, "Till 1", cashBox.UserId), (readCashBox.OutletId, readCashBox.PosId, readCashBox.PosName, readCashBox.UserId));
     }
 
     [Fact]

@@ -22,8 +22,8 @@ namespace Weltetor.Wildcat.Shared.MessageQueue.Events.Outlets.Clients
         }
 
         /// <summary>
-        /// Tags 1 and 2 cover only the fields of this class; the base class fields carry no
-        /// ProtoMember tags.
+        /// Tags 1 and 2 cover only the fields of this class; the base class fields carry their own
+        /// tags in the base message.
         /// </summary>
         [ProtoMember(1)]
         public Guid? UserId { get; set; }

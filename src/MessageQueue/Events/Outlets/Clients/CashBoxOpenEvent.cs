@@ -22,7 +22,8 @@ namespace Weltetor.Wildcat.Shared.MessageQueue.Events.Outlets.Clients
         }
         
         /// <summary>
-        /// Tags are numbered from 1 here too; the base class properties have no tags of their own.
+        /// Tags are numbered from 1 here too; the base class fields carry their own tags in the base
+        /// message.
         /// </summary>
         [ProtoMember(1)]
         public Guid? UserId { get; set; }
