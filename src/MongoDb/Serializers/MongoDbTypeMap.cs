@@ -147,8 +147,8 @@ namespace Weltetor.Wildcat.Shared.MongoDb.Serializers
             var reader = context.Reader;
             var bsonType = reader.GetCurrentBsonType();
 
-            // A BSON null yields default(T); any other non-document type means the stored data
-            // does not match this map.
+            // A BSON null is read and yields default(T); any other non-document type means the
+            // stored data does not match this map.
             if (bsonType != BsonType.Document)
             {
                 if (bsonType != BsonType.Null)
@@ -156,6 +156,7 @@ namespace Weltetor.Wildcat.Shared.MongoDb.Serializers
                     throw new MongoDbException($"Expected document but got type {bsonType} (Model missmatch?)");
                 }
 
+                reader.ReadNull();
                 return default;
             }
 
@@ -574,16 +575,13 @@ namespace Weltetor.Wildcat.Shared.MongoDb.Serializers
             // Clear out collections that will be rebuilt.
             _propertyMap.Clear();
 
-            // Only the property map is cleared before this check, so a schema without properties
-            // leaves the setters, constructor and parameter defaults from the previous schema in
-            // place.
             var properties = validationSchema.GetPropertiesFromValidationSchema();
 
             if (properties == null)
             {
-                // The validation schema has no properties, therefore there is nothing that will
-                // be deserialized.
-                return validationSchema;
+                // The validation schema lists no properties, so the map is rebuilt from the type
+                // alone.
+                properties = new BsonDocument();
             }
 
             var realType = TypeResolver?.Invoke(Type) ?? Type;

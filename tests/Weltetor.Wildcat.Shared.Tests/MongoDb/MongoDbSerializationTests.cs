@@ -94,8 +94,11 @@ public class MongoDbSerializationTests(SampleServiceFactory factory) : IClassFix
         var read = BsonSerializer.Deserialize<RuleModel>(new BsonDocument { { "Id", id.ToString() }, { "Name", "a" }, { "Note", "n" } });
         Assert.Equal((id, "a", 7, (DateTime?)null, "n"), (read.Id, read.Name, read.Count, read.Seen, read.Note));
 
-        var nulls = BsonSerializer.Deserialize<RuleModel>(new BsonDocument { { "Id", id.ToString() }, { "Name", BsonNull.Value }, { "Seen", BsonNull.Value }, { "Note", BsonNull.Value } });
+        var nulls = BsonSerializer.Deserialize<RuleModel>(new BsonDocument { { "Id", id.ToString() }, { "Name", BsonNull.Value }, { "Seen", BsonNull.Value }, { "Note", BsonNull.Value },
+            { "Children", new BsonArray { BsonNull.Value } }, { "Mark", new BsonDocument() } });
         Assert.Equal((null, (DateTime?)null, null), (nulls.Name, nulls.Seen, nulls.Note));
+        Assert.Null(Assert.Single(nulls.Children!));
+        Assert.NotNull(nulls.Mark);
     }
 
     [Fact]
@@ -168,6 +171,7 @@ public class RuleModel : IArchiveModel
     public decimal Price { get; set; }
     public decimal? Discount { get; set; }
     public IReadOnlyList<RuleChild>? Children { get; set; }
+    public RuleMark? Mark { get; set; }
     public IArchiveMetadata ArchiveMetadata { get; set; }
 }
 
@@ -176,3 +180,5 @@ public class RuleChild(Guid id)
 {
     public Guid Id { get; } = id;
 }
+
+public class RuleMark;
