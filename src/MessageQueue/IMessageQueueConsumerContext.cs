@@ -21,9 +21,8 @@ public interface IMessageQueueConsumerContext
     string QueueName { get; }
     
     /// <summary>
-    /// Backpressure signal in 0..1 scale. 0 = empty queue (fast path), 1 = saturated (queue at capacity or CPU/memory limit caught up).
-    /// Usually equal to CurrentTasks/MaxTasks, but inflates if CPU or memory limits are being approached even though task count hasn't maxed out yet.
-    /// Poll batch loops check this against Settings:PollWaitThreshold (default 0.5f) to decide whether to sleep between batches.
+    /// Backpressure signal from -1000 (healthy) to 1000 (saturated): each failed write to the full
+    /// channel raises it by one and each queued job lowers it by one.
     /// </summary>
     long Pressure { get; }
 }
