@@ -126,9 +126,10 @@ namespace Weltetor.Wildcat.Shared.ValueObjects
             get => _amount;
             private set
             {
-                // Counting digits on the invariant string means the separator is always '.',
-                // whatever the current culture.
-                var invariantFormat = value.ToString(CultureInfo.InvariantCulture);
+                // Counting digits on the invariant string of the absolute value means the separator
+                // is always '.', whatever the current culture, and a minus sign never counts as a
+                // digit before the point.
+                var invariantFormat = Math.Abs(value).ToString(CultureInfo.InvariantCulture);
                 var significantDigits = invariantFormat.Replace(".", string.Empty).Replace("-", string.Empty);
                 if (significantDigits.Length > 28)
                 {

@@ -20,6 +20,8 @@ public class MoneyMathTests
         Assert.Equal(12.34m, 12.345m.CashRound(new CurrencyCode("eur")));
         Assert.Equal(new Money(12m, "SEK"), new Money(12.4m, "SEK").CashRound());
         Assert.Equal(3.5m, new[] { Quantity.One, Quantity.Two, new Quantity(0.5m) }.Sum().Value);
+        // A third past 28 digits is cut to the same digits whatever its sign.
+        Assert.Equal(-new Money(1m / 3m, "SEK").Amount, new Money(-1m / 3m, "SEK").Amount);
     }
 
     [Fact]
