@@ -13,7 +13,7 @@ public class QuartzJobGague : IQuartzJobGauge
     public QuartzJobGague()
     {
         _gauge = new BaseGauge("current_quartz_jobs", "Number of quartz jobs currently in progress.",
-            labelNames: [nameof(IQuartzJobMetric.Job).ToSnakeCase()]);
+            labels: [nameof(IQuartzJobMetric.Job).ToSnakeCase()]);
     }
 
     public void Start(string job)

@@ -15,9 +15,9 @@ public class SignalRGroupGauge : ISignalRGroupGauge
     public SignalRGroupGauge()
     {
         _gauge = new BaseGauge("signalr_hub_group_connections", "Number of connections per group.",
-            labelNames: [nameof(ISignalRGroupMetric.Hub).ToSnakeCase()]);
+            labels: [nameof(ISignalRGroupMetric.Hub).ToSnakeCase()]);
         _connectionsGauge = new BaseGauge("signalr_hub_connections", "Number of connections per hub.",
-            labelNames: [nameof(ISignalRGroupMetric.Hub).ToSnakeCase()]);
+            labels: [nameof(ISignalRGroupMetric.Hub).ToSnakeCase()]);
     }
 
     public void Connect(string group)
