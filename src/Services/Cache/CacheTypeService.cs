@@ -23,7 +23,7 @@ public class CacheTypeService : ICacheTypeService {
         _typeService = typeService;
     }
     
-    public (Type Entity, Type RequestType)[] GetAttachedEntityTypes()
+    public (Type Key, Type Payload)[] GetAttachedEntityTypes()
     {
         // Two threads can both miss and compute the list; TryAdd keeps whichever is stored first
         // and both return equal content.
@@ -49,7 +49,7 @@ public class CacheTypeService : ICacheTypeService {
         return result;
     }
 
-    public (Type Entity, Type RequestType)[] GetCacheKeyAttachedEntityTypes()
+    public (Type Key, Type Payload)[] GetCacheKeyAttachedEntityTypes()
     {
         if (_attributedTypes.TryGetValue(typeof(AttachedCacheKeyEntityAttribute).GUID, out (Type Entity, Type RequestType)[]? result))
         {
