@@ -130,7 +130,7 @@ namespace Weltetor.Wildcat.Shared.ValueObjects
                 // is always '.', whatever the current culture, and a minus sign never counts as a
                 // digit before the point.
                 var invariantFormat = Math.Abs(value).ToString(CultureInfo.InvariantCulture);
-                var significantDigits = invariantFormat.Replace(".", string.Empty).Replace("-", string.Empty);
+                var significantDigits = invariantFormat.Replace(".", string.Empty);
                 if (significantDigits.Length > 28)
                 {
                     // Digits before the point. With no point the whole string is integer digits.

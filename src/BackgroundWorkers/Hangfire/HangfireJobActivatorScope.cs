@@ -16,13 +16,9 @@ public class HangfireJobActivatorScope : JobActivatorScope
     /// Everything is resolved from the job's service scope, which disposes the scoped and transient
     /// disposables it created and leaves the singletons to the root container.
     /// </summary>
-    public override object Resolve(Type type)
-    {
-        var result = _serviceScope.ServiceProvider.GetService(type)
-                     ?? throw new InvalidOperationException($"Could not resolve type '{type.FullName}' from the service provider.");
-
-        return result;
-    }
+    public override object Resolve(Type type) =>
+        _serviceScope.ServiceProvider.GetService(type)
+        ?? throw new InvalidOperationException($"Could not resolve type '{type.FullName}' from the service provider.");
 
     public override void DisposeScope()
     {

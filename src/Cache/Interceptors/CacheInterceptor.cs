@@ -113,13 +113,7 @@ public class CacheInterceptor : IInterceptor
                 {
                     var outputItem = Activator.CreateInstance(hashSetCacheAttribute.OutputType, true);
                     var cachedItem = Activator.CreateInstance(hashSetCacheAttribute.CachedType, true);
-                    var dtoableItem = outputItem;
-
-                    if (!IsDtoableOutputType(hashSetCacheAttribute.OutputType))
-                    {
-                        dtoableItem = new EmptyEntity();
-                    }
-
+                    var dtoableItem = IsDtoableOutputType(hashSetCacheAttribute.OutputType) ? outputItem : new EmptyEntity();
                     invocation.ReturnValue = InterceptWithHashSetCacheAsync(invocation, hashSetCacheAttribute, (dynamic)cachedItem!, (dynamic)outputItem!, (dynamic)dtoableItem!, ct);
                 }
             }

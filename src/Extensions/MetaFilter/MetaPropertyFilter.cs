@@ -44,7 +44,7 @@ public class MetaPropertyFilter
         var conditionType = MetaConditionTypes.AND;
         // OR applies when the remainder is "or" (a filter without a value, such as "null:or") or
         // ends in ":or" (such as "lt:5:or"); otherwise the condition is AND.
-        if (splittedValue.Length > 1 && (splittedValue[1].ToLower() == "or" || splittedValue[1].ToLower().EndsWith(":or")))
+        if (splittedValue.Length > 1 && (splittedValue[1].Equals("or", StringComparison.OrdinalIgnoreCase) || splittedValue[1].EndsWith(":or", StringComparison.OrdinalIgnoreCase)))
             conditionType = MetaConditionTypes.OR;
 
         var filter = MetaFilters.FirstOrDefault(ft => ft.Type == type);

@@ -575,14 +575,8 @@ namespace Weltetor.Wildcat.Shared.MongoDb.Serializers
             // Clear out collections that will be rebuilt.
             _propertyMap.Clear();
 
-            var properties = validationSchema.GetPropertiesFromValidationSchema();
-
-            if (properties == null)
-            {
-                // The validation schema lists no properties, so the map is rebuilt from the type
-                // alone.
-                properties = new BsonDocument();
-            }
+            // A schema that lists no properties rebuilds the map from the type alone.
+            var properties = validationSchema.GetPropertiesFromValidationSchema() ?? new BsonDocument();
 
             var realType = TypeResolver?.Invoke(Type) ?? Type;
 

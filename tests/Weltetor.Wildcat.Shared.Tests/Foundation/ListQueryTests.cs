@@ -66,6 +66,9 @@ public class ListQueryTests : IAsyncLifetime
     private static IEnumerable<(string, object)> Parameters(PropertyFilter[] filters) =>
         filters.SelectMany(p => p.Filters.Where(f => f.UseValue).Select(f => (f.ParameterName(p.Property), f.GetValue())));
 
+    private static IEnumerable<(string, object)> MetaParameters(MetaPropertyFilter[] filters) =>
+        filters.SelectMany(p => p.MetaFilters.Select(f => (f.ParameterName(p.Property), f.GetValue()!)));
+
     [Fact]
     public async Task Filter_order_search_and_meta_queries_run_on_postgres()
     {
@@ -79,8 +82,7 @@ public class ListQueryTests : IAsyncLifetime
         Assert.Equal(new[] { "Göteborg" }, await Names(search, order, new[] { ("term", (object)"teb") }));
 
         var meta = new[] { MetaPropertyFilter.Create("table", new[] { "in:7,12" }) };
-        var metaParameters = meta.SelectMany(p => p.MetaFilters.Select(f => (f.ParameterName(p.Property), f.GetValue()!)));
-        Assert.Equal(new[] { "Södermalm", "Solna" }, await Names(meta.ToMetaFilterQuery("\"Meta\""), order, metaParameters));
+        Assert.Equal(new[] { "Södermalm", "Solna" }, await Names(meta.ToMetaFilterQuery("\"Meta\""), order, MetaParameters(meta)));
     }
 
     [Fact]
@@ -89,8 +91,7 @@ public class ListQueryTests : IAsyncLifetime
         var filters = Filters(("total", new[] { "lt:50:or" }), ("salesourceid", new[] { "in:orderapp" }));
         Assert.Equal(new[] { "Göteborg", "Södermalm" }, await Names(filters.ToFilterQuery(Columns), "\"Name\"", Parameters(filters)));
         var meta = new[] { MetaPropertyFilter.Create("table", new[] { "in:12:or" }), MetaPropertyFilter.Create("tags", new[] { "in:vip" }) };
-        var metaParameters = meta.SelectMany(p => p.MetaFilters.Select(f => (f.ParameterName(p.Property), f.GetValue()!)));
-        Assert.Equal(new[] { "Solna", "Södermalm" }, await Names(meta.ToMetaFilterQuery("\"Meta\""), "\"Name\"", metaParameters));
+        Assert.Equal(new[] { "Solna", "Södermalm" }, await Names(meta.ToMetaFilterQuery("\"Meta\""), "\"Name\"", MetaParameters(meta)));
 
         Assert.Equal("TRUE", Filters(("total", new[] { "gt:abc", "nonsense:1" })).ToFilterQuery(Columns));
         Assert.Equal("\"Outlet\".\"Total\" DESC, \"Outlet\".\"Name\" DESC NULLS LAST",
